@@ -1,0 +1,393 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Telbeno.Zalsatia.Common;
+using Telbeno.Zalsatia.Diagnostics.Service;
+using Telbeno.Zalsatia.Dialogs;
+using Telbeno.Zalsatia.ExceptionHandler;
+using Telbeno.Zalsatia.Helper;
+using Telbeno.Zalsatia.Logger;
+using Telbeno.Zalsatia.Ribbon;
+using Telbeno.LMO.Manager.Client;
+using Telbeno.Zalsatia.ClientProxy;
+using Office = Microsoft.Office.Core;
+
+namespace Telbeno.Zalsatia.Outlook
+{
+    /// <summary>
+    /// Represents the outlook ribbon.
+    /// </summary>
+    [ComVisible(true)]
+    public class OutlookRibbon : AbstractRibbon, Office.IRibbonExtensibility
+    {
+        private void ShowCitedCases(IOfficeWindow researcher, DocumentOperation docOperation,
+                                    ProgressForm progressScreen, Microsoft.Office.Interop.Word.Range selectedRange = null)
+        {
+            BackgroundFunction backStateGCD = null;
+
+            try
+            {
+                AnalyzeManager analyzeManager = new AnalyzeManager();
+
+                backStateGCD = new BackgroundFunction(DocumentWindowManager.GetDocumentWindow(researcher.Document));
+
+                progressScreen.ViewModel.UpdateProgress("PreparingDoc");
+                System.Windows.Forms.Application.DoEvents();
+
+                TelbenoDocument doc = researcher.TelbenoDocument;
+                DakotaServiceClient.CitationsAndEntites = string.Empty;
+                List<DTCitations> dtCitationsList = GetDTCitations(researcher.Document, doc, docOperation, progressScreen.ViewModel, selectedRange);
+
+                Context context = researcher.Context;
+                context.InitCitationRangeOffsets(doc.RangeOffsets);
+                
+                // Query string is internally added in citation and enitiy in DakotaServiceClient class
+                BackgroundFunction.GetCitationQueryString(dtCitationsList);
+
+                string querystring = DakotaServiceClient.CitationsAndEntites;
+
+                context = analyzeManager.Analyze(querystring, context, doc, dtCitationsList);
+
+                if (string.IsNullOrEmpty(querystring))
+                {
+                    context = null;
+                }
+
+                AnalyzeEventArgs args = new AnalyzeEventArgs() { Context = context, IsDTCitation = dtCitationsList == null ? false : true };
+
+                bool onlySignalsQualifyingAdverse = Preferences.Current.OnlyShowNegativeSignalsGCD;
+
+                bool dontShowSignalGCD = Preferences.Current.DoNotShowSignalsGCD;
+
+                bool includeHyperlinkInGCD = Preferences.Current.IncludeHyperlinkinGCD;
+
+                backStateGCD.ExecuteShepardize(args, progressScreen.ViewModel,
+                                    TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.TelbenoSytezaAdaptation,
+                                    onlySignalsQualifyingAdverse, dontShowSignalGCD, includeHyperlinkInGCD);
+
+                if (backStateGCD.CitationsCount != 0)
+                {
+                    backStateGCD.SortAllCitations();
+
+                    researcher.Notifier.ContextChanged(backStateGCD.Context);
+
+                    ICitation citation = backStateGCD.FirstCitation;
+
+                    if (citation != null)
+                    {
+                        int count = backStateGCD.Context.CitationCount;
+                        researcher.Notifier.ShowCitedCases(citation, 1, backStateGCD.Context, count);
+                        researcher.ShowCustomTaskPane();
+                    }
+                }
+
+                System.Windows.Forms.Application.DoEvents();
+                SetControlClicked(true, docOperation, researcher);
+                ToggleControls(m_ribbon);
+                //Analyze & Track Authorities relates to the Researcher
+                researcher.IsProcessing = false;
+            }
+            catch(TelbenoAuthenticationException)
+            {
+                AuthenticationExceptionThrown = true;
+                if(null!=progressScreen)
+                {
+                    researcher.ProgressBar = null;
+                    progressScreen.Close();
+                }
+                SetControlClicked(false, docOperation, researcher);
+                researcher.AnalyzeLabel = string.Empty;
+                researcher.LinktoCiteLabel = string.Empty;
+                ToggleControls(m_ribbon);
+            }
+            catch (JobSubmissionServerException jssEx)
+            {
+
+                JobExceptionThrown = true;
+                if (null != progressScreen)
+                {
+                    researcher.ProgressBar = null;
+                    progressScreen.Close();
+                }
+                SetControlClicked(false, docOperation, researcher);
+                researcher.AnalyzeLabel = string.Empty;
+                researcher.LinktoCiteLabel = string.Empty;
+                ToggleControls(m_ribbon);
+                MessageBox.Show(jssEx.JobSubmissionServerExceptionMessage, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                                MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            catch (Exception ex)
+            {
+                ExceptionThrown = true;
+                if (null != progressScreen)
+                {
+                    researcher.ProgressBar = null;
+                    progressScreen.Close();
+                }
+                SetControlClicked(false, docOperation, researcher);
+                researcher.AnalyzeLabel = string.Empty;
+                researcher.LinktoCiteLabel = string.Empty;
+                ToggleControls(m_ribbon);
+                MessageBox.Show(CommonFunctions.GetFromResource("BackgroundError"), CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                                MessageBoxButtons.OK, MessageBoxIcon.Error);
+                AddInTrace.WriteException(ex);
+            }
+            finally
+            {
+                if (null != researcher)
+                {
+                    researcher.ShowNormalCursor();
+                }
+
+                if (!string.IsNullOrEmpty(ProgressBarStatus.ProgressMessageText) && ProgressBarStatus.ProgressMessageText.Trim().Length > 0)
+                {
+                    DialogService.ShowDialog(ProgressBarStatus.ProgressMessageText, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                                             MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+
+                if (null != researcher && null != backStateGCD)
+                {
+                    if ((null != progressScreen) && (!AuthenticationExceptionThrown) && (!JobExceptionThrown) &&
+                        (!ExceptionThrown) && backStateGCD.CitationsCount > 0)
+                    {
+                        progressScreen.ScreenResult = true;
+                    }
+
+                    if (!progressScreen.CancelToken.IsCancellationRequested && (!researcher.IsAnalyzed && backStateGCD.CitationsCount == 0 || (researcher.IsAnalyzed && backStateGCD.CitationsCount == 0 && backStateGCD.EntitiesCount == 0)))
+                    {
+                        if (null != progressScreen)
+                        {
+                            researcher.ProgressBar = null;
+                            progressScreen.Close();
+                        }
+
+                        SetControlClicked(false, docOperation, researcher);
+                        researcher.AnalyzeLabel = string.Empty;
+                        researcher.LinktoCiteLabel = string.Empty;
+                        ToggleControls(m_ribbon);
+
+                        if (!AuthenticationExceptionThrown && !JobExceptionThrown && !ExceptionThrown)
+                        {
+                            DisplayWarningMessage(CommonFunctions.GetFromResource("NoCitations"));
+                        }
+                    }
+                }
+            }
+        }
+
+        private void DisplayWarningMessage(string message)
+        {
+            Microsoft.Office.Interop.Outlook.Explorer expl = m_OutlookApp.ActiveExplorer();
+            Microsoft.Office.Interop.Outlook.Inspector inspct = m_OutlookApp.ActiveInspector();
+            MessageBox.Show(m_OutlookApp.ActiveExplorer() as IWin32Window, message,
+                            CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                            MessageBoxButtons.OK,
+                            MessageBoxIcon.Warning);
+            m_OutlookApp.ActiveExplorer();
+            m_OutlookApp.ActiveInspector();
+        }
+
+        [SuppressMessage("Microsoft.Design", "CA1011:ConsiderPassingBaseTypesAsParameters")]      
+        private static bool GuidExists(Microsoft.Office.Interop.Outlook.Application m_OutlookApp)
+        {
+            var activeInspector = m_OutlookApp.ActiveInspector();
+            var mailItem = (Microsoft.Office.Interop.Outlook.MailItem)activeInspector.CurrentItem;
+            bool guidExists = false;
+
+                if (mailItem != null)
+                {
+                    AbstractRibbon.removeGUIDfromUserProperties(mailItem);
+                    Microsoft.Office.Interop.Outlook.PropertyAccessor accessor = mailItem.PropertyAccessor;
+
+                    string lnoutlookid = AbstractRibbon.CheckForLNOutlookID(accessor);
+
+                    if (!string.IsNullOrEmpty(lnoutlookid))
+                    {
+                        if (lnoutlookid != "-2147221233") // corrupt guid
+                        {
+                            guidExists = true;
+                        }
+                    }
+
+                    Marshal.ReleaseComObject(accessor);
+                }
+
+                Marshal.ReleaseComObject(mailItem);
+                mailItem = null;
+            return guidExists;
+        }
+
+        
+        [SuppressMessage("Microsoft.Performance", "CA1804:RemoveUnusedLocals", MessageId = "path")]
+        [SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
+        public void OnPdfConvertAttachmentsClick(Office.IRibbonControl ctrl)
+        {
+            if (ctrl == null)
+            {
+                return;
+            }
+
+            try
+            {
+                if (!Telbeno.Zalsatia.Client.Facade.ValidateAndOpenForms())
+                {
+                    return;
+                }
+
+                Instrumentation.Current.InstrumentLog(
+                    InstrumentationHelper.PrepareInstrumentationData(
+                        InstrumentationFunctionality.OpenFormat.ToString(),
+                        null,
+                        OfficeAppType.outlook.ToString(),
+                        null,
+                        null,
+                        null,
+                        null,
+                        null));
+
+                if (PDFManager.IsPdfConverterInstalled() == false)
+                {
+                    MessageBox.Show(CommonFunctions.GetFromResource("PdfConverterNotInstalledMsg"),
+                                    CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                                    MessageBoxButtons.OK,
+                                    MessageBoxIcon.Error);
+                    return;
+                }
+
+                PDFManager.Activate();
+                string[] paths = SaveAttachmentsTotempFolder(ctrl);
+                if (paths == null)
+                {
+                    return;
+                }
+                List<string> listofPdfs = new List<string>();
+                
+                foreach(string path in paths)
+                {
+                    listofPdfs.Add(path);
+                }
+                
+                if (listofPdfs.Count <= 0)
+                {
+                    MessageBox.Show(Ribbon.Resources.NoPdfSelected, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                            MessageBoxButtons.OK,
+                            MessageBoxIcon.Warning);
+                    return;
+                }
+
+                ConvertPdfsToMSWord ConvertPdfsToWord = new ConvertPdfsToMSWord(listofPdfs);
+                ConvertPdfsToWord.FileNames = Globals.OutlookAddIn.AttachedFileNames;
+                System.Windows.Window window = ConvertPdfsToWord;
+                window.ShowDialog();
+            }
+            catch (TelbenoServiceException leSException)
+            {
+                Instrumentation.Current.InstrumentLog(
+                    InstrumentationHelper.PrepareInstrumentationData(
+                        InstrumentationFunctionality.DocumentQA.ToString(),
+                        InstrumentationCategory.DocQAError.ToString(),
+                        CurAppType.ToString(),
+                        null,
+                        null,
+                        null,
+                        null,
+                        "wa_ErrorMessage:" + leSException.Message.ToString() + "|" 
+                        + Preferences.Current.LNSessionId.ToString() + "||"));
+
+                if (ProgressBarStatus.IsShowing == false)
+                {
+                    MessageBox.Show(leSException.Message, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                            MessageBoxButtons.OK,
+                            MessageBoxIcon.Error);
+                }
+                else
+                {
+                    ProgressBarStatus.ProgressMessageText = leSException.Message;
+                }
+
+                AddInTrace.WriteException(leSException);
+            }
+            catch (NullReferenceException nullRefEx)
+            {
+                Instrumentation.Current.InstrumentLog(
+                    InstrumentationHelper.PrepareInstrumentationData(
+                        InstrumentationFunctionality.DocumentQA.ToString(),
+                        InstrumentationCategory.DocQAError.ToString(),
+                        CurAppType.ToString(),
+                        null,
+                        null,
+                        null,
+                        null,
+                        "wa_ErrorMessage:" + nullRefEx.Message.ToString() + "|"
+                        + Preferences.Current.LNSessionId.ToString() + "||"));
+
+                if (ProgressBarStatus.IsShowing == false)
+                {
+                    MessageBox.Show(nullRefEx.Message, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                            MessageBoxButtons.OK,
+                            MessageBoxIcon.Warning);
+                }
+                else
+                {
+                    ProgressBarStatus.ProgressMessageText = nullRefEx.Message;
+                }
+                AddInTrace.WriteException(nullRefEx);
+            }
+            catch (ArgumentNullException argNullEx)
+            {
+                Instrumentation.Current.InstrumentLog(
+                    InstrumentationHelper.PrepareInstrumentationData(
+                        InstrumentationFunctionality.DocumentQA.ToString(),
+                        InstrumentationCategory.DocQAError.ToString(),
+                        CurAppType.ToString(),
+                        null,
+                        null,
+                        null,
+                        null,
+                        "wa_ErrorMessage:" + argNullEx.Message.ToString() + "|"
+                        + Preferences.Current.LNSessionId.ToString() + "||"));
+
+                if (ProgressBarStatus.IsShowing == false)
+                {
+                    MessageBox.Show(argNullEx.Message, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                            MessageBoxButtons.OK,
+                            MessageBoxIcon.Warning);
+                }
+                else
+                {
+                    ProgressBarStatus.ProgressMessageText = argNullEx.Message;
+                }
+                AddInTrace.WriteException(argNullEx);
+            }
+            catch (Exception ex)
+            {
+                Instrumentation.Current.InstrumentLog(
+                    InstrumentationHelper.PrepareInstrumentationData(
+                        InstrumentationFunctionality.DocumentQA.ToString(),
+                        InstrumentationCategory.DocQAError.ToString(),
+                        CurAppType.ToString(),
+                        null,
+                        null,
+                        null,
+                        null,
+                        "wa_ErrorMessage:" + ex.Message.ToString() + "|"
+                        + Preferences.Current.LNSessionId.ToString() + "||"));
+
+                
+            }
+            finally
+            {
+                if (!string.IsNullOrEmpty(ProgressBarStatus.ProgressMessageText) && ProgressBarStatus.ProgressMessageText.Trim().Length > 0)
+                {
+                    MessageBox.Show(ProgressBarStatus.ProgressMessageText, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                                    MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+                ProgressBarStatus.ProgressMessageText = string.Empty;
+            }
+        } 
+        
+    }
+
+}

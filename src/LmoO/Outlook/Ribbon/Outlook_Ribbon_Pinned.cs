@@ -1,0 +1,288 @@
+namespace Telbeno.Zalsatia.Outlook
+{
+    using System;
+    using System.Globalization;
+    using System.Runtime.InteropServices;
+    using Telbeno.Zalsatia.Client;
+    using Telbeno.Zalsatia.Common;
+    using Telbeno.Zalsatia.Diagnostics;
+    using Telbeno.Zalsatia.Ribbon;
+    using Microsoft.Office.Core;
+
+    /// <summary>
+    /// Partial class created for pinned items operations.
+    /// </summary>
+    public partial class OutlookRibbon
+    {
+        #region Public Methods and Operators
+
+        /// <summary>
+        ///   This method controls the visibility of the 'Pinned Items' button.
+        /// </summary>
+        /// <param name="ctrl">Microsoft Office control.</param>
+        /// <returns><c>True</c> if it should be visible, or <c>false</c> otherwise:</returns>
+        public bool GetPinnedItemVisible(IRibbonControl ctrl)
+        {
+            bool retValue = true;
+
+            if (ctrl == null)
+            {
+                return false;
+            }
+
+            if (ctrl.Context == null)
+            {
+                return false;
+            }
+
+            try
+            {
+                var explorer = ctrl.Context as Microsoft.Office.Interop.Outlook.Explorer;
+                if (explorer != null)
+                {
+                    return false;
+                }
+
+                object controlContext = ctrl.Context;
+
+                if (this.m_OutlookApp == null)
+                {
+                    this.m_OutlookApp = ((dynamic)controlContext).Application;
+                }
+
+                var inspector = (Microsoft.Office.Interop.Outlook.Inspector)this.m_OutlookApp.ActiveInspector();
+                var mailItem = inspector.CurrentItem as Microsoft.Office.Interop.Outlook.MailItem;
+
+                if (mailItem == null)
+                {
+                    Marshal.ReleaseComObject(inspector);
+                    retValue = false;
+                }
+                else
+                {
+                    Marshal.ReleaseComObject(mailItem);
+                    Marshal.ReleaseComObject(inspector);
+                }
+
+                inspector = null;
+                mailItem = null;
+            }
+            catch (Telbeno.Zalsatia.ExceptionHandler.TelbenoServiceException ex)
+            {
+                Telbeno.Zalsatia.Logger.AddInTrace.WriteException(ex);
+                Telbeno.Zalsatia.Diagnostics.Instrumentation.Current.InstrumentError
+                    (Telbeno.Zalsatia.Helper.InstrumentationHelper.PrepareFunctionalityErrorData
+                    (ErrorCategory.FileIO.ToString(), ex.Message, ex.StackTrace, OfficeAppType.Outlook.ToString()));
+            }
+
+            return retValue;
+        }
+
+        /// <summary>
+        ///   Retrieves the current number of pinned documents for the active mail item
+        /// </summary>
+        public string GetPinnedItemLabel(IRibbonControl ctrl)
+        {
+            if (ctrl == null || ctrl.Context == null)
+            {
+                return "Pinned Items: 0";
+            }
+
+            string retValue = "Pinned Items: ";
+            Microsoft.Office.Interop.Outlook.Inspector localInspector = null;
+            Microsoft.Office.Interop.Outlook.MailItem localMailItem = null;
+            Microsoft.Office.Interop.Outlook.PropertyAccessor localAccessor = null;
+
+            try
+            {
+                var explorer = ctrl.Context as Microsoft.Office.Interop.Outlook.Explorer;
+
+                if (explorer != null)
+                {
+                    return "Pinned Items: 0";
+                }
+
+                IOfficeWindow OfficeWindow = Manager.HaveOfficeWindow(ctrl.Context);
+                int NumberOfPinnedItems = 0;
+
+                object controlContext = ctrl.Context;
+                if (this.m_OutlookApp == null)
+                {
+                    this.m_OutlookApp = ((dynamic)controlContext).Application;
+                }
+
+                localInspector = controlContext as Microsoft.Office.Interop.Outlook.Inspector;
+
+                if (localInspector == null)
+                {
+                    return "Pinned Items: 0";
+                }
+
+                localMailItem = localInspector.CurrentItem as Microsoft.Office.Interop.Outlook.MailItem;
+				if (localMailItem == null)
+				{
+                    return "Pinned Items: 0";
+				}
+
+                localAccessor = localMailItem.PropertyAccessor;
+
+                if(OfficeWindow != null)				
+				{
+                    Guid checkid;
+                    if (!GuidExists(this.m_OutlookApp))
+                    {
+                        checkid = Guid.NewGuid();
+                        localAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID", checkid.ToString("D", CultureInfo.CurrentCulture));
+                    }
+                    else
+                    {
+                        string value = (string)localAccessor.GetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID");
+                        checkid = new Guid(value);
+                    }
+
+                    NumberOfPinnedItems = Manager.ClientFacade.UserStorageArea.GetPinCount(checkid, String.Empty);
+
+                    if (NumberOfPinnedItems < 0)
+                    {
+                        return "Pinned Items: N/A";
+                    }
+
+                    if (m_pinnedItemsPerWindow.ContainsKey(controlContext))
+                    {
+                        m_pinnedItemsPerWindow[controlContext] = NumberOfPinnedItems;
+                    }
+                }
+                else
+				{						
+                    if (!m_pinnedItemsPerWindow.ContainsKey(controlContext))
+                    {
+                        m_pinnedItemsPerWindow.Add(controlContext, NumberOfPinnedItems);
+                    }
+
+                    if(GuidExists(this.m_OutlookApp))
+                    { 
+                        string value = (string)localAccessor.GetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID");
+                        var checkid = new Guid(value);
+                        var items = Manager.GetPinnedItems(checkid);
+                        if (items != null)
+                        {
+                          NumberOfPinnedItems = items.Count;
+                        }
+                        else
+                        {
+                          return "Pinned Items: N/A";
+                        }
+
+                        m_pinnedItemsPerWindow[controlContext] = NumberOfPinnedItems;
+                    }
+				}
+
+								
+                retValue += NumberOfPinnedItems.ToString("G", CultureInfo.CurrentCulture);
+            }
+            catch (Telbeno.Zalsatia.ExceptionHandler.TelbenoServiceException ex)
+            {
+                Telbeno.Zalsatia.Logger.AddInTrace.WriteException(ex);
+                Telbeno.Zalsatia.Diagnostics.Instrumentation.Current.InstrumentError
+                    (Telbeno.Zalsatia.Helper.InstrumentationHelper.PrepareFunctionalityErrorData
+                    (ErrorCategory.FileIO.ToString(), ex.Message, ex.StackTrace, OfficeAppType.Outlook.ToString()));
+                retValue = "Pinned Items: N/A";
+            }
+            catch (SystemException systemException)
+            {
+                Telbeno.Zalsatia.Logger.AddInTrace.WriteException(systemException);
+                Telbeno.Zalsatia.Diagnostics.Instrumentation.Current.InstrumentError
+                    (Telbeno.Zalsatia.Helper.InstrumentationHelper.PrepareFunctionalityErrorData
+                    (ErrorCategory.FileIO.ToString(), systemException.Message, systemException.StackTrace, OfficeAppType.Outlook.ToString()));
+                retValue = "Pinned Items: N/A";
+            }
+            finally
+            {
+                if (localAccessor != null)
+                {
+                    Marshal.ReleaseComObject(localAccessor);
+                }
+
+                if (localMailItem != null)
+                {
+                    Marshal.ReleaseComObject(localMailItem);
+                }
+
+                if (localInspector != null)
+                {
+                    Marshal.ReleaseComObject(localInspector);
+                }
+            }
+
+            return retValue;
+        }
+
+        /// <summary>
+        /// Method to handle state of toggle button
+        /// </summary>
+        public bool GetPinnedItemToggle(IRibbonControl ribbonUI)
+        {
+            if (string.IsNullOrEmpty(this.ToString()))
+            {
+                return false;
+            }
+
+            if (ribbonUI == null)
+            {
+                return false;
+            }
+
+            try
+            {
+                if (Telbeno.Zalsatia.Ribbon.AbstractRibbon.Manager == null)
+                {
+                    return false;
+                }
+
+                if (ribbonUI == null || ribbonUI.Context == null)
+                {
+                    return false;
+                }
+
+                var explorer = ribbonUI.Context as Microsoft.Office.Interop.Outlook.Explorer;
+                if (explorer != null)
+                {
+                    return false;
+                }
+
+                object controlContext = ribbonUI.Context;
+                if (this.m_OutlookApp == null)
+                {
+                    this.m_OutlookApp = ((dynamic)controlContext).Application;
+                }
+
+                var inspector = (Microsoft.Office.Interop.Outlook.Inspector)this.m_OutlookApp.ActiveInspector();
+                var mailItem = inspector.CurrentItem as Microsoft.Office.Interop.Outlook.MailItem;
+
+                if (mailItem == null)
+                {
+                    return false;
+                }
+
+                IOfficeWindow window = Manager.HaveOfficeWindow(ribbonUI.Context);
+
+                if (window == null)
+                {
+                    Marshal.ReleaseComObject(mailItem);
+                    Marshal.ReleaseComObject(inspector);
+                    return false;
+                }
+
+                Marshal.ReleaseComObject(mailItem);
+                Marshal.ReleaseComObject(inspector);
+                return window.IsPinnedItemsPressed;
+            }
+            catch (Telbeno.Zalsatia.ExceptionHandler.TelbenoServiceException ex)
+            {
+                Telbeno.Zalsatia.Logger.AddInTrace.WriteException(ex);
+                return false;
+            }
+        }
+        #endregion
+    }
+}

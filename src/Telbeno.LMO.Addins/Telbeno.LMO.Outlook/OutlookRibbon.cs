@@ -1,0 +1,168 @@
+namespace Telbeno.Zalsatia.Outlook
+{
+    using System;
+    using System.Linq;
+    using System.Windows.Forms;
+    using Telbeno.Zalsatia.Common;
+    using Telbeno.Zalsatia.Client;
+    using Telbeno.Zalsatia.Client.Services;
+    using Telbeno.Zalsatia.ClientFacade;
+    using Telbeno.Zalsatia.Ribbon;
+    using Telbeno.Zalsatia.Logger;
+    using Microsoft.Office;
+    using Microsoft.Office.Tools;
+    using Office = Microsoft.Office.Core;
+    using Outlook = Microsoft.Office.Interop.Outlook;
+
+    /// <summary> 
+    /// Outlook Ribbon class
+    /// </summary> 
+    public partial class OutlookRibbon : AbstractRibbon, Office.IRibbonExtensibility, IRibbon 
+    {
+        #region Event Handlers
+
+        /// <summary> 
+        /// Clicked event of the Analyze and Rake button
+        /// </summary> 
+        private bool SwitchPane(Office.IRibbonControl ctrl)
+        {
+            try
+            {
+                AddInTrace.WriteLine("WordRake is clicked");
+                IOfficeWindow office_window = null;
+
+                office_window = Manager.GetOfficeWindow(ctrl.Context);
+                dynamic ctx = ctrl.Context;
+
+                if (m_OutlookApp == null)
+                {
+                    m_OutlookApp = ctx.Application;
+                }
+
+                dynamic outlook_item = this.GetActiveOutlookWrapperItem(ctrl.Context);
+
+                bool flag = false;
+
+                switch (ctrl.Id)
+                {
+                    case "btnAnalyze":
+                        if (office_window != null)
+                        {
+                            if (outlook_item.IsWordRakePressed)
+                            {
+                                DialogResult result_msg = MessageBox.Show("Do you want to remove Rake suggestions?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
+
+                                if (result_msg == DialogResult.Yes)
+                                {
+                                    outlook_item.IsWordRakePressed = false;
+                                    office_window.IsWordRakePressed = false;
+                                    this.InValidateRakeIcon();
+                                    if (Telbeno.Zalsatia.WordRake.WROutlookManager.Current != null)
+                                    {
+                                        Telbeno.Zalsatia.WordRake.WROutlookManager.Current.RejectAll(office_window);
+                                    }
+                                    outlook_item.IsBackgroundPressed = true;
+
+                                    
+                                    office_window.IsBackgroundClicked = true;
+                                    this.Invalidate(ctrl.Id);
+
+                                }
+                                else
+                                {
+                                    outlook_item.IsWordRakePressed = true;
+                                    office_window.IsWordRakePressed = true;
+                                    this.InValidateRakeIcon();
+                                    outlook_item.IsBackgroundPressed = false;
+                                    office_window.IsBackgroundClicked = false;
+                                    this.Invalidate(ctrl.Id);
+                                    flag = false;
+                                    break;
+                                }
+
+                            }
+                        }
+                        flag = true;//to run analyze operation
+                        break;
+
+                    case "btnwordRake":// If word Rake is clicked first time, when you clicked show the version which is analyzed
+
+                        if (office_window != null)
+                        {
+                            if (outlook_item.IsBackgroundPressed)
+                            {
+                                if ((office_window.Pane as CustomTaskPane).Visible)
+                                {
+                                    var result_msg2 = MessageBox.Show("Do you want to Close the Telbeno Pane?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
+                                    if (result_msg2 == DialogResult.Yes)
+                                    {
+                                        office_window.HideCustomTaskPane();
+                                        outlook_item.IsBackgroundPressed = false;
+                                        this.Invalidate("btnAnalyze");
+                                        //Undo Analyze
+                                        office_window.Notifier.ShowUndoMarqueeProgressBarOnRightPane();
+                                        RibbonHelper.ExecuteUndoAnalyze(office_window);
+                                        office_window.Notifier.HideUndoMarqueeProgressBarOnRightPane();
+
+                                        outlook_item.IsWordRakePressed = true;
+                                        //from here used for mail analyze function
+                                        office_window.IsWordRakePressed = true;
+
+                                        this.InValidateRakeIcon();
+                                        flag = true;
+                                        break;
+                                    }
+                                    else
+                                    {
+                                        outlook_item.IsBackgroundPressed = true;
+                                        outlook_item.IsWordRakePressed = false;
+                                        this.Invalidate("btnAnalyze");
+                                        office_window.IsWordRakePressed = false;
+                                        this.InValidateRakeIcon();
+                                        flag = false;
+                                        break;
+                                    }
+                                }
+
+                                outlook_item.IsBackgroundPressed = false;
+                                office_window.IsBackgroundClicked = false;
+                                this.Invalidate("btnAnalyze");
+                                office_window.Notifier.ShowUndoMarqueeProgressBarOnRightPane();
+                                RibbonHelper.ExecuteUndoAnalyze(office_window);
+                                office_window.Notifier.HideUndoMarqueeProgressBarOnRightPane();
+                                outlook_item.IsWordRakePressed = true;
+                                office_window.IsWordRakePressed = true;
+                                this.InValidateRakeIcon();
+                            }
+                        }
+                        flag = true;//To run rake operation
+                        break;
+                    default:
+                        break;
+                }
+
+                return flag;
+            }
+            catch (Exception e)
+            {
+                AddInTrace.WriteException(e);
+                AddInTrace.WriteLine(e.Message);
+                throw;
+            }
+        }
+
+       
+
+        /// <summary>
+        /// check whether there is any pending suggestions
+        /// </summary>
+        /// <param name="oWindow">Instance of IOfficeWindow</param>
+        /// <returns>bool</returns>
+        public override bool HasPendingWordRakeSuggestion(IOfficeWindow oWindow)
+        {
+            return Telbeno.Zalsatia.WordRake.WROutlookManager.Current != null && Telbeno.Zalsatia.WordRake.WROutlookManager.Current.IsDocHasPendingSuggestion(oWindow);
+        }
+
+        #endregion
+    }
+}
