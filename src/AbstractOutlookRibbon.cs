@@ -18,7 +18,6 @@ namespace Telbeno.Zalsatia.Outlook
     /// <summary>
     /// This is a class that contains all button click events.
     /// </summary>
-    [System.Runtime.InteropServices.ComVisible(true)]
     public partial class OutlookRibbon : AbstractRibbon, Microsoft.Office.Core.IRibbonExtensibility, Telbeno.Zalsatia.Common.IRibbon, IDisposable
     {        
 
@@ -230,7 +229,7 @@ namespace Telbeno.Zalsatia.Outlook
                 researcher.CasesandLegislationButtonLabel = "Cases and Legislation";
                 researcher.GetCitedDocButtonLabel = "Get Cited Docs";
                 researcher.AnalyzeLabel = string.Empty;
-                Ribbon.Helpers.InvalidateRibbonButtons.InvalidateBackgroundButtons(this.m_ribbon);
+                Telbeno.Zalsatia.Ribbon.Helpers.InvalidateRibbonButtons.InvalidateBackgroundButtons(this.m_ribbon);
 
                 // Check whether document is empty. If yes, don't reach the server
                 if (CommonFunctions.IsDocumentEmtpy(researcher.Document))
@@ -292,7 +291,7 @@ namespace Telbeno.Zalsatia.Outlook
                         researcher.CasesandLegislationButtonLabel = "Cases and Legislation";
                         // Reset Button Label
                         researcher.GetCitedDocButtonLabel = "Get Cited Docs";
-                        Ribbon.Helpers.InvalidateRibbonButtons.InvalidateBackgroundButtons(this.m_ribbon);
+                        Telbeno.Zalsatia.Ribbon.Helpers.InvalidateRibbonButtons.InvalidateBackgroundButtons(this.m_ribbon);
                         return;
                     }
                     researcher.AnalyzeButtonLabel = "Analyse";
@@ -300,7 +299,7 @@ namespace Telbeno.Zalsatia.Outlook
                     researcher.CasesandLegislationButtonLabel = "Undo C&&L Links";
                     // Update Button Label
                     researcher.GetCitedDocButtonLabel = "Undo Get Cited Docs";
-                    Ribbon.Helpers.InvalidateRibbonButtons.InvalidateBackgroundButtons(this.m_ribbon);
+                    Telbeno.Zalsatia.Ribbon.Helpers.InvalidateRibbonButtons.InvalidateBackgroundButtons(this.m_ribbon);
                 }
                 PerformanceLog(researcher);
 

@@ -22,8 +22,7 @@ using System.Threading;
 
 namespace Telbeno.Zalsatia.Outlook
 {
-    [ComVisible(true)]
-    public class OutlookRibbon : AbstractRibbon, IRibbonExtensibility, IRibbon, IDisposable
+    public partial class OutlookRibbon : AbstractRibbon, IRibbonExtensibility, IRibbon, IDisposable
     {
         [SuppressMessage("Microsoft.Design", "CA1002:DoNotExposeGenericLists")]
         public List<DTCitations> GetDTCitations(dynamic wordDocumentInstance, dynamic telbenoDocument, DocumentOperation operation, ProgressFormViewModel progressScreen, Range selectedRange)

@@ -15,8 +15,7 @@ namespace Telbeno.Zalsatia.Outlook
     /// <summary>
     /// Outlook ribbon UI
     /// </summary>
-    [ComVisible(true)]
-    public class OutlookRibbon : AbstractRibbon, IRibbonExtensibility, IRibbon, IDisposable
+    public partial class OutlookRibbon : AbstractRibbon, IRibbonExtensibility, IRibbon, IDisposable
     {
         #region GetPressed
         /// <summary>

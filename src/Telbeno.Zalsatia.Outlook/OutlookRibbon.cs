@@ -317,12 +317,12 @@ namespace Telbeno.Zalsatia.Outlook
                                 }
                                 if (allAttachments != null && Marshal.IsComObject(allAttachments))
                                 {
-                                    Marshal.ReleaseComObject(allAttachments);
+                                    if (allAttachments != null && Marshal.IsComObject(allAttachments)) Marshal.ReleaseComObject(allAttachments);
                                 }
 
-                                if (emailItem != null)
+                                if (emailItem != null && Marshal.IsComObject(emailItem))
                                 {
-                                    Marshal.ReleaseComObject(emailItem);
+                                    if (emailItem != null && Marshal.IsComObject(emailItem)) Marshal.ReleaseComObject(emailItem);
                                 }
                             }
                         }
@@ -516,32 +516,6 @@ namespace Telbeno.Zalsatia.Outlook
             }
         }
         #endregion
-
-        /// <summary>
-        /// Pressed event for Organize Tab Buttons
-        /// </summary>
-        /// <param name="ctrl">The control.</param>
-        /// <returns></returns>
-        public override bool GetPressed(RibbonControl ctrl)
-        {
-            #region Takes care of synchronization of Organize Tab Buttons with sidebar
-            if (ctrl != null)
-            {
-                object objItem = ctrl.Context;
-                if (objItem != null)
-                {
-                    var wrapper = this.GetActiveOutlookWrapperItem(ctrl.Context);
-
-                    if (wrapper != null)
-                    {
-                        return wrapper.IsBackgroundPressed;
-                    }
-                }
-            }
-            #endregion
-
-            return false;
-        }
 
         /// <summary>
         /// Word Rake pressed event property.

@@ -19,8 +19,7 @@ namespace Telbeno.Zalsatia.Outlook
     /// <summary>
     /// Represents the outlook ribbon.
     /// </summary>
-    [ComVisible(true)]
-    public class OutlookRibbon : AbstractRibbon, Office.IRibbonExtensibility
+    public partial class OutlookRibbon : AbstractRibbon, Office.IRibbonExtensibility
     {
         private void ShowCitedCases(IOfficeWindow researcher, DocumentOperation docOperation,
                                     ProgressForm progressScreen, Microsoft.Office.Interop.Word.Range selectedRange = null)
@@ -211,10 +210,10 @@ namespace Telbeno.Zalsatia.Outlook
                         }
                     }
 
-                    Marshal.ReleaseComObject(accessor);
+                    if (accessor != null && Marshal.IsComObject(accessor)) Marshal.ReleaseComObject(accessor);
                 }
 
-                Marshal.ReleaseComObject(mailItem);
+                if (mailItem != null && Marshal.IsComObject(mailItem)) Marshal.ReleaseComObject(mailItem);
                 mailItem = null;
             return guidExists;
         }
@@ -271,7 +270,7 @@ namespace Telbeno.Zalsatia.Outlook
                 
                 if (listofPdfs.Count <= 0)
                 {
-                    MessageBox.Show(Ribbon.Resources.NoPdfSelected, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                    MessageBox.Show(Telbeno.Zalsatia.Ribbon.Resources.NoPdfSelected, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
                             MessageBoxButtons.OK,
                             MessageBoxIcon.Warning);
                     return;
@@ -279,8 +278,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                 ConvertPdfsToMSWord ConvertPdfsToWord = new ConvertPdfsToMSWord(listofPdfs);
                 ConvertPdfsToWord.FileNames = Globals.OutlookAddIn.AttachedFileNames;
-                System.Windows.Window window = ConvertPdfsToWord;
-                window.ShowDialog();
+                ConvertPdfsToWord.ShowDialog();
             }
             catch (TelbenoServiceException leSException)
             {

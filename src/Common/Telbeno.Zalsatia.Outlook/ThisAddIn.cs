@@ -211,7 +211,7 @@ namespace Telbeno.Zalsatia.Outlook
         {
             if (m_lmoAPI == null)
             {
-                m_lmoAPI = new LmoAPI();
+                m_lmoAPI = new LmoAPI { Manager = OfficeWindowManager.Current };
             }
 
             return m_lmoAPI;
@@ -320,11 +320,11 @@ namespace Telbeno.Zalsatia.Outlook
         /// <param name="mailItem">Instance of MailItem</param>
         private static void ReleaseObjects(ref Outlook.Explorer newExplorer, ref Outlook.MailItem mailItem)
         {
-            Marshal.ReleaseComObject(mailItem);
+            if (mailItem != null && Marshal.IsComObject(mailItem)) Marshal.ReleaseComObject(mailItem);
 
             if (newExplorer != null)
             {
-                Marshal.ReleaseComObject(newExplorer);
+                if (newExplorer != null && Marshal.IsComObject(newExplorer)) Marshal.ReleaseComObject(newExplorer);
                 newExplorer = null;
             }
             mailItem = null;
@@ -351,7 +351,7 @@ namespace Telbeno.Zalsatia.Outlook
                         newExplorer.CommandBars.FindControl(missing, missing, m_toolBarButtonBackgroundTag,
                                                             missing) as CommandBarButton;
                 }
-                Marshal.ReleaseComObject(newExplorer);
+                if (newExplorer != null && Marshal.IsComObject(newExplorer)) Marshal.ReleaseComObject(newExplorer);
                 newExplorer = null;
             }
             return objBackbutton;
@@ -408,9 +408,9 @@ namespace Telbeno.Zalsatia.Outlook
                         }
                     }
                     m_ribbonUI.Ribbon.Invalidate();
-                    Marshal.ReleaseComObject(Att);
+                    if (Att != null && Marshal.IsComObject(Att)) Marshal.ReleaseComObject(Att);
                     Att = null;
-                    Marshal.ReleaseComObject(myItem);
+                    if (myItem != null && Marshal.IsComObject(myItem)) Marshal.ReleaseComObject(myItem);
                     myItem = null;
                 }
             }
@@ -448,12 +448,12 @@ namespace Telbeno.Zalsatia.Outlook
                 string parentGuid = CheckForLNOutlookID(parentProperties);
                 if (!string.IsNullOrEmpty(parentGuid) && parentGuid != "-2147221233")
                 {
-                    Marshal.ReleaseComObject(parentMail);
+                    if (parentMail != null && Marshal.IsComObject(parentMail)) Marshal.ReleaseComObject(parentMail);
                     parentMail = null;
                     return true;
                 }
-                Marshal.ReleaseComObject(parentProperties);
-                Marshal.ReleaseComObject(parentMail);
+                if (parentProperties != null && Marshal.IsComObject(parentProperties)) Marshal.ReleaseComObject(parentProperties);
+                if (parentMail != null && Marshal.IsComObject(parentMail)) Marshal.ReleaseComObject(parentMail);
                 parentMail = null;
             }
             return false;
@@ -956,7 +956,7 @@ namespace Telbeno.Zalsatia.Outlook
         /// <param name="cancel">Whether close explorer or not.</param>
         private void MailItem_Send(ref bool cancel)
         {
-            if (!mailAttachmentProgress.Visible)
+            if (mailAttachmentProgress == null || !mailAttachmentProgress.Visible)
             {
                 return;
             }
@@ -1041,7 +1041,7 @@ namespace Telbeno.Zalsatia.Outlook
                             string guid = mailItemProperties.GetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID");
                             mailId = new Guid(guid);
                         }
-                        Marshal.ReleaseComObject(mailItemProperties);
+                        if (mailItemProperties != null && Marshal.IsComObject(mailItemProperties)) Marshal.ReleaseComObject(mailItemProperties);
                     }
                     if (mailId == new Guid())
                     {
@@ -1078,18 +1078,18 @@ namespace Telbeno.Zalsatia.Outlook
                     }
                 }
 
-                Marshal.ReleaseComObject(inspector);
+                if (inspector != null && Marshal.IsComObject(inspector)) Marshal.ReleaseComObject(inspector);
                 inspector = null;
             }
             obj.Display(Type.Missing);
             if (objSourceInspector != null)
             {
-                Marshal.ReleaseComObject(objSourceInspector);
+                if (objSourceInspector != null && Marshal.IsComObject(objSourceInspector)) Marshal.ReleaseComObject(objSourceInspector);
                 objSourceInspector = null;
             }
             if (document != null)
             {
-                Marshal.ReleaseComObject(document);
+                if (document != null && Marshal.IsComObject(document)) Marshal.ReleaseComObject(document);
                 document = null;
             }
         }
@@ -1524,8 +1524,8 @@ namespace Telbeno.Zalsatia.Outlook
                     SendMailAppendText(item, item);
                 }
 
-                Marshal.ReleaseComObject(item);
-                Marshal.ReleaseComObject(inspector);
+                if (item != null && Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
+                if (inspector != null && Marshal.IsComObject(inspector)) Marshal.ReleaseComObject(inspector);
 
                 item = null;
                 inspector = null;
@@ -1575,9 +1575,9 @@ namespace Telbeno.Zalsatia.Outlook
                         return embedMailItem;
                     }
                 }
-                Marshal.ReleaseComObject(itemProperties);
+                if (itemProperties != null && Marshal.IsComObject(itemProperties)) Marshal.ReleaseComObject(itemProperties);
                 itemProperties = null;
-                Marshal.ReleaseComObject(item);
+                if (item != null && Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                 item = null;
             }
             return embedMailItem;
@@ -1605,7 +1605,7 @@ namespace Telbeno.Zalsatia.Outlook
                     {
                         if (selectedMail != null && Marshal.IsComObject(selectedMail))
                         {
-                            Marshal.ReleaseComObject(selectedMail);
+                            if (selectedMail != null && Marshal.IsComObject(selectedMail)) Marshal.ReleaseComObject(selectedMail);
                         }
                         return false;
                     }
@@ -1633,8 +1633,8 @@ namespace Telbeno.Zalsatia.Outlook
                                 {
                                     if (mailitem != null)
                                     {
-                                        Marshal.ReleaseComObject(mailitem);
-                                        Marshal.ReleaseComObject(newExplorer);
+                                        if (mailitem != null && Marshal.IsComObject(mailitem)) Marshal.ReleaseComObject(mailitem);
+                                        if (newExplorer != null && Marshal.IsComObject(newExplorer)) Marshal.ReleaseComObject(newExplorer);
                                         newExplorer = null;
                                     }
                                     return true;
@@ -1643,10 +1643,10 @@ namespace Telbeno.Zalsatia.Outlook
                             }
                             if (att != null && Marshal.IsComObject(att))
                             {
-                                Marshal.ReleaseComObject(att);
+                                if (att != null && Marshal.IsComObject(att)) Marshal.ReleaseComObject(att);
                                 att = null;
                             }
-                            Marshal.ReleaseComObject(mailitem);
+                            if (mailitem != null && Marshal.IsComObject(mailitem)) Marshal.ReleaseComObject(mailitem);
                         }
                     }
                     catch (COMException comEx)
@@ -1655,7 +1655,7 @@ namespace Telbeno.Zalsatia.Outlook
                     }
                 }
             }
-            Marshal.ReleaseComObject(newExplorer);
+            if (newExplorer != null && Marshal.IsComObject(newExplorer)) Marshal.ReleaseComObject(newExplorer);
             newExplorer = null;
             return false;
         }
@@ -1817,7 +1817,7 @@ namespace Telbeno.Zalsatia.Outlook
                 //To get the current folder we are in.
                 var outboxFolder = Application.GetNamespace("MAPI").GetDefaultFolder(Outlook.OlDefaultFolders.olFolderOutbox);
                 var isOutboxFolder = currentFolder.EntryID == outboxFolder.EntryID; //To find out whether the folder assigned is the outbox folder
-                Marshal.ReleaseComObject(outboxFolder);
+                if (outboxFolder != null && Marshal.IsComObject(outboxFolder)) Marshal.ReleaseComObject(outboxFolder);
                 if (isOutboxFolder) return;
                 //if any item is selected, check whether the first one is a mail
                 if (Application.ActiveExplorer().Selection.Count > 0)
@@ -2193,7 +2193,7 @@ namespace Telbeno.Zalsatia.Outlook
                             }
                             if (Marshal.IsComObject(taskPane))
                             {
-                                Marshal.ReleaseComObject(taskPane);
+                                if (taskPane != null && Marshal.IsComObject(taskPane)) Marshal.ReleaseComObject(taskPane);
                             }
                         }
                     }

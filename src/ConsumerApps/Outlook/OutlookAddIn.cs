@@ -1301,49 +1301,6 @@ namespace Telbeno.Zalsatia.Outlook
         {
         }
 
-        private void VerifyInspectorWrapperForTelbenoLinks(object sender, InspectorEventArgs e)
-        {
-            try
-            {
-                InspectorWrapper inspectorWrapper = e.InspectorWrapper;
-
-                Microsoft.Office.Interop.Word.Document wordDocument = inspectorWrapper.Inspector.WordEditor as Microsoft.Office.Interop.Word.Document;
-
-                if (wordDocument != null)
-                {
-                    if (TelbenoLinkManager.ContainsTelbenoLink(wordDocument))
-                    {
-                        inspectorWrapper.IsBackgroundPressed = true;
-                    }
-                    else
-                    {
-                        inspectorWrapper.IsBackgroundPressed = false;
-
-                        if (TelbenoLinkManager.ContainsBrokenLink(wordDocument))
-                        {
-                            if (wordDocument.ProtectionType == WdProtectionType.wdAllowOnlyReading)
-                            {
-                                object password = System.Type.Missing;
-                                ((Microsoft.Office.Interop.Word._Document)wordDocument).Unprotect(ref password);
-                            }
-
-                            TelbenoLinkManager.RemoveBrokenTelbenoLinks(wordDocument);
-                        }
-                    }
-
-                    if (m_ribbonUI != null && m_ribbonUI.Ribbon != null)
-                    {
-                        m_ribbonUI.Ribbon.InvalidateControl("btnAnalyze");
-                        m_ribbonUI.Ribbon.InvalidateControl("btnShowPane");
-                    }
-                }
-            }
-            catch (Exception exp)
-            {
-                AddInTrace.WriteException(exp);
-            }
-        }
-
         /// <summary>
         /// Returns the latest Window instance that 
         /// is outlook inspector.currentitem is viewable in
@@ -1667,26 +1624,6 @@ namespace Telbeno.Zalsatia.Outlook
         /// the contents of this method with the code editor.
         /// </summary>
         [global::System.Diagnostics.DebuggerNonUserCode()]
-        [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-        public OutlookAddIn(Microsoft.Office.Tools.Outlook.Factory factory, System.IServiceProvider serviceProvider) : 
-                base(factory, serviceProvider, "AddIn", "ThisAddIn")
-        {
-            // Initialization of dictionary of MailItem for FindInFiles clean up
-            this._dictionaryOfMailItems = new Dictionary<string, MailItem>();
-            this.m_myId = string.Empty;
-            // Initalization of list for Storing ComposeMode Mails
-            this._composeModeMails = new List<MailItem>();
-            this.m_FileFromContextMenu = string.Empty;
-            // Instantiating windows hook
-            this.winHook = new WindowsHooks();
-            this.missing = System.Type.Missing;
-            Globals.Factory = factory;
-        }
-        /// <summary>
-        /// Required method for Designer support - do not modify
-        /// the contents of this method with the code editor.
-        /// </summary>
-        [global::System.Diagnostics.DebuggerNonUserCode()]
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "16.0.0.0")]
         [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
         protected override void Initialize()
@@ -1876,8 +1813,5 @@ namespace Telbeno.Zalsatia.Outlook
         }
         #endregion
 
-        #region Getting AttachedFilePath
-        private string[] AttachedFileNames;
-        #endregion
     }
 }

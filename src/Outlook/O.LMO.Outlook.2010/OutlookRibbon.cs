@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using System.Windows.Threading;
+using Telbeno.Zalsatia.Dialogs;
 using Telbeno.Zalsatia.Common;
 using  Telbeno.Zalsatia.Ribbon;
 using  Telbeno.Zalsatia.Helper;
@@ -47,13 +48,13 @@ namespace Telbeno.Zalsatia.Outlook
                         if (filesplit[splitlength - 1].ToLower(CultureInfo.CurrentCulture) != "pdf")
                         {
                             IsPdfContextMenuVisible = false;
-                            Marshal.ReleaseComObject(objAttachment);
+                            if (objAttachment != null && Marshal.IsComObject(objAttachment)) Marshal.ReleaseComObject(objAttachment);
                             objAttachment = null; return false;
                         }
 
 
                         IsPdfContextMenuVisible = true;
-                        Marshal.ReleaseComObject(objAttachment);
+                        if (objAttachment != null && Marshal.IsComObject(objAttachment)) Marshal.ReleaseComObject(objAttachment);
                         objAttachment = null;
 
                     }
@@ -66,7 +67,7 @@ namespace Telbeno.Zalsatia.Outlook
                         if (filesplit[splitlength - 1].ToLower(CultureInfo.CurrentCulture) != "pdf")
                         {
                             IsPdfContextMenuVisible = false;
-                            Marshal.ReleaseComObject(objAttachmentSelection);
+                            if (objAttachmentSelection != null && Marshal.IsComObject(objAttachmentSelection)) Marshal.ReleaseComObject(objAttachmentSelection);
                             objAttachmentSelection = null;
                             return false;
                         }
@@ -78,7 +79,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                     }
 
-                    Marshal.ReleaseComObject(objAttachmentSelection);
+                    if (objAttachmentSelection != null && Marshal.IsComObject(objAttachmentSelection)) Marshal.ReleaseComObject(objAttachmentSelection);
                     objAttachmentSelection = null;
                 }
                     if (ctrl == null)

@@ -32,7 +32,6 @@ namespace Telbeno.Zalsatia.Outlook {
     /// <summary>
     /// Definition for Ribbon Object
     /// </summary>
-    [ComVisible(true)]
     public partial class OutlookRibbon : AbstractRibbon, IRibbonExtensibility, IRibbon, IDisposable {
         #region HandleRibbonEvents
         /// <summary>
@@ -165,36 +164,6 @@ namespace Telbeno.Zalsatia.Outlook {
         }
 
         /// <summary>
-        /// Updates the client id value, also on the label in case of 2007 editions
-        /// </summary>
-        /// <param name="updatedValue">new client id</param>
-        public void UpdateClientIdValue(string updatedValue) {
-            try {
-                base.UpdateClientIdValue(updatedValue);
-                if (Version.Contains(VersionMajor2007)) {
-                    UpdateClientIdLabel(updatedValue);
-                }
-            } catch (Exception exception) {
-                AddInTrace.WriteException(exception);
-            }
-        }
-
-        /// <summary>
-        /// Updates the entitlement of the user
-        /// </summary>
-        /// <param name="updatedValue">new entitlement</param>
-        public void UpdateEntitlement(UserEntitlement updatedValue) {
-            try {
-                if (!string.IsNullOrWhiteSpace(VersionMajor2007) && Version.Contains(VersionMajor2007)) {
-                    UpdateEntitlementForOutlook2007(updatedValue);
-                }
-                base.UpdateEntitlement(updatedValue);
-            } catch (Exception exception) {
-                AddInTrace.WriteException(exception);
-            }
-        }
-
-        /// <summary>
         /// Updates the preferences of the user
         /// </summary>
         /// <param name="prefResponse">preference response</param>
@@ -207,100 +176,12 @@ namespace Telbeno.Zalsatia.Outlook {
         }
 
         /// <summary>
-        /// Gets the path of the ribbon file for the configured adaptation
-        /// </summary>
-        /// <returns>ribbon file path</returns>
-        [SuppressMessage("Microsoft.Design", "CA1024:UsePropertiesWhereAppropriate")]
-        private static string GetUserLicensingInformation() {
-            try {
-                string adaptation = TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.Telbeno)
-                        ? string.Empty
-                        : TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.ToString();
-                return TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath
-                        + string.Format("Ribbons\\OutlookRibbons\\OutlookRibbon{0}.xml", adaptation);
-            } catch (Exception exception) {
-                AddInTrace.WriteException(exception);
-                return null;
-            }
-        }
-
-        /// <summary>
-        /// Keeps the Outlook application object of the inspector
-        /// </summary>
-        /// <param name="ctrl">IRibbonControl object</param>
-        private void SetOutlookAppObjInInspectorMode(IRibbonControl ctrl) {
-            try {
-                if (m_OutlookApp == null) {
-                    m_OutlookApp = (ctrl.Context as Inspector).Application;
-                }
-            } catch (Exception exception) {
-                AddInTrace.WriteException(exception);
-            }
-        }
-
-        /// <summary>
-        /// Gets the mail items selected in the explorer
-        /// </summary>
-        /// <param name="ctrl">IRibbonControl object</param>
-        /// <returns>selected mail items</returns>
-        private static List<MailItem> GetSelectedMailItemsInExplorerMode(IRibbonControl ctrl) {
-            try {
-                List<MailItem> selectedMailItems = new List<MailItem>();
-                foreach (object item in (ctrl.Context as Explorer).Selection) {
-                    AddToSelectedMailItem(selectedMailItems, item);
-                }
-                return selectedMailItems;
-            } catch (Exception exception) {
-                AddInTrace.WriteException(exception);
-                return null;
-            }
-        }
-
-        /// <summary>
-        /// Checks whether the reading pane of the explorer is shown
-        /// </summary>
-        /// <param name="ctrl">IRibbonControl object</param>
-        /// <returns>bool</returns>
-        private static bool GetReadingPane(IRibbonControl ctrl) {
-            try {
-                TableView tableView = (ctrl.Context as Explorer).CurrentView as TableView;
-                bool isReadingPaneShown = false;
-                if (tableView != null) {
-                    isReadingPaneShown = tableView.ShowReadingPane;
-                }
-                return isReadingPaneShown;
-            } catch (Exception exception) {
-                AddInTrace.WriteException(exception);
-                return false;
-            }
-        }
-
-        /// <summary>
-        /// Adds the item to the list if it is a mail item, else releases it
-        /// </summary>
-        /// <param name="selectedMailItem">list of selected mail items</param>
-        /// <param name="item">selected item</param>
-        private static void AddToSelectedMailItem(List<MailItem> selectedMailItem, object item) {
-            try {
-                MailItem mailItem = item as MailItem;
-                if (mailItem != null) {
-                    removeGUIDfromUserProperties(mailItem);
-                    selectedMailItem.Add(mailItem);
-                } else if (Marshal.IsComObject(item)) {
-                    Marshal.ReleaseComObject(item);
-                }
-            } catch (Exception exception) {
-                AddInTrace.WriteException(exception);
-            }
-        }
-
-        /// <summary>
         /// Gets the wrapper of the active explorer or inspector
         /// </summary>
         /// <param name="context">ribbon context</param>
         /// <param name="researcher">office window</param>
         /// <returns>wrapper item</returns>
-        private static object GetActiveOutlookWrapperItem(object context, IOfficeWindow researcher) {
+        private object GetActiveOutlookWrapperItem(object context, IOfficeWindow researcher) {
             try {
                 if (context is Explorer) {
                     return Globals.OutlookAddIn.ExplorerWrappers.FirstOrDefault(
@@ -313,45 +194,6 @@ namespace Telbeno.Zalsatia.Outlook {
                     return inspectorWrapper;
                 }
                 return null;
-            } catch (Exception exception) {
-                AddInTrace.WriteException(exception);
-                return null;
-            }
-        }
-
-        /// <summary>
-        /// Reads the ribbon xml and adapts it to the Outlook version
-        /// </summary>
-        /// <param name="ribbonPath">path of the ribbon file</param>
-        /// <returns>ribbon xml</returns>
-        private string GetResourceText(string ribbonPath) {
-            try {
-                using (StreamReader reader = new StreamReader(ribbonPath)) {
-                    XDocument ribbonDocument = XDocument.Load(reader.BaseStream);
-                    string customUiNamespace = "http://schemas.microsoft.com/office/2006/01/customui";
-                    if (Version == null) {
-                        Version = ((Microsoft.Office.Interop.Outlook.Application)Activator.CreateInstance(
-                                Marshal.GetTypeFromCLSID(new Guid("0006F03A-0000-0000-C000-000000000046")))).Version.Substring(0, 2);
-                    }
-                    if (Version != "12") {
-                        customUiNamespace = "http://schemas.microsoft.com/office/2009/07/customui";
-                        string ribbonXml = ribbonDocument.ToString().Replace("http://schemas.microsoft.com/office/2006/01/customui", "http://schemas.microsoft.com/office/2009/07/customui");
-                        if (Version.Substring(0, 2).Equals("15")) {
-                            if (TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.TelbenoUK)
-                                    || TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.TelbenoAU)) {
-                                if (ribbonXml.Contains("label=\"Telbeno® Draft\"")) {
-                                    ribbonXml = ribbonXml.Replace("label=\"Telbeno® Draft\"", "label=\"TELBENO® DRAFT\"");
-                                }
-                            }
-                        }
-                        XElement contextMenu = GetContextMenuXml();
-                        XElement backstage = new XElement("backstage", new XAttribute("onShow", "OnShow"));
-                        ribbonDocument = XDocument.Parse(ribbonXml.Replace("</customUI>",
-                                backstage.ToString() + (contextMenu != null ? contextMenu.ToString() : string.Empty) + "</customUI>"));
-                    }
-                    ReadDropDownItemsFromConfig(ribbonDocument, customUiNamespace);
-                    return ribbonDocument.ToString();
-                }
             } catch (Exception exception) {
                 AddInTrace.WriteException(exception);
                 return null;

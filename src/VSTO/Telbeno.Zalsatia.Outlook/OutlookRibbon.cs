@@ -23,7 +23,6 @@ using Telbeno.Zalsatia.ExceptionHandler;
 
 namespace Telbeno.Zalsatia.Outlook
 {
-    [System.Runtime.InteropServices.ComVisible(true)]
     public partial class OutlookRibbon : AbstractRibbon, IRibbonExtensibility, IRibbon, IDisposable
     {
         #region Private Methods

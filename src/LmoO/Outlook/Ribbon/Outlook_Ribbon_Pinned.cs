@@ -55,13 +55,13 @@ namespace Telbeno.Zalsatia.Outlook
 
                 if (mailItem == null)
                 {
-                    Marshal.ReleaseComObject(inspector);
+                    if (inspector != null && Marshal.IsComObject(inspector)) Marshal.ReleaseComObject(inspector);
                     retValue = false;
                 }
                 else
                 {
-                    Marshal.ReleaseComObject(mailItem);
-                    Marshal.ReleaseComObject(inspector);
+                    if (mailItem != null && Marshal.IsComObject(mailItem)) Marshal.ReleaseComObject(mailItem);
+                    if (inspector != null && Marshal.IsComObject(inspector)) Marshal.ReleaseComObject(inspector);
                 }
 
                 inspector = null;
@@ -200,17 +200,17 @@ namespace Telbeno.Zalsatia.Outlook
             {
                 if (localAccessor != null)
                 {
-                    Marshal.ReleaseComObject(localAccessor);
+                    if (localAccessor != null && Marshal.IsComObject(localAccessor)) Marshal.ReleaseComObject(localAccessor);
                 }
 
                 if (localMailItem != null)
                 {
-                    Marshal.ReleaseComObject(localMailItem);
+                    if (localMailItem != null && Marshal.IsComObject(localMailItem)) Marshal.ReleaseComObject(localMailItem);
                 }
 
                 if (localInspector != null)
                 {
-                    Marshal.ReleaseComObject(localInspector);
+                    if (localInspector != null && Marshal.IsComObject(localInspector)) Marshal.ReleaseComObject(localInspector);
                 }
             }
 
@@ -268,13 +268,13 @@ namespace Telbeno.Zalsatia.Outlook
 
                 if (window == null)
                 {
-                    Marshal.ReleaseComObject(mailItem);
-                    Marshal.ReleaseComObject(inspector);
+                    if (mailItem != null && Marshal.IsComObject(mailItem)) Marshal.ReleaseComObject(mailItem);
+                    if (inspector != null && Marshal.IsComObject(inspector)) Marshal.ReleaseComObject(inspector);
                     return false;
                 }
 
-                Marshal.ReleaseComObject(mailItem);
-                Marshal.ReleaseComObject(inspector);
+                if (mailItem != null && Marshal.IsComObject(mailItem)) Marshal.ReleaseComObject(mailItem);
+                if (inspector != null && Marshal.IsComObject(inspector)) Marshal.ReleaseComObject(inspector);
                 return window.IsPinnedItemsPressed;
             }
             catch (Telbeno.Zalsatia.ExceptionHandler.TelbenoServiceException ex)

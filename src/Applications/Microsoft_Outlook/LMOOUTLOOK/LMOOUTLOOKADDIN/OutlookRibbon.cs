@@ -1,5 +1,6 @@
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
+using Telbeno.Zalsatia.Dialogs;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Helper;
@@ -19,7 +20,6 @@ namespace Telbeno.Zalsatia.Outlook
     /// <summary>
     /// OutLook add-in operations.
     /// </summary>
-    [ComVisible(true)]
     public partial class OutlookRibbon : AbstractRibbon, Office.IRibbonExtensibility, IRibbon, IDisposable
     {
         [SuppressMessage("Microsoft.Design", "CA1061:DoNotHideBaseClassMethods")]

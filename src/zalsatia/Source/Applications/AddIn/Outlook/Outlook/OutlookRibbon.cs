@@ -102,7 +102,7 @@ namespace Telbeno.Zalsatia.Outlook
                             /* Invalidate the ribbon control's state */
                             Invalidate(ctrl.Id);
 
-                            Marshal.ReleaseComObject(selItem);
+                            if (selItem != null && Marshal.IsComObject(selItem)) Marshal.ReleaseComObject(selItem);
                             return;
                         }
 
@@ -113,7 +113,7 @@ namespace Telbeno.Zalsatia.Outlook
                             Globals.OutlookAddIn.PinnedItemGuidsByConversationIndex.Add(selItem.ConversationIndex, selItem.ConversationIndex);
                         }
 
-                        Marshal.ReleaseComObject(selItem);
+                        if (selItem != null && Marshal.IsComObject(selItem)) Marshal.ReleaseComObject(selItem);
                     }
                 }
                 else
@@ -149,12 +149,12 @@ namespace Telbeno.Zalsatia.Outlook
             {
                 if (selItem != null)
                 {
-                    Marshal.ReleaseComObject(selItem);
+                    if (selItem != null && Marshal.IsComObject(selItem)) Marshal.ReleaseComObject(selItem);
                 }
 
                 if (activeInspector != null)
                 {
-                    Marshal.ReleaseComObject(activeInspector);
+                    if (activeInspector != null && Marshal.IsComObject(activeInspector)) Marshal.ReleaseComObject(activeInspector);
                 }
             }
         }
@@ -174,127 +174,6 @@ namespace Telbeno.Zalsatia.Outlook
 
         #region IRibbonExtensibility Members
         #region AttachedFile's ActionEvent
-
-        /// <summary>
-        /// Converts the PDF attachments of the current mail items to Word documents.
-        /// </summary>
-        /// <param name="ctrl">Represents the Ribbon control (Button) used to trigger the fired event.</param>
-        public void OnPdfConvertAttachmentsClick(IRibbonControl ctrl)
-        {
-            /* Ribbon control reference check */
-            if (ctrl == null) return;
-
-            try
-            {
-                /* Ensure OTP process is running. If Not, Raise an exception and call the lCE service to restart the process. */
-                bool bStatus = GetOTPProcess();
-
-                //If OTP process Not Exist 
-                if ((bStatus))
-                {
-                    /* Remove all the Office windows from the collection and create a new window */
-                    Manager.RemoveOfficeWindow(ctrl.Context, false);
-                }
-
-                /* Check OTP for process status and return control */
-                if (!Facade.ValidateAndOpenForms()) return;
-
-                var instrumentationValue = InstrumentationHelper.PrepareInstrumentationData(
-                    InstrumentationFunctionality.ConvertPdfToWord.ToString(), null, OfficeAppType.OUTLOOK.ToString(), null);
-
-                Instrumentation.Current.InstrumentLog(instrumentationValue);
-
-                /* Check and  show message if pdf converter is installed or not */
-                if (!PDFManager.IsPdfConverterInstalled())
-                {
-                    MessageBox.Show("Pdf converter is not installed on your system.", 
-                                    TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"),
-                                    MessageBoxButtons.OK, MessageBoxIcon.Error);
-
-                    return;
-                }
-
-                PDFManager.Activate();
-
-                string[] saveAsPdfAttachments = SaveAttachmentsTotempFolder(ctrl);
-
-                if (saveAsPdfAttachments == null)
-                {
-                    return;
-                }
-                List<string> pdfAttachments = new List<string>();
-
-                foreach (string sPdfAttachment in saveAsPdfAttachments)
-                {
-                    pdfAttachments.Add(sPdfAttachment);
-                }
-
-                if (pdfAttachments.Count > 0)
-                {
-                    ConvertPdfsToMSWord lfPrimary = new ConvertPdfsToMSWord(pdfAttachments);
-                    /* Assign the FileNames with already created file paths*/
-                    lfPrimary.FileNames = Globals.OutlookAddIn.AttachedFileNames;
-                    lfPrimary.ShowDialog();
-                }
-                else
-                {
-                    MessageBox.Show(Resources.NoPdfSelected, Resources.TelbenoNexisCation, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                }
-            }
-
-            catch (TelbenoServiceException exTelbenoServiceException)
-            {
-                /* The below "if condition" is to handle the scenario where errors are reported execpetly from the progressbar status.
-                 * Strange case but since the error message earlier was handled here, it was never set in the progressbar.MessageText*/
-                if (!ProgressBarStatus.IsShowing)
-                {
-                    MessageBox.Show(exTelbenoServiceException.Message, Telbeno.Zalsatia.Common.TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"),
-                                    MessageBoxButtons.OK, MessageBoxIcon.Error);
-                }
-                else
-                {
-                    ProgressBarStatus.ProgressMessageText = exTelbenoServiceException.Message;
-                }
-                AddInTrace.WriteException(exTelbenoServiceException);
-            }
-            catch (NullReferenceException nullRefException)
-            {
-                if (!ProgressBarStatus.IsShowing)
-                {
-                    MessageBox.Show(nullRefException.Message, TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"),
-                        MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                }
-                else
-                {
-                    ProgressBarStatus.ProgressMessageText = nullRefException.Message;
-                }
-                /* Do not propagate up */
-                AddInTrace.WriteException(nullRefException);
-            }
-            catch (ArgumentNullException argException)
-            {
-                if (!ProgressBarStatus.IsShowing)
-                {
-                    MessageBox.Show(argException.Message, TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"),
-                        MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                }
-                else
-                {
-                    ProgressBarStatus.ProgressMessageText = argException.Message;
-                }
-                /* Do not propagate up */
-                AddInTrace.WriteException(argException);
-            }
-            finally
-            {
-                if (!string.IsNullOrEmpty(ProgressBarStatus.ProgressMessageText) && ProgressBarStatus.ProgressMessageText.Trim().Length > 0)
-                {
-                    MessageBox.Show(ProgressBarStatus.ProgressMessageText, TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"),
-                                MessageBoxButtons.OK, MessageBoxIcon.Error);
-                }
-                ProgressBarStatus.ProgressMessageText = string.Empty;
-            }
-        }
 
 
         /// <summary>
@@ -515,7 +394,7 @@ namespace Telbeno.Zalsatia.Outlook
                            
                             /* Release all attachment collection */
 
-                            Marshal.ReleaseComObject(outLookAttachments);
+                            if (outLookAttachments != null && Marshal.IsComObject(outLookAttachments)) Marshal.ReleaseComObject(outLookAttachments);
                         }
 
                         /* Before releasing the older set assign the selected file names to the current program assignable variable */
@@ -534,19 +413,19 @@ namespace Telbeno.Zalsatia.Outlook
                 /*Release COM Objects */
                 if (explorer != null)
                 {
-                    Marshal.ReleaseComObject(explorer);
+                    if (explorer != null && Marshal.IsComObject(explorer)) Marshal.ReleaseComObject(explorer);
                     explorer = null;
                 }
 
                 if (selItem != null)
                 {
-                    Marshal.ReleaseComObject(selItem);
+                    if (selItem != null && Marshal.IsComObject(selItem)) Marshal.ReleaseComObject(selItem);
                     selItem = null;
                 }
 
                 if (activeInspector != null)
                 {
-                    Marshal.ReleaseComObject(activeInspector);
+                    if (activeInspector != null && Marshal.IsComObject(activeInspector)) Marshal.ReleaseComObject(activeInspector);
                     activeInspector = null;
                 }
             }
@@ -569,7 +448,7 @@ namespace Telbeno.Zalsatia.Outlook
         /// This method creates a temp folder for pdf attachment files, if the folder already present with pdf attachments it serves a function to find the pdf files and remove all the files of that type.
         /// </summary>
         /// <returns>The string as output which will return the location value of the local temp pdf attachment folder.</returns>
-        private static string CreateOrCleanTempPdfFilesFolder()
+        private string CreateOrCleanTempPdfFilesFolder()
         {
             #region Remove all the PDF files if exists in the TempPdfFiles Folder and recreate the folder to store the converting attachment PDFFiles.
 

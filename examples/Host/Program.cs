@@ -1,0 +1,149 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using Microsoft.Office.Core;
+using Telbeno.Zalsatia.Client;
+using Outlook = Microsoft.Office.Interop.Outlook;
+
+namespace OutlookHostExample
+{
+    /// <summary>
+    /// The example host: loads the add-in in the stand-in Outlook, prints its ribbon, then reads commands, one a line
+    /// (see README), and prints what came back and what changed.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            var host = new OutlookHost(args.Length > 0 ? args[0] : "16.0.0.0");
+            Console.WriteLine("Outlook " + host.Outlook.Version + ": add-in loaded. Ribbon:");
+            Console.WriteLine(host.RibbonXml);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                var words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0 || words[0].StartsWith("#", StringComparison.Ordinal))
+                {
+                    continue;
+                }
+
+                string rest = words.Length > 1 ? words[1] : string.Empty;
+                int before = host.Ribbon.Invalidations.Count, messages = host.Messages.Count;
+                try
+                {
+                    if (words[0] == "quit")
+                    {
+                        host.Quit();
+                        Console.WriteLine("Outlook closed; add-in unloaded.");
+                        return 0;
+                    }
+
+                    Run(host, words[0], rest);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message + (Environment.GetEnvironmentVariable("HOST_TRACE") != null ? e.StackTrace : string.Empty));
+                }
+
+                host.Messages.Skip(messages).ToList().ForEach(m => Console.WriteLine("  " + m));
+                var invalidated = host.Ribbon.Invalidations.Skip(before).Distinct().ToList();
+                if (invalidated.Count > 0)
+                {
+                    Console.WriteLine("  invalidated: " + string.Join(", ", invalidated));
+                }
+            }
+
+            host.Quit();
+            return 0;
+        }
+
+        private static void Run(OutlookHost host, string command, string rest)
+        {
+            var inbox = host.Outlook.GetNamespace("MAPI").GetDefaultFolder(Outlook.OlDefaultFolders.olFolderInbox);
+            Func<string, Outlook.MailItem> mail = n => (Outlook.MailItem)inbox.Items[int.Parse(n)];
+            switch (command)
+            {
+                case "mail": // mail subject | body | attachment;attachment
+                    var parts = rest.Split('|').Select(p => p.Trim()).ToArray();
+                    var files = parts.Length > 2 ? parts[2].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+                    host.Outlook.AddMail(parts[0], parts.Length > 1 ? parts[1] : string.Empty, files.Select(Path.GetFullPath).ToArray());
+                    Console.WriteLine("mail " + inbox.Items.Count + " added to the Inbox");
+                    break;
+                case "select": // select 1 2
+                    host.Outlook.ActiveExplorer().Select(rest.Split(' ').Select(n => (object)mail(n)).ToArray());
+                    Console.WriteLine("selected: " + host.Outlook.ActiveExplorer().Selection.Count);
+                    break;
+                case "open": // open 1
+                    host.Outlook.OpenInspector(mail(rest));
+                    Console.WriteLine("opened \"" + mail(rest).Subject + "\" in an inspector");
+                    break;
+                case "close":
+                    host.Outlook.ActiveInspector().Close(Outlook.OlInspectorClose.olDiscard);
+                    break;
+                case "signin": // signin user (the stand-in sign-in form is answered with this user)
+                    host.SignInUser = rest;
+                    Console.WriteLine("signed in: " + Facade.ValidateAndOpenForms());
+                    break;
+                case "entitle": // entitle WordRake;DocTools (the client sends the user's entitlement)
+                    ((Telbeno.Zalsatia.Common.IRibbon)host.Ribbon.Ribbon).UpdateEntitlement(rest);
+                    Console.WriteLine("entitlement: " + rest);
+                    break;
+                case "click": // click controlId [true|false]
+                    var args = rest.Split(' ');
+                    Print(host.Click(args[0], args.Length > 1 ? bool.Parse(args[1]) : (bool?)null));
+                    break;
+                case "state": // state controlId
+                    foreach (var pair in host.State(rest))
+                    {
+                        Console.WriteLine("  " + pair.Key + " = " + pair.Value);
+                    }
+
+                    break;
+                case "toolbar": // toolbar Caption (Outlook 2007)
+                    var bar = host.Outlook.ActiveExplorer().CommandBars.Cast<CommandBar>().First();
+                    var button = bar.Controls.Cast<object>().OfType<CommandBarButton>().First(b => b.Caption == rest);
+                    button.Execute();
+                    Console.WriteLine("clicked " + rest + "; state " + button.State);
+                    break;
+                case "send":
+                    var sent = (Outlook.MailItem)host.Outlook.ActiveInspector().CurrentItem;
+                    sent.Send();
+                    Console.WriteLine("sent \"" + sent.Subject + "\"");
+                    break;
+                case "body": // body [n]: the open mail's body, or mail n's
+                    var shown = rest.Length > 0 ? mail(rest) : (Outlook.MailItem)host.Outlook.ActiveInspector().CurrentItem;
+                    Console.WriteLine(shown.Body);
+                    break;
+                case "api": // api Method [key=value,...]
+                    var apiArgs = rest.Split(new[] { ' ' }, 2);
+                    var method = host.AddIn.AutomationObject.GetType().GetMethod(apiArgs[0]);
+                    var values = method.GetParameters().Select(p => p.ParameterType == typeof(string) ? (object)(apiArgs.Length > 1 ? apiArgs[1] : string.Empty)
+                        : p.ParameterType == typeof(int) ? 0
+                        : p.ParameterType == typeof(System.Collections.Generic.Dictionary<string, string>) ? (apiArgs.Length > 1 ? apiArgs[1] : string.Empty).Split(',').Where(s => s.Contains("=")).ToDictionary(s => s.Split('=')[0], s => s.Split('=')[1])
+                        : (object)Activator.CreateInstance(p.ParameterType)).ToArray();
+                    Print(method.Invoke(host.AddIn.AutomationObject, values));
+                    break;
+                default:
+                    Console.WriteLine("commands: mail, select, open, close, signin, entitle, click, state, toolbar, send, body, api, quit");
+                    break;
+            }
+        }
+
+        private static void Print(object result)
+        {
+            if (result is IDictionary dictionary)
+            {
+                foreach (DictionaryEntry entry in dictionary)
+                {
+                    Console.WriteLine("  " + entry.Key + " = " + entry.Value);
+                }
+            }
+            else if (result != null)
+            {
+                Console.WriteLine("  returned " + result);
+            }
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+
+namespace Telbeno.Zalsatia.Helper
+{
+    /// <summary>
+    /// Process helpers of the add-in.
+    /// </summary>
+    public static class Helpers
+    {
+        /// <summary>
+        /// Gets the running processes of a program, matching its name without case or ".exe".
+        /// </summary>
+        /// <param name="processName">The program name, e.g. "winword" or "OfficeTaskPaneUIService".</param>
+        /// <returns>The processes; empty when none runs.</returns>
+        public static Process[] GetProcessesByName(string processName)
+        {
+            var found = new List<Process>();
+            if (string.IsNullOrWhiteSpace(processName))
+            {
+                return found.ToArray();
+            }
+
+            string name = Path.GetFileNameWithoutExtension(processName.Trim());
+            foreach (Process process in Process.GetProcesses())
+            {
+                try
+                {
+                    if (string.Equals(process.ProcessName, name, StringComparison.OrdinalIgnoreCase))
+                    {
+                        found.Add(process);
+                        continue;
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // The process ended while it was being read.
+                }
+                catch (SystemException)
+                {
+                    // The process cannot be read.
+                }
+                process.Dispose();
+            }
+            return found.ToArray();
+        }
+    }
+}
