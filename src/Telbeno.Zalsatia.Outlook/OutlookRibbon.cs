@@ -410,7 +410,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                 if (null == m_OutlookApp)
                 {
-                    m_OutlookApp = (Microsoft.Office.Interop.Outlook.Application)Marshal.GetActiveObject("Outlook.Application");
+                    m_OutlookApp = Globals.OutlookAddIn.Application;
                 }
 
                 if (null == m_OutlookApp)
@@ -468,7 +468,7 @@ namespace Telbeno.Zalsatia.Outlook
 
             if (m_OutlookApp == null)
             {
-                m_OutlookApp = (Microsoft.Office.Interop.Outlook.Application)Marshal.GetActiveObject("Outlook.Application");
+                m_OutlookApp = Globals.OutlookAddIn.Application;
             }
 
             if (m_OutlookApp == null)

@@ -5,7 +5,7 @@ using Telbeno.Zalsatia.Client;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
-namespace Telbeno.Zalsatia.Outlook.Tests
+namespace OutlookAddInTests
 {
     /// <summary>One test a job, started the way Outlook starts it, through the example host.</summary>
     public class JobTests
