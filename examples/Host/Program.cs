@@ -71,6 +71,14 @@ namespace OutlookHostExample
                     host.Outlook.AddMail(parts[0], parts.Length > 1 ? parts[1] : string.Empty, files.Select(Path.GetFullPath).ToArray());
                     Console.WriteLine("mail " + inbox.Items.Count + " added to the Inbox");
                     break;
+                case "new": // new subject | body: a new mail, opened in an inspector to write it
+                    var composed = (Outlook.MailItem)host.Outlook.CreateItem(Outlook.OlItemType.olMailItem);
+                    var fields = rest.Split('|').Select(p => p.Trim()).ToArray();
+                    composed.Subject = fields[0];
+                    composed.Body = fields.Length > 1 ? fields[1] : string.Empty;
+                    composed.Display();
+                    Console.WriteLine("writing \"" + composed.Subject + "\"");
+                    break;
                 case "select": // select 1 2
                     host.Outlook.ActiveExplorer().Select(rest.Split(' ').Select(n => (object)mail(n)).ToArray());
                     Console.WriteLine("selected: " + host.Outlook.ActiveExplorer().Selection.Count);
@@ -126,7 +134,7 @@ namespace OutlookHostExample
                     Print(method.Invoke(host.AddIn.AutomationObject, values));
                     break;
                 default:
-                    Console.WriteLine("commands: mail, select, open, close, signin, entitle, click, state, toolbar, send, body, api, quit");
+                    Console.WriteLine("commands: mail, new, select, open, close, signin, entitle, click, state, toolbar, send, body, api, quit");
                     break;
             }
         }
