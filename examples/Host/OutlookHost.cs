@@ -36,9 +36,9 @@ namespace OutlookHostExample
                 }
             }
 
-            StartResearchService(addInFolder);
             Environment.SetEnvironmentVariable("TELBENO_FOLDER_PATH", addInFolder);
             Environment.SetEnvironmentVariable("TELBENO_USER_FOLDER_PATH", UserFolder);
+            StartResearchService(addInFolder);
             DialogService.ShowModal = AnswerDialog;
             m_messageBoxAnswerer.Tick += (sender, e) => AnswerMessageBoxes();
             m_messageBoxAnswerer.Start();
@@ -127,7 +127,7 @@ namespace OutlookHostExample
                 return;
             }
 
-            var url = new Uri((string)XDocument.Load(folder + "TelbenoConfiguration.xml").Descendants("add").First(e => (string)e.Attribute("key") == "ResearchServiceUrl").Attribute("value"));
+            var url = new Uri(Telbeno.Zalsatia.Common.TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleValue("ResearchServiceUrl"));
             s_researchService = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + folder + "ResearchService.exe\" " + url.Port) { UseShellExecute = false, RedirectStandardOutput = true });
             s_researchService.OutputDataReceived += (sender, e) => { };
             s_researchService.BeginOutputReadLine();

@@ -1,9 +1,6 @@
 using System;
 using System.ComponentModel;
-using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
-using Telbeno.Zalsatia.Helper;
 
 namespace Telbeno.Zalsatia.Dialogs
 {
@@ -12,38 +9,21 @@ namespace Telbeno.Zalsatia.Dialogs
     /// is the <see cref="DoWork"/> event (run on a worker thread with <see cref="Argument"/>), and
     /// <see cref="WorkCompleted"/> is raised on the window's thread when it ends. The Cancel button asks the job to stop.
     /// </summary>
-    public class MarqueeProgressBar : Form
+    public class MarqueeProgressBar : ProgressWindow
     {
         /// <summary>
         /// The background worker that runs the job; handed to the job so that it can check for cancellation.
         /// </summary>
         public BackgroundWorker worker;
 
-        private readonly CancellationTokenSource m_cancelSource = new CancellationTokenSource();
-        private readonly Label m_statusLabel;
-        private readonly Button m_cancelButton;
         private bool m_started;
 
         /// <summary>
         /// Creates the progress window.
         /// </summary>
         public MarqueeProgressBar()
+            : base("Telbeno", "Analyzing the document, please wait...")
         {
-            Text = "Telbeno";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterScreen;
-            ControlBox = false;
-            ShowInTaskbar = false;
-            ClientSize = new Size(360, 110);
-
-            m_statusLabel = new Label { Text = "Analyzing the document, please wait...", Location = new Point(12, 12), Size = new Size(336, 20) };
-            var bar = new ProgressBar { Style = ProgressBarStyle.Marquee, MarqueeAnimationSpeed = 30, Location = new Point(12, 38), Size = new Size(336, 20) };
-            m_cancelButton = new Button { Text = "Cancel", Location = new Point(273, 72), Size = new Size(75, 26) };
-            m_cancelButton.Click += (sender, e) => Cancel();
-            Controls.Add(m_statusLabel);
-            Controls.Add(bar);
-            Controls.Add(m_cancelButton);
-
             worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
             worker.DoWork += (sender, e) => OnDoWork(e);
             worker.RunWorkerCompleted += (sender, e) => OnWorkCompleted(e);
@@ -75,34 +55,13 @@ namespace Telbeno.Zalsatia.Dialogs
         public object Argument { get; set; }
 
         /// <summary>
-        /// Gets the token that tells whether the user cancelled the job.
+        /// Runs the job on the calling thread when the host answered the window without showing it.
         /// </summary>
-        public CancellationToken CancelToken
+        protected override void RunWorkNotRun()
         {
-            get { return m_cancelSource.Token; }
-        }
-
-        /// <summary>
-        /// Shows the window through <see cref="DialogService.ShowModal"/> and runs the job; returns when the job has
-        /// ended. If the host answers the dialog without showing it, the job runs on the calling thread.
-        /// </summary>
-        /// <returns>The result of the dialog.</returns>
-        public new DialogResult ShowDialog()
-        {
-            ProgressBarStatus.IsShowing = true;
-            try
+            if (!m_started)
             {
-                DialogResult result = DialogService.ShowModal(this);
-                if (!m_started)
-                {
-                    RunWorkOnThisThread();
-                }
-
-                return result;
-            }
-            finally
-            {
-                ProgressBarStatus.IsShowing = false;
+                RunWorkOnThisThread();
             }
         }
 
@@ -122,11 +81,10 @@ namespace Telbeno.Zalsatia.Dialogs
         /// <summary>
         /// Cancels the job and stops the worker.
         /// </summary>
-        private void Cancel()
+        protected override void Cancel()
         {
-            m_cancelButton.Enabled = false;
-            m_statusLabel.Text = "Cancelling...";
-            m_cancelSource.Cancel();
+            base.Cancel();
+            StatusLabel.Text = "Cancelling...";
             if (worker.IsBusy)
             {
                 worker.CancelAsync();

@@ -1,11 +1,9 @@
 using System;
-using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using Telbeno.Zalsatia.Ribbon;
-using Telbeno.Zalsatia.Helper;
 using Telbeno.Zalsatia.Helper.ViewModels;
 
 namespace Telbeno.Zalsatia.Dialogs
@@ -16,11 +14,8 @@ namespace Telbeno.Zalsatia.Dialogs
     /// the job reports through <see cref="ViewModel"/>, and closes when the job closes it or ends. Cancel asks the job
     /// to stop.
     /// </summary>
-    public class ProgressForm : Form
+    public class ProgressForm : ProgressWindow
     {
-        private readonly CancellationTokenSource m_cancelSource = new CancellationTokenSource();
-        private readonly Label m_statusLabel;
-        private readonly Button m_cancelButton;
         private bool m_workRun;
 
         /// <summary>
@@ -29,26 +24,11 @@ namespace Telbeno.Zalsatia.Dialogs
         /// <param name="operation">The operation the job performs.</param>
         /// <param name="isUndo">Whether the job removes what the operation added.</param>
         public ProgressForm(DocumentOperation operation, bool isUndo)
+            : base((isUndo ? "Undo " : string.Empty) + OperationName(operation), (isUndo ? "Undoing " : "Running ") + OperationName(operation) + "...")
         {
             Operation = operation;
             ViewModel = new ProgressFormViewModel();
             ViewModel.ProgressChanged += (sender, e) => ShowStep(ViewModel.ProgressText);
-
-            string operationName = Regex.Replace(operation.ToString().Replace('_', ' '), "([a-z])([A-Z])", "$1 $2");
-            Text = (isUndo ? "Undo " : string.Empty) + operationName;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterScreen;
-            ControlBox = false;
-            ShowInTaskbar = false;
-            ClientSize = new Size(360, 110);
-
-            m_statusLabel = new Label { Text = (isUndo ? "Undoing " : "Running ") + operationName + "...", Location = new Point(12, 12), Size = new Size(336, 20) };
-            var bar = new ProgressBar { Style = ProgressBarStyle.Marquee, MarqueeAnimationSpeed = 30, Location = new Point(12, 38), Size = new Size(336, 20) };
-            m_cancelButton = new Button { Text = "Cancel", Location = new Point(273, 72), Size = new Size(75, 26) };
-            m_cancelButton.Click += (sender, e) => Cancel();
-            Controls.Add(m_statusLabel);
-            Controls.Add(bar);
-            Controls.Add(m_cancelButton);
         }
 
         /// <summary>
@@ -62,14 +42,6 @@ namespace Telbeno.Zalsatia.Dialogs
         public ProgressFormViewModel ViewModel { get; private set; }
 
         /// <summary>
-        /// Gets the token that tells whether the user cancelled the job.
-        /// </summary>
-        public CancellationToken CancelToken
-        {
-            get { return m_cancelSource.Token; }
-        }
-
-        /// <summary>
         /// Gets or sets whether the job completed with a result (set by the job; false when cancelled or failed).
         /// </summary>
         public bool ScreenResult { get; set; }
@@ -79,27 +51,7 @@ namespace Telbeno.Zalsatia.Dialogs
         /// </summary>
         public string StatusText
         {
-            get { return m_statusLabel.Text; }
-        }
-
-        /// <summary>
-        /// Shows the window through <see cref="DialogService.ShowModal"/> and runs the queued job; returns when the job
-        /// has closed the window. If the host answers the dialog without showing it, the job runs after it.
-        /// </summary>
-        /// <returns>The result of the dialog.</returns>
-        public new DialogResult ShowDialog()
-        {
-            ProgressBarStatus.IsShowing = true;
-            try
-            {
-                DialogResult result = DialogService.ShowModal(this);
-                RunQueuedWork();
-                return result;
-            }
-            finally
-            {
-                ProgressBarStatus.IsShowing = false;
-            }
+            get { return StatusLabel.Text; }
         }
 
         /// <summary>
@@ -116,6 +68,14 @@ namespace Telbeno.Zalsatia.Dialogs
                     Close();
                 }
             }));
+        }
+
+        /// <summary>
+        /// Runs the job queued on the dispatcher when the host answered the window without showing it.
+        /// </summary>
+        protected override void RunWorkNotRun()
+        {
+            RunQueuedWork();
         }
 
         /// <summary>
@@ -145,20 +105,27 @@ namespace Telbeno.Zalsatia.Dialogs
         {
             if (!string.IsNullOrEmpty(step))
             {
-                m_statusLabel.Text = step;
-                m_statusLabel.Refresh();
+                StatusLabel.Text = step;
+                StatusLabel.Refresh();
             }
         }
 
         /// <summary>
         /// Cancels the job and closes the window without a result.
         /// </summary>
-        private void Cancel()
+        protected override void Cancel()
         {
-            m_cancelButton.Enabled = false;
-            m_cancelSource.Cancel();
+            base.Cancel();
             ScreenResult = false;
             Close();
+        }
+
+        /// <summary>
+        /// Gets the name an operation is shown with ("CitedCases" -> "Cited Cases").
+        /// </summary>
+        private static string OperationName(DocumentOperation operation)
+        {
+            return Regex.Replace(operation.ToString().Replace('_', ' '), "([a-z])([A-Z])", "$1 $2");
         }
     }
 }
