@@ -21,7 +21,6 @@ namespace Telbeno.Zalsatia.Outlook
 
     public sealed partial class OutlookAddIn
     {
-
         /// <summary>
         /// Gets or sets the add-in's ribbon.
         /// </summary>
