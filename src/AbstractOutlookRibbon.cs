@@ -274,10 +274,10 @@ namespace Telbeno.Zalsatia.Outlook
                         UIThreadSynchronization.Dispatcher = Dispatcher.CurrentDispatcher;
                     }
 
-                    UIThreadSynchronization.Dispatcher.BeginInvoke(new Action(delegate
+                    UIThreadSynchronization.Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(delegate
                     {
                         this.ShowCitedCases(researcher, docOperation, progressScreen, selectedRange); // Call ShowCitedCases method
-                    }), DispatcherPriority.Render);
+                    }));
                     
                     progressScreen.ShowDialog();
 

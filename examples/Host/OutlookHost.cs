@@ -161,7 +161,8 @@ namespace OutlookHostExample
 
         private DialogResult AnswerDialog(Form form)
         {
-            Messages.Add("[dialog " + form.GetType().Name + "] " + form.Text);
+            string said = string.Join(" ", form.Controls.OfType<Label>().Select(label => label.Text));
+            Messages.Add("[dialog " + form.GetType().Name + "] " + form.Text + (said.Length > 0 ? ": " + said : string.Empty));
             if (DialogAnswer != null)
             {
                 return DialogAnswer(form);

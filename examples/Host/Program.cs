@@ -118,7 +118,33 @@ namespace OutlookHostExample
                 case "send":
                     var sent = (Outlook.MailItem)host.Outlook.ActiveInspector().CurrentItem;
                     sent.Send();
-                    Console.WriteLine("sent \"" + sent.Subject + "\"");
+                    Console.WriteLine("sent \"" + sent.Subject + "\":\n" + sent.Body);
+                    break;
+                case "mark": // mark text: selects the first occurrence of the text in the open mail's body
+                    var document = (Microsoft.Office.Interop.Word.Document)host.Outlook.ActiveInspector().WordEditor;
+                    int at = document.Content.Text.IndexOf(rest, StringComparison.Ordinal);
+                    document.ActiveWindow.Selection.SetRange(at, at < 0 ? at : at + rest.Length);
+                    Console.WriteLine("selected: \"" + document.ActiveWindow.Selection.Text + "\"");
+                    break;
+                case "pane": // pane: the add-in's task pane of the active window, its tabs and their items
+                    foreach (var pane in host.AddIn.CustomTaskPanes.Where(p => p.Window == host.Context))
+                    {
+                        var research = (Telbeno.Zalsatia.Client.ResearchPaneControl)pane.Control;
+                        Console.WriteLine(pane.Title + (pane.Visible ? string.Empty : " (hidden)") + " " + research.StatusText);
+                        research.TabTitles.ToList().ForEach(tab => Console.WriteLine("  [" + tab + "] " + string.Join("; ", research.GetItems(tab))));
+                    }
+
+                    break;
+                case "pin": // pin n: selects item n of the task pane's front tab and pins it to the open mail
+                    var paneControl = (Telbeno.Zalsatia.Client.ResearchPaneControl)host.AddIn.CustomTaskPanes.First(p => p.Window == host.Context).Control;
+                    var list = (System.Windows.Forms.ListBox)paneControl.Controls.OfType<System.Windows.Forms.TabControl>().First().SelectedTab.Controls[0];
+                    list.SelectedIndex = int.Parse(rest) - 1;
+                    paneControl.PinSelected();
+                    Console.WriteLine("pinned " + list.SelectedItem);
+                    break;
+                case "embed": // embed: the task pane's "Embed this list as links" button
+                    ((Telbeno.Zalsatia.Client.ResearchPaneControl)host.AddIn.CustomTaskPanes.First(p => p.Window == host.Context).Control).EmbedPinnedItems();
+                    Console.WriteLine("embedded the pinned items");
                     break;
                 case "body": // body [n]: the open mail's body, or mail n's
                     var shown = rest.Length > 0 ? mail(rest) : (Outlook.MailItem)host.Outlook.ActiveInspector().CurrentItem;
@@ -130,11 +156,11 @@ namespace OutlookHostExample
                     var values = method.GetParameters().Select(p => p.ParameterType == typeof(string) ? (object)(apiArgs.Length > 1 ? apiArgs[1] : string.Empty)
                         : p.ParameterType == typeof(int) ? 0
                         : p.ParameterType == typeof(System.Collections.Generic.Dictionary<string, string>) ? (apiArgs.Length > 1 ? apiArgs[1] : string.Empty).Split(',').Where(s => s.Contains("=")).ToDictionary(s => s.Split('=')[0], s => s.Split('=')[1])
-                        : (object)Activator.CreateInstance(p.ParameterType)).ToArray();
+                        : host.Outlook.ActiveInspector()?.WordEditor).ToArray(); // a Document: the open mail's
                     Print(method.Invoke(host.AddIn.AutomationObject, values));
                     break;
                 default:
-                    Console.WriteLine("commands: mail, new, select, open, close, signin, entitle, click, state, toolbar, send, body, api, quit");
+                    Console.WriteLine("commands: mail, new, select, open, close, signin, entitle, click, state, toolbar, send, mark, pane, pin, embed, body, api, quit");
                     break;
             }
         }

@@ -27,6 +27,9 @@ namespace Telbeno.Zalsatia.Client
         /// <summary>The Pin button.</summary>
         private readonly Button m_pin;
 
+        /// <summary>The button that embeds the pinned items in the mail.</summary>
+        private readonly Button m_embed;
+
         /// <summary>
         /// Initializes a new instance of the <see cref="ResearchPaneControl"/> class.
         /// </summary>
@@ -38,11 +41,14 @@ namespace Telbeno.Zalsatia.Client
             m_cancel.Click += (sender, e) => OnCancel();
             m_pin = new Button { Text = "Pin to this mail", Dock = DockStyle.Bottom, Height = 26 };
             m_pin.Click += (sender, e) => OnPin();
+            m_embed = new Button { Text = Notifier.EmbedAsLinksOption, Dock = DockStyle.Bottom, Height = 26 };
+            m_embed.Click += (sender, e) => EmbedPinnedItems();
             m_documentText = new TextBox { Dock = DockStyle.Bottom, Height = 160, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
             m_tabs = new TabControl { Dock = DockStyle.Fill };
             Controls.Add(m_tabs);
             Controls.Add(m_documentText);
             Controls.Add(m_pin);
+            Controls.Add(m_embed);
             Controls.Add(m_cancel);
             Controls.Add(m_status);
         }
@@ -55,6 +61,9 @@ namespace Telbeno.Zalsatia.Client
 
         /// <summary>Raised when the user pins the selected item of a list.</summary>
         public event EventHandler<ItemEventArgs> ItemPinned;
+
+        /// <summary>Raised when the user asks to embed the pinned items in the mail.</summary>
+        public event EventHandler EmbedClicked;
 
         /// <summary>Raised when the number of tabs changed.</summary>
         public event EventHandler TabCountChanged;
@@ -165,23 +174,22 @@ namespace Telbeno.Zalsatia.Client
         }
 
         /// <summary>
-        /// Opens the selected item of the front tab, as a double click does.
-        /// </summary>
-        public void OpenSelected()
-        {
-            ListBox list = SelectedList();
-            if (list != null)
-            {
-                OnOpen(list);
-            }
-        }
-
-        /// <summary>
         /// Pins the selected item of the front tab, as the Pin button does.
         /// </summary>
         public void PinSelected()
         {
             OnPin();
+        }
+
+        /// <summary>
+        /// Asks to embed the pinned items in the mail, as the Embed button does.
+        /// </summary>
+        public void EmbedPinnedItems()
+        {
+            if (EmbedClicked != null)
+            {
+                EmbedClicked(this, EventArgs.Empty);
+            }
         }
 
         /// <summary>

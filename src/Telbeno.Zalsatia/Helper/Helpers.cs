@@ -28,7 +28,7 @@ namespace Telbeno.Zalsatia.Helper
             {
                 try
                 {
-                    if (string.Equals(process.ProcessName, name, StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(process.ProcessName, name, StringComparison.OrdinalIgnoreCase) || RunsProgram(process.Id, name))
                     {
                         found.Add(process);
                         continue;
@@ -45,6 +45,17 @@ namespace Telbeno.Zalsatia.Helper
                 process.Dispose();
             }
             return found.ToArray();
+        }
+
+        /// <summary>
+        /// Gets whether a process runs the program through a runtime (Mono names such a process after itself): its
+        /// command line, where the system shows it (/proc), holds the program's file.
+        /// </summary>
+        private static bool RunsProgram(int processId, string name)
+        {
+            string commandLine = "/proc/" + processId + "/cmdline";
+            return File.Exists(commandLine) && Array.Exists(File.ReadAllText(commandLine).Split('\0'),
+                argument => string.Equals(Path.GetFileNameWithoutExtension(argument), name, StringComparison.OrdinalIgnoreCase));
         }
     }
 }

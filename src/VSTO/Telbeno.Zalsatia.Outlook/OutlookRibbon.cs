@@ -341,7 +341,7 @@ namespace Telbeno.Zalsatia.Outlook
                     if (UIThreadSynchronization.Dispatcher == null)
                         UIThreadSynchronization.Dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
 
-                    UIThreadSynchronization.Dispatcher.BeginInvoke(new System.Action(() => Shepardize(researcher, docOperation, progressScreen)), System.Windows.Threading.DispatcherPriority.Render);
+                    UIThreadSynchronization.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, new System.Action(() => Shepardize(researcher, docOperation, progressScreen)));
 
                     progressScreen.ShowDialog();
 

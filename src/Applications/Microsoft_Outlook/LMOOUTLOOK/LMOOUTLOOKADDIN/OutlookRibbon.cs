@@ -276,9 +276,8 @@ namespace Telbeno.Zalsatia.Outlook
                     {
                         UIThreadSynchronization.Dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
                     }
-                    UIThreadSynchronization.Dispatcher.BeginInvoke(
-                        new Action(() => ExecuteBackground(researcher, docOperation, progressScreen, selectedRange)),
-                        System.Windows.Threading.DispatcherPriority.Render, new object[0]);
+                    UIThreadSynchronization.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render,
+                        new Action(() => ExecuteBackground(researcher, docOperation, progressScreen, selectedRange)));
 
                     progressScreen.ShowDialog();
 

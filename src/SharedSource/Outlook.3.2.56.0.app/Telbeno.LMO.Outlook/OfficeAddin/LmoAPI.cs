@@ -205,7 +205,7 @@ namespace Telbeno.Zalsatia.Outlook
             try
             {
                 var instrumentLogWorker = new InstrumentLogDelegate(InstrumentLogHandler);
-                System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(instrumentLogWorker, new Object[] { functionality, category, details });
+                System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, instrumentLogWorker, functionality, category, details);
             }
             catch (Exception ex)
             {
@@ -218,7 +218,7 @@ namespace Telbeno.Zalsatia.Outlook
             try
             {
                 var instrumentErrorWorker = new InstrumentErrorDelegate(InstrumentErrorHandler);
-                System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(instrumentErrorWorker, new Object[] { functionality, errorMessage, stackTrace });
+                System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, instrumentErrorWorker, functionality, errorMessage, stackTrace);
             }
             catch (Exception ex)
             {

@@ -31,7 +31,7 @@ namespace Telbeno.Zalsatia.Outlook
         /// Represents the event that will be raised when the btnPinnedItem is clicked.
         /// </summary>
         /// <param name="ctrl">Represents the Ribbon control (Button) used to trigger the fired event.</param>
-        public void OnPinnedItemClick(IRibbonControl ctrl)
+        public void OnPinnedItemClick(IRibbonControl ctrl, bool isPressed)
         {
             Outlook.Inspector activeInspector = null;
             Outlook.MailItem selItem = null;
@@ -76,7 +76,7 @@ namespace Telbeno.Zalsatia.Outlook
                     if (selItem != null)
                     {
                         oPropertyAccessor = selItem.PropertyAccessor;
-                        sGuid = oPropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/TelbenoNexisOutlookID");
+                        sGuid = oPropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID");
 
                         /* Restore Guid from PA value */
                         documentsManagerGuid = new Guid(sGuid);
