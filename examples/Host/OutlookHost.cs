@@ -93,9 +93,13 @@ namespace OutlookHostExample
                 ?? throw new ArgumentException("No control '" + id + "' in the ribbon XML.");
         }
 
-        /// <summary>Clicks a control: calls its onAction callback as Office does (toggle buttons also get their new state).</summary>
+        /// <summary>
+        /// Clicks a control: calls its onAction callback as Office does (toggle buttons also get their new state), once Office
+        /// has shown the ribbon of the window, calling the get* callbacks of its controls.
+        /// </summary>
         public object Click(string id, bool? pressed = null, object context = null)
         {
+            ShowRibbon(context ?? Context);
             var control = Control(id);
             string onAction = (string)control.Attribute("onAction") ?? throw new ArgumentException("'" + id + "' has no onAction.");
             var ribbonControl = Ribbon.Control(id, context ?? Context);
@@ -110,6 +114,18 @@ namespace OutlookHostExample
             var ribbonControl = Ribbon.Control(id, context ?? Context);
             return Control(id).Attributes().Where(a => a.Name.LocalName.StartsWith("get", StringComparison.Ordinal))
                 .ToDictionary(a => a.Name.LocalName, a => Ribbon.Invoke(a.Value, ribbonControl));
+        }
+
+        /// <summary>Shows the ribbon (not the context menus) of a window as Office does: calls the get* callbacks of its controls.</summary>
+        public void ShowRibbon(object context)
+        {
+            foreach (var control in XDocument.Parse(RibbonXml).Descendants().Where(e => e.Attribute("id") != null && !e.Ancestors().Any(a => a.Name.LocalName == "contextMenus")))
+            {
+                foreach (var getter in control.Attributes().Where(a => a.Name.LocalName.StartsWith("get", StringComparison.Ordinal)))
+                {
+                    Ribbon.Invoke(getter.Value, Ribbon.Control((string)control.Attribute("id"), context));
+                }
+            }
         }
 
         /// <summary>Closes the add-in as Outlook does when it quits.</summary>

@@ -115,6 +115,11 @@ namespace OutlookHostExample
                     button.Execute();
                     Console.WriteLine("clicked " + rest + "; state " + button.State);
                     break;
+                case "reply": // reply: replies to the mail of the active inspector, in a new inspector
+                    var reply = ((Outlook.MailItem)host.Outlook.ActiveInspector().CurrentItem).Reply();
+                    reply.Display();
+                    Console.WriteLine("writing \"" + reply.Subject + "\":\n" + reply.Body);
+                    break;
                 case "send":
                     var sent = (Outlook.MailItem)host.Outlook.ActiveInspector().CurrentItem;
                     sent.Send();
@@ -160,7 +165,7 @@ namespace OutlookHostExample
                     Print(method.Invoke(host.AddIn.AutomationObject, values));
                     break;
                 default:
-                    Console.WriteLine("commands: mail, new, select, open, close, signin, entitle, click, state, toolbar, send, mark, pane, pin, embed, body, api, quit");
+                    Console.WriteLine("commands: mail, new, select, open, close, signin, entitle, click, state, toolbar, reply, send, mark, pane, pin, embed, body, api, quit");
                     break;
             }
         }

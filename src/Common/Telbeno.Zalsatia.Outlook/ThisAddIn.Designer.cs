@@ -205,7 +205,7 @@ namespace Telbeno.Zalsatia.Outlook
         }
 
         /// <summary>
-        /// Hooks the send and close events of the mail an inspector opens.
+        /// Hooks the send and close events of the mail an inspector opens; a reply to a mail with pinned items gets them.
         /// </summary>
         /// <param name="inspector">The new inspector.</param>
         private void HookMailItemEvents(Outlook.Inspector inspector)
@@ -215,6 +215,7 @@ namespace Telbeno.Zalsatia.Outlook
             {
                 ((Outlook.ItemEvents_10_Event)mailItem).Send += MailItem_Send;
                 ((Outlook.ItemEvents_10_Event)mailItem).Close += MailItem_Close;
+                FindParentMessage(mailItem);
             }
         }
 

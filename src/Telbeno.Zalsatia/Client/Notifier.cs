@@ -41,9 +41,6 @@ namespace Telbeno.Zalsatia.Client
         /// <summary>The tab of the work folders.</summary>
         public const string WorkFoldersTab = "Work Folders";
 
-        /// <summary>The send option that embeds the pinned items in the mail as a list of links.</summary>
-        public const string EmbedAsLinksOption = "Embed this list as links";
-
         /// <summary>The window of the notifier.</summary>
         private readonly OfficeWindow m_window;
 
@@ -62,7 +59,7 @@ namespace Telbeno.Zalsatia.Client
             m_paneControl.TabCountChanged += (sender, e) => m_window.OnTabCountChanged(m_paneControl.TabCount);
             m_paneControl.ItemOpened += (sender, e) => OpenItem(e.Item);
             m_paneControl.ItemPinned += (sender, e) => PinItem(e.Item);
-            m_paneControl.EmbedClicked += (sender, e) => m_window.Manager.Client.EmbedPinnedItems(m_window.OutlookWindow, EmbedAsLinksOption);
+            m_paneControl.EmbedClicked += (sender, e) => m_window.Manager.Client.EmbedPinnedItems(m_window.OutlookWindow, m_window.SendMailOption);
         }
 
         /// <summary>Gets or sets a value indicating whether the user cancelled the running job from the pane.</summary>

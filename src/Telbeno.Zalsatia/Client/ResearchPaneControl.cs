@@ -41,7 +41,7 @@ namespace Telbeno.Zalsatia.Client
             m_cancel.Click += (sender, e) => OnCancel();
             m_pin = new Button { Text = "Pin to this mail", Dock = DockStyle.Bottom, Height = 26 };
             m_pin.Click += (sender, e) => OnPin();
-            m_embed = new Button { Text = Notifier.EmbedAsLinksOption, Dock = DockStyle.Bottom, Height = 26 };
+            m_embed = new Button { Text = OfficeWindow.EmbedAsLinks, Dock = DockStyle.Bottom, Height = 26 };
             m_embed.Click += (sender, e) => EmbedPinnedItems();
             m_documentText = new TextBox { Dock = DockStyle.Bottom, Height = 160, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
             m_tabs = new TabControl { Dock = DockStyle.Fill };
