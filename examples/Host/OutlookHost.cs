@@ -71,6 +71,9 @@ namespace OutlookHostExample
         /// <summary>Gets or sets how the host answers the add-in's dialogs (default: OK, after filling a sign-in form).</summary>
         public Func<Form, DialogResult> DialogAnswer { get; set; }
 
+        /// <summary>Gets or sets the client id the Client ID form is answered with; null leaves the form's.</summary>
+        public string ClientId { get; set; }
+
         /// <summary>Gets or sets the user the sign-in form is answered with; null cancels it.</summary>
         public string SignInUser { get; set; }
 
@@ -102,7 +105,7 @@ namespace OutlookHostExample
             ShowRibbon(context ?? Context);
             var control = Control(id);
             string onAction = (string)control.Attribute("onAction") ?? throw new ArgumentException("'" + id + "' has no onAction.");
-            var ribbonControl = Ribbon.Control(id, context ?? Context);
+            var ribbonControl = Ribbon.Control(id, context ?? ContextOf(control));
             return control.Name.LocalName == "toggleButton"
                 ? Ribbon.Invoke(onAction, ribbonControl, pressed ?? true)
                 : Ribbon.Invoke(onAction, ribbonControl);
@@ -111,9 +114,21 @@ namespace OutlookHostExample
         /// <summary>Reads a control's state: every get* callback it names, by attribute.</summary>
         public Dictionary<string, object> State(string id, object context = null)
         {
-            var ribbonControl = Ribbon.Control(id, context ?? Context);
+            var ribbonControl = Ribbon.Control(id, context ?? ContextOf(Control(id)));
             return Control(id).Attributes().Where(a => a.Name.LocalName.StartsWith("get", StringComparison.Ordinal))
                 .ToDictionary(a => a.Name.LocalName, a => Ribbon.Invoke(a.Value, ribbonControl));
+        }
+
+        /// <summary>The context of a control: the attachments of the open or selected mail on the attachment menu, else the window.</summary>
+        private object ContextOf(XElement control)
+        {
+            if (control.Parent.Attribute("idMso")?.Value != "ContextMenuAttachments")
+            {
+                return Context;
+            }
+
+            var mail = (Outlook.MailItem)(Outlook.ActiveInspector()?.CurrentItem ?? Outlook.ActiveExplorer().Selection[1]);
+            return new Outlook.AttachmentSelection(mail.Attachments.Cast<Outlook.Attachment>().ToArray());
         }
 
         /// <summary>Shows the ribbon (not the context menus) of a window as Office does: calls the get* callbacks of its controls.</summary>
@@ -179,9 +194,16 @@ namespace OutlookHostExample
         {
             string said = string.Join(" ", form.Controls.OfType<Label>().Select(label => label.Text));
             Messages.Add("[dialog " + form.GetType().Name + "] " + form.Text + (said.Length > 0 ? ": " + said : string.Empty));
+            Messages.AddRange(form.Controls.OfType<ListView>().SelectMany(list => list.Items.Cast<ListViewItem>())
+                .Select(row => "  " + string.Join(" | ", row.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(cell => cell.Text))));
             if (DialogAnswer != null)
             {
                 return DialogAnswer(form);
+            }
+
+            if (form is Telbeno.Zalsatia.Client.ClientIdForm clientIdForm && ClientId != null)
+            {
+                clientIdForm.ClientId = ClientId;
             }
 
             var signIn = form as SessionSignInForm;

@@ -44,7 +44,7 @@ namespace OutlookHostExample
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message + (Environment.GetEnvironmentVariable("HOST_TRACE") != null ? e.StackTrace : string.Empty));
+                    Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message + (Environment.GetEnvironmentVariable("HOST_TRACE") != null ? e.ToString() : string.Empty));
                 }
 
                 host.Messages.Skip(messages).ToList().ForEach(m => Console.WriteLine("  " + m));
@@ -94,6 +94,10 @@ namespace OutlookHostExample
                     host.SignInUser = rest;
                     Console.WriteLine("signed in: " + Facade.ValidateAndOpenForms());
                     break;
+                case "clientid": // clientid Matter-123 (the Client ID form is answered with it)
+                    host.ClientId = rest;
+                    Console.WriteLine("client id answer: " + rest);
+                    break;
                 case "entitle": // entitle WordRake;DocTools (the client sends the user's entitlement)
                     ((Telbeno.Zalsatia.Common.IRibbon)host.Ribbon.Ribbon).UpdateEntitlement(rest);
                     Console.WriteLine("entitlement: " + rest);
@@ -113,12 +117,18 @@ namespace OutlookHostExample
                     var bar = host.Outlook.ActiveExplorer().CommandBars.Cast<CommandBar>().First();
                     var button = bar.Controls.Cast<object>().OfType<CommandBarButton>().First(b => b.Caption == rest);
                     button.Execute();
-                    Console.WriteLine("clicked " + rest + "; state " + button.State);
+                    Console.WriteLine("clicked " + rest + "; state " + button.State + "; caption " + button.Caption);
                     break;
                 case "reply": // reply: replies to the mail of the active inspector, in a new inspector
                     var reply = ((Outlook.MailItem)host.Outlook.ActiveInspector().CurrentItem).Reply();
                     reply.Display();
                     Console.WriteLine("writing \"" + reply.Subject + "\":\n" + reply.Body);
+                    break;
+                case "type": // type Tag text: types (edit box) or picks (drop-down) the text in the Outlook 2007 toolbar box of that tag
+                    var boxArgs = rest.Split(new[] { ' ' }, 2);
+                    var box = host.Outlook.ActiveExplorer().CommandBars.Cast<CommandBar>().First().Controls.Cast<object>().OfType<CommandBarComboBox>().First(b => b.Tag == boxArgs[0]);
+                    box.EnterText(boxArgs.Length > 1 ? boxArgs[1] : string.Empty);
+                    Console.WriteLine(boxArgs[0] + ": " + box.Text);
                     break;
                 case "send":
                     var sent = (Outlook.MailItem)host.Outlook.ActiveInspector().CurrentItem;
@@ -165,7 +175,7 @@ namespace OutlookHostExample
                     Print(method.Invoke(host.AddIn.AutomationObject, values));
                     break;
                 default:
-                    Console.WriteLine("commands: mail, new, select, open, close, signin, entitle, click, state, toolbar, reply, send, mark, pane, pin, embed, body, api, quit");
+                    Console.WriteLine("commands: mail, new, select, open, close, signin, clientid, entitle, click, state, toolbar, type, reply, send, mark, pane, pin, embed, body, api, quit");
                     break;
             }
         }

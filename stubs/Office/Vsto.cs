@@ -69,11 +69,8 @@ namespace Microsoft.Office.Tools
         public void BeginInit() { }   // nothing to defer: panes live in memory
         public void EndInit() { }
 
-        public void Dispose()
-        {
-            foreach (var pane in panes.ToList()) pane.Visible = false;
-            panes.Clear();
-        }
+        /// <summary>The panes go with their windows (no VisibleChanged).</summary>
+        public void Dispose() => panes.Clear();
 
         public IEnumerator<CustomTaskPane> GetEnumerator() => panes.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

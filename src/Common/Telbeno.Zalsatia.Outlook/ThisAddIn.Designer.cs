@@ -232,6 +232,7 @@ namespace Telbeno.Zalsatia.Outlook
             m_cmbSearch.Tag = m_toolBarComboSearchTag;
             m_cmbSearch.DropDownWidth = m_toolBarComboSearchDropDownWidth;
             m_toolBarComboSearchItems.ForEach(item => m_cmbSearch.AddItem(item, missing));
+            m_cmbSearch.Text = m_toolBarComboSearchItems.Count > 0 ? m_toolBarComboSearchItems[0] : string.Empty;
             m_cmbSearch.Change += SearchCombo_Changed;
             var txtSearch = (CommandBarComboBox)m_noahToolBar.Controls.Add(MsoControlType.msoControlEdit, missing, missing, missing, true);
             txtSearch.Tag = m_toolBarTextBoxSearchTag;

@@ -209,6 +209,13 @@ namespace Telbeno.Zalsatia.ClientProxy
             }
 
             Word.Document document = m_documentWindow.Document;
+            if (document.ProtectionType == Word.WdProtectionType.wdAllowOnlyReading)
+            {
+                // A received mail opens read-only: it is unprotected for the markup, as the add-in does to remove broken links.
+                object password = Type.Missing;
+                ((Word._Document)document).Unprotect(ref password);
+            }
+
             List<DTCitations> known = Context.Citations.Where(c => c.IsFound).ToList();
             if (includeEntities)
             {
