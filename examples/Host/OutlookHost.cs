@@ -143,6 +143,14 @@ namespace OutlookHostExample
             }
         }
 
+        /// <summary>Runs what the add-in queued on the UI thread's dispatcher, as Outlook's message loop does.</summary>
+        public void RunQueued()
+        {
+            var frame = new System.Windows.Threading.DispatcherFrame();
+            System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => frame.Continue = false));
+            System.Windows.Threading.Dispatcher.PushFrame(frame);
+        }
+
         /// <summary>Closes the add-in as Outlook does when it quits.</summary>
         public void Quit()
         {

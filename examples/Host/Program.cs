@@ -98,7 +98,7 @@ namespace OutlookHostExample
                     host.ClientId = rest;
                     Console.WriteLine("client id answer: " + rest);
                     break;
-                case "entitle": // entitle WordRake;DocTools (the client sends the user's entitlement)
+                case "entitle": // entitle WordRake;doctools (the client sends the user's entitlement)
                     ((Telbeno.Zalsatia.Common.IRibbon)host.Ribbon.Ribbon).UpdateEntitlement(rest);
                     Console.WriteLine("entitlement: " + rest);
                     break;
@@ -172,7 +172,11 @@ namespace OutlookHostExample
                         : p.ParameterType == typeof(int) ? 0
                         : p.ParameterType == typeof(System.Collections.Generic.Dictionary<string, string>) ? (apiArgs.Length > 1 ? apiArgs[1] : string.Empty).Split(',').Where(s => s.Contains("=")).ToDictionary(s => s.Split('=')[0], s => s.Split('=')[1])
                         : host.Outlook.ActiveInspector()?.WordEditor).ToArray(); // a Document: the open mail's
+                    var instrumentation = Telbeno.Zalsatia.Diagnostics.Instrumentation.Current;
+                    int logged = instrumentation.LogEntries.Count, errors = instrumentation.ErrorEntries.Count;
                     Print(method.Invoke(host.AddIn.AutomationObject, values));
+                    host.RunQueued();
+                    instrumentation.LogEntries.Skip(logged).Concat(instrumentation.ErrorEntries.Skip(errors)).ToList().ForEach(entry => Console.WriteLine("  instrumented: " + entry));
                     break;
                 default:
                     Console.WriteLine("commands: mail, new, select, open, close, signin, clientid, entitle, click, state, toolbar, type, reply, send, mark, pane, pin, embed, body, api, quit");

@@ -406,12 +406,15 @@ namespace Microsoft.Office.Interop.Word
         public void InsertFile(string FileName, ref object Range, ref object ConfirmConversions, ref object Link, ref object Attachment) =>
             InsertFile(FileName);
 
-        /// <summary>Puts the file's text (an HTML file's shown text, with its links) in place of the range, which then holds it.</summary>
+        /// <summary>
+        /// Puts the file's text (an HTML file's shown text, with its links, and its last paragraph mark) in place of the range,
+        /// which then holds it.
+        /// </summary>
         public void InsertFile(string FileName, object Range = null, object ConfirmConversions = null, object Link = null, object Attachment = null)
         {
             Document.CheckEditable();
             var links = new List<LinkSpan>();
-            var text = Document.ReadText(FileName, links);
+            var text = Document.ReadText(FileName, links) + (StandIn.IsHtmlFile(FileName) ? "\r\n" : string.Empty);
             var at = Start;
             Document.Replace(at, End, text, links);
             start = at;
