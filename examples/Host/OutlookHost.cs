@@ -143,6 +143,21 @@ namespace OutlookHostExample
             }
         }
 
+        /// <summary>Gets the add-in's task pane of the active window, null before it shows one.</summary>
+        public Telbeno.Zalsatia.Client.ResearchPaneControl Pane
+        {
+            get { return (Telbeno.Zalsatia.Client.ResearchPaneControl)AddIn.CustomTaskPanes.FirstOrDefault(p => p.Window == Context)?.Control; }
+        }
+
+        /// <summary>Selects item n (from 1) of the task pane's front tab and clicks Pin; returns the item.</summary>
+        public object Pin(int n)
+        {
+            var list = (ListBox)Pane.Controls.OfType<TabControl>().First().SelectedTab.Controls[0];
+            list.SelectedIndex = n - 1;
+            Pane.PinSelected();
+            return list.SelectedItem;
+        }
+
         /// <summary>Runs what the add-in queued on the UI thread's dispatcher, as Outlook's message loop does.</summary>
         public void RunQueued()
         {

@@ -151,14 +151,10 @@ namespace OutlookHostExample
 
                     break;
                 case "pin": // pin n: selects item n of the task pane's front tab and pins it to the open mail
-                    var paneControl = (Telbeno.Zalsatia.Client.ResearchPaneControl)host.AddIn.CustomTaskPanes.First(p => p.Window == host.Context).Control;
-                    var list = (System.Windows.Forms.ListBox)paneControl.Controls.OfType<System.Windows.Forms.TabControl>().First().SelectedTab.Controls[0];
-                    list.SelectedIndex = int.Parse(rest) - 1;
-                    paneControl.PinSelected();
-                    Console.WriteLine("pinned " + list.SelectedItem);
+                    Console.WriteLine("pinned " + host.Pin(int.Parse(rest)));
                     break;
                 case "embed": // embed: the task pane's "Embed this list as links" button
-                    ((Telbeno.Zalsatia.Client.ResearchPaneControl)host.AddIn.CustomTaskPanes.First(p => p.Window == host.Context).Control).EmbedPinnedItems();
+                    host.Pane.EmbedPinnedItems();
                     Console.WriteLine("embedded the pinned items");
                     break;
                 case "body": // body [n]: the open mail's body, or mail n's
