@@ -33,8 +33,10 @@ namespace OutlookAddInTests
             host.Outlook.ActiveExplorer().Select(withPdf);
             Assert.False((bool)host.State("btnSuggest")["getEnabled"]);
             Assert.True((bool)host.State("btnConvertAttachments")["getEnabled"]);
+            Assert.True((bool)host.State("btnMenuPdfConvert")["getVisible"]);
             host.Outlook.ActiveExplorer().Select(plain);
             Assert.False((bool)host.State("btnConvertAttachments")["getEnabled"]);
+            Assert.False((bool)host.State("btnMenuPdfConvert")["getVisible"]);
             host.Quit();
         }
     }

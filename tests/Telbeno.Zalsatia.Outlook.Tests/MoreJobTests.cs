@@ -50,19 +50,25 @@ namespace OutlookAddInTests
             Facade.SignOutFromLmo();
             Assert.False(api.IsDocumentToolEnabled());
             Facade.SignIn("alice");
-            var citations = api.GetCitations(new System.Collections.Generic.Dictionary<string, string> { { "1", "347 U.S. 483" } });
-            Assert.NotEmpty(citations);
+            const string Request = "<Request><Vol>347</Vol><Reporter>U.S.</Reporter><PinPage>483</PinPage></Request>";
+            Assert.Contains("name=\"Brown v. Board of Education\"", api.GetCitations(new System.Collections.Generic.Dictionary<string, string> { { Request, string.Empty } })[Request]);
+            var documents = api.GetCitedDocuments(new System.Collections.Generic.Dictionary<string, string> { { "410 U.S. 113", string.Empty }, { "1 X 1", string.Empty } });
+            Assert.Equal("http://127.0.0.1:8765/document?cite=410%20U.S.%20113", documents["410 U.S. 113"]);
+            Assert.Equal(string.Empty, documents["1 X 1"]);
             host.Quit();
         }
 
         [Fact]
-        public void Outlook2007GetsTheToolbarAndTheClientIdUpdatesItsButton()
+        public void Outlook2007ToolbarSetsTheClientIdAndSearches()
         {
-            var host = new OutlookHost("12.0.0.0");
-            var bar = host.Outlook.ActiveExplorer().CommandBars.Cast<Microsoft.Office.Core.CommandBar>().Single();
-            ((IRibbon)host.Ribbon.Ribbon).UpdateClientIdValue("Matter-12345678");
-            var captions = bar.Controls.Cast<object>().OfType<Microsoft.Office.Core.CommandBarButton>().Select(b => b.Caption).ToList();
-            Assert.Contains("Matter-123... ", captions);
+            var host = new OutlookHost("12.0.0.0") { SignInUser = "alice", ClientId = "Matter-12345678" };
+            var controls = host.Outlook.ActiveExplorer().CommandBars.Cast<Microsoft.Office.Core.CommandBar>().Single().Controls.Cast<object>().ToList();
+            var clientId = controls.OfType<Microsoft.Office.Core.CommandBarButton>().First(b => b.Caption == "Client ID");
+            clientId.Execute();
+            Assert.Equal("Matter-123... ", clientId.Caption);
+            host.Outlook.ActiveExplorer().Select(host.Outlook.AddMail("Brief", "See below."));
+            controls.OfType<Microsoft.Office.Core.CommandBarComboBox>().First(b => b.Tag == "TelbenoTextSearch").EnterText("separate schools");
+            Assert.Equal("[Positive] Brown v. Board of Education, 347 U.S. 483", host.Pane.GetItems("Search").Single().ToString());
             host.Quit();
         }
     }

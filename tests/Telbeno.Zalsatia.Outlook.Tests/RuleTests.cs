@@ -1,0 +1,99 @@
+using System.IO;
+using System.Linq;
+using OutlookHostExample;
+using Telbeno.Zalsatia.Client;
+using Telbeno.Zalsatia.Common;
+using Xunit;
+using Outlook = Microsoft.Office.Interop.Outlook;
+using Word = Microsoft.Office.Interop.Word;
+
+namespace OutlookAddInTests
+{
+    /// <summary>The rules and error paths the jobs rest on: sign-in, entitlement, missing input, read-only mails, the service.</summary>
+    public class RuleTests
+    {
+        [Fact]
+        public void DocumentToolStopsWhenTheSignInIsCancelled()
+        {
+            var host = new OutlookHost();
+            Facade.SignOutFromLmo();
+            var mail = DocumentToolTests.Write(host, "Please review 347 U.S. 483.");
+            host.Click("btnShepardize", true);
+            Assert.Equal("Please review 347 U.S. 483.", mail.Body);
+            Assert.Equal(new[] { "[dialog SessionSignInForm] Sign In: User ID: Password:" }, host.Messages);
+            host.Quit();
+        }
+
+        [Fact]
+        public void JobsWithoutTheirInputWarnAndChangeNothing()
+        {
+            var host = new OutlookHost { SignInUser = "alice" };
+            var mail = DocumentToolTests.Write(host, string.Empty);
+            host.Click("btnShowCitedCases", true);
+            host.Click("btnPinnedItems", true);
+            host.Click("btnSuggest");
+            Assert.Equal(string.Empty, mail.Body);
+            Assert.Contains("[message] The current document does not contain any text.", host.Messages);
+            Assert.Contains("[message] There are no pinned items for this message.", host.Messages);
+            Assert.Contains(host.Messages, m => m.EndsWith("Please select text in the document before clicking the Suggest button."));
+            host.Quit();
+        }
+
+        [Fact]
+        public void ReceivedMailIsUnprotectedForTheAnalysis()
+        {
+            var host = new OutlookHost { SignInUser = "alice" };
+            ((IRibbon)host.Ribbon.Ribbon).UpdateEntitlement("doctools");
+            host.Outlook.OpenInspector(host.Outlook.AddMail("Brief", "Please review 347 U.S. 483."));
+            var document = (Word.Document)host.Outlook.ActiveInspector().WordEditor;
+            Assert.Equal(Word.WdProtectionType.wdAllowOnlyReading, document.ProtectionType);
+            host.Click("btnAnalyze", true);
+            Assert.Equal(1, document.Hyperlinks.Count);
+            host.Quit();
+        }
+
+        [Fact]
+        public void UnreachableResearchServiceIsReportedAndLeavesTheMail()
+        {
+            var host = new OutlookHost { SignInUser = "alice" };
+            var mail = DocumentToolTests.Write(host, "Please review 347 U.S. 483.");
+            string settings = Path.Combine(host.UserFolder, "TelbenoConfiguration.xml");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("127.0.0.1:8765", "127.0.0.1:9"));
+            host.Click("btnShepardize", true);
+            Assert.Equal("Please review 347 U.S. 483.", mail.Body);
+            Assert.Contains("[message] Error occurred while running the background analysis.", host.Messages);
+            host.Quit();
+        }
+
+        [Fact]
+        public void RejectingTheLastSuggestionKeepsTheTextAndReleasesTheRake()
+        {
+            var host = new OutlookHost { SignInUser = "alice" };
+            var mail = DocumentToolTests.Write(host, "We met in order to decide.");
+            host.Click("btnwordRake", true);
+            Assert.True((bool)host.State("btnwordRake")["getPressed"]);
+            host.Click("btnRejectNext");
+            Assert.False((bool)host.State("btnwordRake")["getPressed"]);
+            Assert.False((bool)host.State("sbAccept")["getEnabled"]);
+            Assert.Equal("We met in order to decide.", mail.Body);
+            host.Quit();
+        }
+
+        [Fact]
+        public void EntitlementDecidesWordRakeAndTheDocumentTools()
+        {
+            var host = new OutlookHost { SignInUser = "alice" };
+            var api = (ILmoAPI)host.AddIn.AutomationObject;
+            DocumentToolTests.Write(host, "We met.");
+            ((IRibbon)host.Ribbon.Ribbon).UpdateEntitlement("doctools");
+            Assert.False((bool)host.State("grpWordRake")["getVisible"]);
+            Assert.True((bool)host.State("grpDocTools")["getVisible"]);
+            Assert.True(api.IsDocumentToolEnabled());
+            ((IRibbon)host.Ribbon.Ribbon).UpdateEntitlement("WordRake");
+            Assert.True((bool)host.State("grpWordRake")["getVisible"]);
+            Assert.False((bool)host.State("grpDocTools")["getVisible"]);
+            Assert.False(api.IsDocumentToolEnabled());
+            host.Quit();
+        }
+    }
+}
