@@ -21,6 +21,7 @@ namespace OutlookHostExample
     public sealed class OutlookHost : IServiceProvider
     {
         private readonly Timer m_messageBoxAnswerer = new Timer { Interval = 50 };
+        private readonly XDocument m_ribbonDocument;
 
         /// <summary>Starts Outlook of the given version with a prepared user folder, and loads the add-in.</summary>
         public OutlookHost(string version = "16.0.0.0", string userFolder = null)
@@ -48,6 +49,7 @@ namespace OutlookHostExample
             AddIn.Load();
             Ribbon = new RibbonHost(AddIn.RibbonExtensibility);
             RibbonXml = Ribbon.Load("Microsoft.Outlook.Explorer");
+            m_ribbonDocument = XDocument.Parse(RibbonXml);
         }
 
         /// <summary>Gets the stand-in Outlook.</summary>
@@ -92,7 +94,7 @@ namespace OutlookHostExample
         /// <summary>Finds a control of the ribbon XML (ribbon or context menus) by its id.</summary>
         public XElement Control(string id)
         {
-            return XDocument.Parse(RibbonXml).Descendants().FirstOrDefault(e => (string)e.Attribute("id") == id)
+            return m_ribbonDocument.Descendants().FirstOrDefault(e => (string)e.Attribute("id") == id)
                 ?? throw new ArgumentException("No control '" + id + "' in the ribbon XML.");
         }
 
@@ -134,7 +136,7 @@ namespace OutlookHostExample
         /// <summary>Shows the ribbon (not the context menus) of a window as Office does: calls the get* callbacks of its controls.</summary>
         public void ShowRibbon(object context)
         {
-            foreach (var control in XDocument.Parse(RibbonXml).Descendants().Where(e => e.Attribute("id") != null && !e.Ancestors().Any(a => a.Name.LocalName == "contextMenus")))
+            foreach (var control in m_ribbonDocument.Descendants().Where(e => e.Attribute("id") != null && !e.Ancestors().Any(a => a.Name.LocalName == "contextMenus")))
             {
                 foreach (var getter in control.Attributes().Where(a => a.Name.LocalName.StartsWith("get", StringComparison.Ordinal)))
                 {
@@ -156,14 +158,6 @@ namespace OutlookHostExample
             list.SelectedIndex = n - 1;
             Pane.PinSelected();
             return list.SelectedItem;
-        }
-
-        /// <summary>Runs what the add-in queued on the UI thread's dispatcher, as Outlook's message loop does.</summary>
-        public void RunQueued()
-        {
-            var frame = new System.Windows.Threading.DispatcherFrame();
-            System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => frame.Continue = false));
-            System.Windows.Threading.Dispatcher.PushFrame(frame);
         }
 
         /// <summary>Closes the add-in as Outlook does when it quits.</summary>

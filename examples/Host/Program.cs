@@ -63,6 +63,7 @@ namespace OutlookHostExample
         {
             var inbox = host.Outlook.GetNamespace("MAPI").GetDefaultFolder(Outlook.OlDefaultFolders.olFolderInbox);
             Func<string, Outlook.MailItem> mail = n => (Outlook.MailItem)inbox.Items[int.Parse(n)];
+            Func<System.Collections.Generic.IEnumerable<object>> toolbar = () => host.Outlook.ActiveExplorer().CommandBars.Cast<CommandBar>().First().Controls.Cast<object>();
             switch (command)
             {
                 case "mail": // mail subject | body | attachment;attachment
@@ -114,8 +115,7 @@ namespace OutlookHostExample
 
                     break;
                 case "toolbar": // toolbar Caption (Outlook 2007)
-                    var bar = host.Outlook.ActiveExplorer().CommandBars.Cast<CommandBar>().First();
-                    var button = bar.Controls.Cast<object>().OfType<CommandBarButton>().First(b => b.Caption == rest);
+                    var button = toolbar().OfType<CommandBarButton>().First(b => b.Caption == rest);
                     button.Execute();
                     Console.WriteLine("clicked " + rest + "; state " + button.State + "; caption " + button.Caption);
                     break;
@@ -126,7 +126,7 @@ namespace OutlookHostExample
                     break;
                 case "type": // type Tag text: types (edit box) or picks (drop-down) the text in the Outlook 2007 toolbar box of that tag
                     var boxArgs = rest.Split(new[] { ' ' }, 2);
-                    var box = host.Outlook.ActiveExplorer().CommandBars.Cast<CommandBar>().First().Controls.Cast<object>().OfType<CommandBarComboBox>().First(b => b.Tag == boxArgs[0]);
+                    var box = toolbar().OfType<CommandBarComboBox>().First(b => b.Tag == boxArgs[0]);
                     box.EnterText(boxArgs.Length > 1 ? boxArgs[1] : string.Empty);
                     Console.WriteLine(boxArgs[0] + ": " + box.Text);
                     break;
@@ -171,7 +171,7 @@ namespace OutlookHostExample
                     var instrumentation = Telbeno.Zalsatia.Diagnostics.Instrumentation.Current;
                     int logged = instrumentation.LogEntries.Count, errors = instrumentation.ErrorEntries.Count;
                     Print(method.Invoke(host.AddIn.AutomationObject, values));
-                    host.RunQueued();
+                    Telbeno.Zalsatia.Ribbon.UIThreadSynchronization.RunQueued(); // Outlook's message loop runs what the add-in queued
                     instrumentation.LogEntries.Skip(logged).Concat(instrumentation.ErrorEntries.Skip(errors)).ToList().ForEach(entry => Console.WriteLine("  instrumented: " + entry));
                     break;
                 default:

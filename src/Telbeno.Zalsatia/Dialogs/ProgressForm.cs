@@ -1,8 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Windows.Forms;
-using System.Windows.Threading;
 using Telbeno.Zalsatia.Ribbon;
 using Telbeno.Zalsatia.Helper.ViewModels;
 
@@ -89,13 +87,7 @@ namespace Telbeno.Zalsatia.Dialogs
             }
 
             m_workRun = true;
-            Dispatcher dispatcher = Dispatcher.FromThread(Thread.CurrentThread);
-            if (dispatcher != null)
-            {
-                var frame = new DispatcherFrame();
-                dispatcher.BeginInvoke(DispatcherPriority.Background, new DispatcherOperationCallback(f => { ((DispatcherFrame)f).Continue = false; return null; }), frame);
-                Dispatcher.PushFrame(frame);
-            }
+            UIThreadSynchronization.RunQueued();
         }
 
         /// <summary>
