@@ -317,10 +317,10 @@ namespace Telbeno.Zalsatia.Outlook
                                 }
                                 if (allAttachments != null && Marshal.IsComObject(allAttachments))
                                 {
-                                    if (allAttachments != null && Marshal.IsComObject(allAttachments)) Marshal.ReleaseComObject(allAttachments);
+                                    Marshal.ReleaseComObject(allAttachments);
                                 }
 
-                                if (emailItem != null && Marshal.IsComObject(emailItem))
+                                if (emailItem != null)
                                 {
                                     if (emailItem != null && Marshal.IsComObject(emailItem)) Marshal.ReleaseComObject(emailItem);
                                 }

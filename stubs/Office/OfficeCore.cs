@@ -104,7 +104,7 @@ namespace Microsoft.Office.Core
 
     public enum MsoControlType { msoControlButton = 1, msoControlEdit = 2, msoControlDropdown = 3 }
     public enum MsoButtonState { msoButtonUp = 0, msoButtonDown = -1 }
-    public enum MsoBarPosition { msoBarLeft = 0, msoBarTop = 1, msoBarRight = 2, msoBarBottom = 3, msoBarFloating = 4 }
+    public enum MsoBarPosition { msoBarTop = 1 }
     public enum MsoFillType { msoFillSolid = 1, msoFillBackground = 5 }
 
     public delegate void _CommandBarButtonEvents_ClickEventHandler(CommandBarButton Ctrl, ref bool CancelDefault);
@@ -114,8 +114,6 @@ namespace Microsoft.Office.Core
     public class CommandBars : IEnumerable
     {
         private readonly List<CommandBar> bars = new List<CommandBar>();
-
-        public int Count => bars.Count;
 
         /// <summary>The bar with this name (or 1-based index); null when there is none.</summary>
         public CommandBar this[object Index] => Index is string name
@@ -137,8 +135,6 @@ namespace Microsoft.Office.Core
 
         public IEnumerator GetEnumerator() => bars.ToList().GetEnumerator();
 
-        internal CommandBarControl Focused { get; set; }
-
         internal void Remove(CommandBar bar) => bars.Remove(bar);
     }
 
@@ -159,8 +155,6 @@ namespace Microsoft.Office.Core
         public bool Visible { get; set; }
         public CommandBarControls Controls { get; }
 
-        internal CommandBars Bars => parent;
-
         /// <summary>The first control matching every criterion given; Visible true: visible controls only.</summary>
         public CommandBarControl FindControl(object Type = null, object Id = null, object Tag = null, object Visible = null, object Recursive = null) =>
             Controls.Cast<CommandBarControl>().FirstOrDefault(c =>
@@ -179,11 +173,6 @@ namespace Microsoft.Office.Core
         private readonly List<CommandBarControl> list = new List<CommandBarControl>();
 
         internal CommandBarControls(CommandBar parent) { this.parent = parent; }
-
-        public int Count => list.Count;
-        public CommandBarControl this[object Index] => Index is string caption
-            ? list.FirstOrDefault(c => c.Caption == caption)
-            : list[Convert.ToInt32(Index) - 1];
 
         /// <summary>A button (msoControlButton) or a combo box (msoControlEdit, msoControlDropdown), before the 1-based Before or last.</summary>
         public CommandBarControl Add(object Type = null, object Id = null, object Parameter = null, object Before = null, object Temporary = null)
@@ -219,10 +208,8 @@ namespace Microsoft.Office.Core
         public bool Enabled { get; set; } = true;
         public int Width { get; set; }
 
-        /// <summary>Host side: whether this control got the focus last (SetFocus).</summary>
-        public bool HasFocus => Parent.Bars.Focused == this;
-
-        public void SetFocus() => Parent.Bars.Focused = this;
+        /// <summary>The stand-in has no keyboard focus to give.</summary>
+        public void SetFocus() { }
 
         /// <summary>Does what a click does; a disabled control cannot be run.</summary>
         public abstract void Execute();
@@ -235,14 +222,7 @@ namespace Microsoft.Office.Core
 
     public interface _CommandBarButton
     {
-        string Caption { get; set; }
-        string Tag { get; set; }
-        string TooltipText { get; set; }
-        bool Visible { get; set; }
-        bool Enabled { get; set; }
         MsoButtonState State { get; set; }
-        void SetFocus();
-        void Execute();
     }
 
     public class CommandBarButton : CommandBarControl, _CommandBarButton
@@ -264,12 +244,7 @@ namespace Microsoft.Office.Core
 
     public interface _CommandBarComboBox
     {
-        string Caption { get; set; }
-        string Tag { get; set; }
-        bool Visible { get; set; }
-        bool Enabled { get; set; }
         string Text { get; set; }
-        void AddItem(string Text, object Index = null);
     }
 
     /// <summary>A drop-down or edit box of a bar; its list is 1-based.</summary>

@@ -21,7 +21,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public interface ApplicationEvents_11_Event
     {
-        event ApplicationEvents_11_ItemSendEventHandler ItemSend;
         event ApplicationEvents_11_QuitEventHandler Quit;
     }
 
@@ -192,11 +191,10 @@ namespace Microsoft.Office.Interop.Outlook
     }
 
     /// <summary>The items of a folder, 1-based.</summary>
-    public class Items : IEnumerable
+    public class Items
     {
         internal readonly List<object> List = new List<object>();
         public int Count => List.Count;
         public dynamic this[object Index] => List[Convert.ToInt32(Index) - 1];
-        public IEnumerator GetEnumerator() => List.ToList().GetEnumerator();
     }
 }

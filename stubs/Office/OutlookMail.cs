@@ -18,35 +18,20 @@ namespace Microsoft.Office.Interop.Outlook
     {
         event ItemEvents_10_SendEventHandler Send;
         event ItemEvents_10_CloseEventHandler Close;
-        event ItemEvents_10_AttachmentAddEventHandler AttachmentAdd;
     }
 
     public interface _MailItem
     {
         Application Application { get; }
-        string Subject { get; set; }
-        string Body { get; set; }
-        string HTMLBody { get; set; }
         OlBodyFormat BodyFormat { get; set; }
-        Attachments Attachments { get; }
         PropertyAccessor PropertyAccessor { get; }
-        string EntryID { get; }
-        string ConversationIndex { get; }
-        bool Sent { get; }
         Inspector GetInspector { get; }
         void Display(object Modal = null);
-        void Send();
-        void Save();
-        void Close(OlInspectorClose SaveMode);
-        MailItem Reply();
-        MailItem Forward();
     }
 
     public class MailItem : _MailItem, ItemEvents_10_Event
     {
         private readonly Word.Document content;   // the body: text and links, what the inspector's WordEditor edits
-        private string html;                      // the HTML as set, good while the content is at htmlVersion
-        private int htmlVersion;
         private Inspector inspector;
         private ItemEvents_10_SendEventHandler sendHandlers;
         private ItemEvents_10_CloseEventHandler closeHandlers;
@@ -82,21 +67,6 @@ namespace Microsoft.Office.Interop.Outlook
         {
             get => content.Content.Text;
             set => content.Replace(0, content.Text.Length, value);   // Outlook's object model writes past Word's protection
-        }
-
-        /// <summary>The body as HTML: as set while the body is unchanged, else made from its text and links.</summary>
-        public string HTMLBody
-        {
-            get => html != null && htmlVersion == content.Version ? html : content.Html;
-            set
-            {
-                var links = new System.Collections.Generic.List<LinkSpan>();
-                var text = StandIn.HtmlToText(value, links);
-                content.Replace(0, content.Text.Length, text, links);
-                html = value;
-                htmlVersion = content.Version;
-                BodyFormat = OlBodyFormat.olFormatHTML;
-            }
         }
 
         public Inspector GetInspector => inspector ?? (inspector = new Inspector(this));
@@ -146,9 +116,7 @@ namespace Microsoft.Office.Interop.Outlook
             inspector?.CloseWindow();
         }
 
-        public MailItem Reply() => Derive("RE: ", false);
-
-        public MailItem Forward() => Derive("FW: ", true);
+        public MailItem Reply() => Derive("RE: ");
 
         internal bool HasEditor => Application.EditorWord.Documents.Cast<Word.Document>().Contains(content);
 
@@ -172,7 +140,7 @@ namespace Microsoft.Office.Interop.Outlook
 
         internal void RaiseAttachmentAdd(Attachment attachment) => AttachmentAdd?.Invoke(attachment);
 
-        private MailItem Derive(string prefix, bool withAttachments)
+        private MailItem Derive(string prefix)
         {
             // a reply's conversation index is its parent's plus five bytes (ten hex digits)
             var child = new MailItem(Application, ConversationIndex + (DateTime.UtcNow.Ticks & 0xFFFFFFFFFF).ToString("X10"))
@@ -181,8 +149,6 @@ namespace Microsoft.Office.Interop.Outlook
                 BodyFormat = BodyFormat,
                 Body = "\r\n\r\n-----Original Message-----\r\n" + Body,
             };
-            if (withAttachments)
-                foreach (Attachment a in Attachments) child.Attachments.Add(a.Content, a.FileName);
             return child;
         }
 
@@ -215,8 +181,6 @@ namespace Microsoft.Office.Interop.Outlook
             if (StandIn.Given(DisplayName)) attachment.DisplayName = (string)DisplayName;
             return attachment;
         }
-
-        public void Remove(int Index) => list.RemoveAt(Index - 1);
 
         public IEnumerator GetEnumerator() => list.ToList().GetEnumerator();
 
@@ -275,29 +239,14 @@ namespace Microsoft.Office.Interop.Outlook
 
     }
 
-    public enum OlUserPropertyType { olText = 1 }
-
-    /// <summary>The custom properties of an item, 1-based.</summary>
-    public class UserProperties : IEnumerable
+    /// <summary>The custom properties of an item (the add-in only finds and deletes them).</summary>
+    public class UserProperties
     {
         private readonly List<UserProperty> list = new List<UserProperty>();
-
-        public int Count => list.Count;
-
-        public UserProperty Add(string Name, OlUserPropertyType Type, object AddToFolderFields = null, object DisplayFormat = null)
-        {
-            var property = Find(Name);
-            if (property != null) return property;
-            property = new UserProperty(this, Name, Type);
-            list.Add(property);
-            return property;
-        }
 
         /// <summary>The property of that name, or null.</summary>
         public UserProperty Find(string Name, object Custom = null) =>
             list.FirstOrDefault(p => string.Equals(p.Name, Name, StringComparison.OrdinalIgnoreCase));
-
-        public IEnumerator GetEnumerator() => list.ToList().GetEnumerator();
 
         internal void Remove(UserProperty property) => list.Remove(property);
     }
@@ -306,16 +255,13 @@ namespace Microsoft.Office.Interop.Outlook
     {
         private readonly UserProperties owner;
 
-        internal UserProperty(UserProperties owner, string name, OlUserPropertyType type)
+        internal UserProperty(UserProperties owner, string name)
         {
             this.owner = owner;
             Name = name;
-            Type = type;
         }
 
         public string Name { get; }
-        public OlUserPropertyType Type { get; }
-        public dynamic Value { get; set; }
 
         public void Delete() => owner.Remove(this);
     }

@@ -11,21 +11,11 @@ namespace Microsoft.Office.Interop.Outlook
     public delegate void ExplorersEvents_NewExplorerEventHandler(Explorer Explorer);
     public delegate void InspectorsEvents_NewInspectorEventHandler(Inspector Inspector);
 
-    public delegate void ExplorerEvents_10_ActivateEventHandler();
-    public delegate void ExplorerEvents_10_CloseEventHandler();
     public delegate void ExplorerEvents_10_SelectionChangeEventHandler();
     public delegate void ExplorerEvents_10_FolderSwitchEventHandler();
 
     public delegate void InspectorEvents_10_ActivateEventHandler();
     public delegate void InspectorEvents_10_CloseEventHandler();
-
-    public interface ExplorerEvents_10_Event
-    {
-        event ExplorerEvents_10_ActivateEventHandler Activate;
-        event ExplorerEvents_10_CloseEventHandler Close;
-        event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
-        event ExplorerEvents_10_FolderSwitchEventHandler FolderSwitch;
-    }
 
     public interface InspectorEvents_10_Event
     {
@@ -46,21 +36,12 @@ namespace Microsoft.Office.Interop.Outlook
     public interface _Explorer
     {
         Application Application { get; }
-        MAPIFolder CurrentFolder { get; set; }
-        dynamic CurrentView { get; set; }
-        Selection Selection { get; }
-        CommandBars CommandBars { get; }
-        void Activate();
-        void Close();
-        void Display();
     }
 
-    public class Explorer : Window, _Explorer, ExplorerEvents_10_Event
+    public class Explorer : Window, _Explorer
     {
         private MAPIFolder currentFolder;
         private object[] selected = new object[0];
-        private ExplorerEvents_10_ActivateEventHandler activateHandlers;
-        private ExplorerEvents_10_CloseEventHandler closeHandlers;
 
         internal Explorer(Application application, MAPIFolder folder) : base(application)
         {
@@ -87,18 +68,6 @@ namespace Microsoft.Office.Interop.Outlook
         public Selection Selection => new Selection(selected);
         public CommandBars CommandBars { get; }
 
-        event ExplorerEvents_10_ActivateEventHandler ExplorerEvents_10_Event.Activate
-        {
-            add { activateHandlers += value; }
-            remove { activateHandlers -= value; }
-        }
-
-        event ExplorerEvents_10_CloseEventHandler ExplorerEvents_10_Event.Close
-        {
-            add { closeHandlers += value; }
-            remove { closeHandlers -= value; }
-        }
-
         public event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
         public event ExplorerEvents_10_FolderSwitchEventHandler FolderSwitch;
 
@@ -115,7 +84,6 @@ namespace Microsoft.Office.Interop.Outlook
         {
             if (!Application.Explorers.Remove(this)) return;
             IsOpen = false;
-            closeHandlers?.Invoke();
             Application.WindowClosed(this);
         }
 
@@ -126,7 +94,7 @@ namespace Microsoft.Office.Interop.Outlook
             SelectionChange?.Invoke();
         }
 
-        internal override void RaiseActivate() => activateHandlers?.Invoke();
+        internal override void RaiseActivate() { }
     }
 
     public class Explorers : IEnumerable
@@ -137,9 +105,6 @@ namespace Microsoft.Office.Interop.Outlook
         internal Explorers(Application application) { this.application = application; }
 
         public event ExplorersEvents_NewExplorerEventHandler NewExplorer;
-
-        public int Count => list.Count;
-        public Explorer this[object Index] => list[Convert.ToInt32(Index) - 1];
 
         /// <summary>Opens a new explorer on the folder (shown by Display or Activate).</summary>
         public Explorer Add(object Folder)
@@ -229,7 +194,7 @@ namespace Microsoft.Office.Interop.Outlook
         }
     }
 
-    /// <summary>The open inspectors, 1-based.</summary>
+    /// <summary>The open inspectors.</summary>
     public class Inspectors : IEnumerable
     {
         private readonly Application application;
@@ -238,9 +203,6 @@ namespace Microsoft.Office.Interop.Outlook
         internal Inspectors(Application application) { this.application = application; }
 
         public event InspectorsEvents_NewInspectorEventHandler NewInspector;
-
-        public int Count => list.Count;
-        public Inspector this[object Index] => list[Convert.ToInt32(Index) - 1];
 
         public IEnumerator GetEnumerator() => list.ToList().GetEnumerator();
 
@@ -271,7 +233,7 @@ namespace Microsoft.Office.Interop.Outlook
     }
 
     /// <summary>The attachments selected in the reading pane or an inspector, 1-based.</summary>
-    public class AttachmentSelection : IEnumerable
+    public class AttachmentSelection
     {
         private readonly Attachment[] items;
 
@@ -282,7 +244,6 @@ namespace Microsoft.Office.Interop.Outlook
         public Application Application => items.Length == 0 ? null : ((MailItem)items[0].Parent).Application;
         public int Count => items.Length;
         public Attachment this[object Index] => items[Convert.ToInt32(Index) - 1];
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
     public class TableView

@@ -3,9 +3,5 @@
 namespace stdole
 {
     /// <summary>An OLE picture (the add-in imports stdole but calls nothing on it).</summary>
-    public interface IPictureDisp
-    {
-        int Width { get; }
-        int Height { get; }
-    }
+    public interface IPictureDisp { }
 }

@@ -52,19 +52,14 @@ namespace Microsoft.Office.Tools
 
         public CustomTaskPaneCollection(Func<object> activeWindow) { this.activeWindow = activeWindow; }
 
-        public int Count => panes.Count;
-        public CustomTaskPane this[int index] => panes[index];
-
         public CustomTaskPane Add(UserControl control, string title) => Add(control, title, activeWindow?.Invoke());
 
         public CustomTaskPane Add(UserControl control, string title, object window)
         {
-            var pane = new CustomTaskPane(this, control ?? throw new ArgumentNullException(nameof(control)), title, window);
+            var pane = new CustomTaskPane(control ?? throw new ArgumentNullException(nameof(control)), title, window);
             panes.Add(pane);
             return pane;
         }
-
-        public bool Remove(CustomTaskPane customTaskPane) => panes.Remove(customTaskPane);
 
         public void BeginInit() { }   // nothing to defer: panes live in memory
         public void EndInit() { }
@@ -78,12 +73,10 @@ namespace Microsoft.Office.Tools
 
     public class CustomTaskPane
     {
-        private readonly CustomTaskPaneCollection owner;
         private bool visible;
 
-        internal CustomTaskPane(CustomTaskPaneCollection owner, UserControl control, string title, object window)
+        internal CustomTaskPane(UserControl control, string title, object window)
         {
-            this.owner = owner;
             Control = control;
             Title = title;
             Window = window;
@@ -106,19 +99,13 @@ namespace Microsoft.Office.Tools
         }
 
         public event EventHandler VisibleChanged;
-
-        /// <summary>Takes the pane out of the add-in's panes.</summary>
-        public void Dispose() => owner.Remove(this);
     }
 }
 
 namespace Microsoft.Office.Tools.Word
 {
     /// <summary>VSTO's view of a Word document.</summary>
-    public interface Document
-    {
-        Microsoft.Office.Interop.Word.Document InnerObject { get; }
-    }
+    public interface Document { }
 }
 
 namespace Microsoft.Office.Tools.Ribbon

@@ -14,9 +14,9 @@ namespace Microsoft.Office.Interop.Word
     public enum WdSaveFormat { wdFormatHTML = 8, wdFormatDocumentDefault = 16 }
     public enum WdSaveOptions { wdDoNotSaveChanges = 0, wdSaveChanges = -1 }
     public enum WdAlertLevel { wdAlertsNone = 0, wdAlertsAll = -1 }
-    public enum WdColor { wdColorAutomatic = -16777216, wdColorBlack = 0 }
-    public enum WdParagraphAlignment { wdAlignParagraphLeft = 0, wdAlignParagraphCenter = 1, wdAlignParagraphRight = 2, wdAlignParagraphJustify = 3 }
-    public enum WdHorizontalLineAlignment { wdHorizontalLineAlignLeft = 0, wdHorizontalLineAlignCenter = 1, wdHorizontalLineAlignRight = 2 }
+    public enum WdColor { wdColorAutomatic = -16777216 }
+    public enum WdParagraphAlignment { wdAlignParagraphLeft = 0 }
+    public enum WdHorizontalLineAlignment { wdHorizontalLineAlignCenter = 1 }
     public enum WdCollapseDirection { wdCollapseEnd = 0, wdCollapseStart = 1 }
     public enum WdProtectionType { wdNoProtection = -1, wdAllowOnlyReading = 3 }
 
@@ -46,18 +46,8 @@ namespace Microsoft.Office.Interop.Word
         public event ApplicationEvents4_WindowSelectionChangeEventHandler WindowSelectionChange;
         public WdAlertLevel DisplayAlerts { get; set; }
 
-        public Document ActiveDocument => active ?? throw new COMException("This command is not available because no document is open.");
-
         /// <summary>The selection in the active document's window, or null when no document is open.</summary>
         public Selection Selection => active?.ActiveWindow.Selection;
-
-        public void Quit(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument) =>
-            Quit(SaveChanges, OriginalFormat, RouteDocument);
-
-        public void Quit(object SaveChanges = null, object OriginalFormat = null, object RouteDocument = null)
-        {
-            foreach (var document in Documents.Cast<Document>().ToList()) document.Close(SaveChanges);
-        }
 
         internal string NextName() => "Document" + (++created);
 
@@ -76,19 +66,13 @@ namespace Microsoft.Office.Interop.Word
         internal void CloseEditor(Document document) => Documents.Remove(document);
     }
 
-    /// <summary>The open documents, 1-based.</summary>
+    /// <summary>The open documents.</summary>
     public class Documents : IEnumerable
     {
         private readonly Application application;
         private readonly List<Document> list = new List<Document>();
 
         internal Documents(Application application) { this.application = application; }
-
-        public int Count => list.Count;
-
-        public Document this[object Index] => Index is string name
-            ? list.FirstOrDefault(d => d.Name == name || d.FullName == name) ?? throw new COMException("The requested member of the collection does not exist.")
-            : list[Convert.ToInt32(Index) - 1];
 
         public IEnumerator GetEnumerator() => list.ToList().GetEnumerator();
 
@@ -149,9 +133,7 @@ namespace Microsoft.Office.Interop.Word
     {
         Range Content { get; }
         Range Range(ref object Start, ref object End);
-        Range Range(object Start = null, object End = null);
         void Unprotect(ref object Password);
-        void Unprotect(object Password = null);
     }
 
     public class Document : _Document
@@ -392,17 +374,6 @@ namespace Microsoft.Office.Interop.Word
             end = at + (Text ?? string.Empty).Length;
         }
 
-        /// <summary>Inserts before the range; the range grows to hold the text.</summary>
-        public void InsertBefore(string Text)
-        {
-            Document.CheckEditable();
-            var at = Start;
-            var length = End - at;
-            Document.Replace(at, at, Text);
-            start = at;
-            end = at + (Text ?? string.Empty).Length + length;
-        }
-
         public void InsertFile(string FileName, ref object Range, ref object ConfirmConversions, ref object Link, ref object Attachment) =>
             InsertFile(FileName);
 
@@ -492,8 +463,8 @@ namespace Microsoft.Office.Interop.Word
         public WdParagraphAlignment Alignment { get; set; }
     }
 
-    /// <summary>The inline shapes within a range, 1-based. Each one takes one character ('/') of the text.</summary>
-    public class InlineShapes : IEnumerable
+    /// <summary>The inline shapes within a range. Each one takes one character ('/') of the text.</summary>
+    public class InlineShapes
     {
         private readonly Range range;
 
@@ -503,8 +474,6 @@ namespace Microsoft.Office.Interop.Word
             range.Document.Shapes.Where(s => s.Position >= range.Start && s.Position < range.End).OrderBy(s => s.Position).ToList();
 
         public int Count => Within.Count;
-        public InlineShape this[int Index] => Within[Index - 1];
-        public IEnumerator GetEnumerator() => Within.GetEnumerator();
 
         public InlineShape AddPicture(string FileName, ref object LinkToFile, ref object SaveWithDocument, ref object Range) =>
             AddPicture(FileName, LinkToFile, SaveWithDocument, Range);
@@ -572,15 +541,13 @@ namespace Microsoft.Office.Interop.Word
         public WdHorizontalLineAlignment Alignment { get; set; }
     }
 
-    /// <summary>The hyperlinks of a document, 1-based, in text order.</summary>
+    /// <summary>The hyperlinks of a document, in text order.</summary>
     public class Hyperlinks : IEnumerable
     {
         private readonly Document document;
 
         internal Hyperlinks(Document document) { this.document = document; }
 
-        public int Count => document.Links.Count;
-        public Hyperlink this[object Index] => document.Links[Convert.ToInt32(Index) - 1];
         public IEnumerator GetEnumerator() => document.Links.ToList().GetEnumerator();
 
         public Hyperlink Add(object Anchor, ref object Address, ref object SubAddress, ref object ScreenTip, ref object TextToDisplay, ref object Target) =>
@@ -612,7 +579,6 @@ namespace Microsoft.Office.Interop.Word
         internal int End { get; set; }
 
         public string Address { get; set; }
-        public Range Range => new Range(document, Start, End);
 
         /// <summary>Removes the link; its text stays.</summary>
         public void Delete()

@@ -5,30 +5,19 @@ namespace System.Windows
     /// <summary>The buttons of a message box.</summary>
     public enum MessageBoxButton
     {
-        OK = 0,
         OKCancel = 1,
-        YesNoCancel = 3,
-        YesNo = 4,
     }
 
     /// <summary>The icon of a message box.</summary>
     public enum MessageBoxImage
     {
-        None = 0,
-        Error = 16,
-        Question = 32,
         Warning = 48,
-        Information = 64,
     }
 
     /// <summary>The answer to a message box.</summary>
     public enum MessageBoxResult
     {
-        None = 0,
-        OK = 1,
         Cancel = 2,
-        Yes = 6,
-        No = 7,
     }
 
     /// <summary>A message box, shown through WinForms.</summary>

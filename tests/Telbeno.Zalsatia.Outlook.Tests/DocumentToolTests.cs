@@ -52,10 +52,10 @@ namespace OutlookAddInTests
             var document = (Word.Document)host.Outlook.ActiveInspector().WordEditor;
             var api = (ILmoAPI)host.AddIn.AutomationObject;
             host.Click("btnAnalyze", true);
-            Assert.Equal(1, document.Hyperlinks.Count);
+            Assert.Equal(1, document.Hyperlinks.Cast<Word.Hyperlink>().Count());
             Assert.True(api.IsBackgroundToggledOn(document));
             api.UndoAnalysis(document);
-            Assert.Equal(0, document.Hyperlinks.Count);
+            Assert.Equal(0, document.Hyperlinks.Cast<Word.Hyperlink>().Count());
             host.Quit();
         }
 

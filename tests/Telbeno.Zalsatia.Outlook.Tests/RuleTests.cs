@@ -48,7 +48,7 @@ namespace OutlookAddInTests
             var document = (Word.Document)host.Outlook.ActiveInspector().WordEditor;
             Assert.Equal(Word.WdProtectionType.wdAllowOnlyReading, document.ProtectionType);
             host.Click("btnAnalyze", true);
-            Assert.Equal(1, document.Hyperlinks.Count);
+            Assert.Equal(1, document.Hyperlinks.Cast<Word.Hyperlink>().Count());
             host.Quit();
         }
 

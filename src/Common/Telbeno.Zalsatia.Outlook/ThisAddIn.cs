@@ -1605,7 +1605,7 @@ namespace Telbeno.Zalsatia.Outlook
                     {
                         if (selectedMail != null && Marshal.IsComObject(selectedMail))
                         {
-                            if (selectedMail != null && Marshal.IsComObject(selectedMail)) Marshal.ReleaseComObject(selectedMail);
+                            Marshal.ReleaseComObject(selectedMail);
                         }
                         return false;
                     }
@@ -1643,7 +1643,7 @@ namespace Telbeno.Zalsatia.Outlook
                             }
                             if (att != null && Marshal.IsComObject(att))
                             {
-                                if (att != null && Marshal.IsComObject(att)) Marshal.ReleaseComObject(att);
+                                Marshal.ReleaseComObject(att);
                                 att = null;
                             }
                             if (mailitem != null && Marshal.IsComObject(mailitem)) Marshal.ReleaseComObject(mailitem);
@@ -2193,7 +2193,7 @@ namespace Telbeno.Zalsatia.Outlook
                             }
                             if (Marshal.IsComObject(taskPane))
                             {
-                                if (taskPane != null && Marshal.IsComObject(taskPane)) Marshal.ReleaseComObject(taskPane);
+                                Marshal.ReleaseComObject(taskPane);
                             }
                         }
                     }

@@ -47,20 +47,6 @@ namespace Telbeno.Zalsatia.Client
         }
 
         /// <summary>
-        /// Gets the user of the session, null when signed out.
-        /// </summary>
-        public static string UserId
-        {
-            get
-            {
-                lock (m_lock)
-                {
-                    return m_userId;
-                }
-            }
-        }
-
-        /// <summary>
         /// Gets the id of the session, sent with every request to the research service; empty when signed out.
         /// </summary>
         public static string SessionId

@@ -86,12 +86,6 @@ namespace Telbeno.Zalsatia.Client
             get { return m_status.Visible ? m_status.Text : string.Empty; }
         }
 
-        /// <summary>Gets the text of the opened document.</summary>
-        public string DocumentText
-        {
-            get { return m_documentText.Text; }
-        }
-
         /// <summary>
         /// Shows a list in a tab, creating the tab, and brings it to the front.
         /// </summary>

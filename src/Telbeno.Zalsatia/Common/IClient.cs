@@ -12,11 +12,6 @@ namespace Telbeno.Zalsatia.Common
         OfficeAppType AppType { get; }
 
         /// <summary>
-        /// Gets the major version of the host application, e.g. "16".
-        /// </summary>
-        string Version { get; }
-
-        /// <summary>
         /// Gets the full version of the host application.
         /// </summary>
         string OfficeVersion { get; }
@@ -25,11 +20,6 @@ namespace Telbeno.Zalsatia.Common
         /// Gets the host's active window (explorer or inspector), null when there is none.
         /// </summary>
         object ActiveWindow { get; }
-
-        /// <summary>
-        /// Brings the host add-in to the foreground.
-        /// </summary>
-        void Activate();
 
         /// <summary>
         /// Tells the add-in the task pane was shown or hidden.

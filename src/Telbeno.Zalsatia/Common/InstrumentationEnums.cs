@@ -44,8 +44,6 @@ namespace Telbeno.Zalsatia.Common
         ActiveMatters,
         /// <summary>Background analysis.</summary>
         Analyze,
-        /// <summary>PDF attachments to Word.</summary>
-        ConvertPdfToWord,
         /// <summary>Document metrics.</summary>
         Create_Document_Metrics,
         /// <summary>Document metrics.</summary>
@@ -91,9 +89,7 @@ namespace Telbeno.Zalsatia.Common
         /// <summary>Show pane.</summary>
         ShowPane,
         /// <summary>Suggest.</summary>
-        Suggest,
-        /// <summary>WordRake.</summary>
-        WordRake
+        Suggest
     }
 
     /// <summary>

@@ -8,10 +8,6 @@ namespace Telbeno.Zalsatia.Common
     {
         /// <summary>The standard product.</summary>
         Telbeno,
-        /// <summary>Australian edition.</summary>
-        TelbenoAU,
-        /// <summary>United Kingdom edition.</summary>
-        TelbenoUK,
         /// <summary>Case law edition.</summary>
         Case,
         /// <summary>Code (legislation) edition.</summary>

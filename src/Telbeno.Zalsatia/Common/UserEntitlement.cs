@@ -55,14 +55,6 @@ namespace Telbeno.Zalsatia.Common
         }
 
         /// <summary>
-        /// Gets whether the user is entitled to WordRake in Outlook.
-        /// </summary>
-        public bool WordRakeOutlook
-        {
-            get { return Has("wordrakeoutlook") || Has("wordrake") || Has("outlkrakeon"); }
-        }
-
-        /// <summary>
         /// Gives the entitlement value where the code reads the entitlement as text.
         /// </summary>
         /// <param name="entitlement">The entitlement.</param>

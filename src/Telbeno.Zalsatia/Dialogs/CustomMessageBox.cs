@@ -110,14 +110,6 @@ namespace Telbeno.Zalsatia.Dialogs
         }
 
         /// <summary>
-        /// Gets the message shown.
-        /// </summary>
-        public string MessageText
-        {
-            get { return MessageLabel.Text; }
-        }
-
-        /// <summary>
         /// Gets the label that shows the message.
         /// </summary>
         private Label MessageLabel { get; set; }

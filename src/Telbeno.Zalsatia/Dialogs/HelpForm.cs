@@ -38,14 +38,6 @@ namespace Telbeno.Zalsatia.Dialogs
         public OfficeAppType OfficeAppType { get; set; }
 
         /// <summary>
-        /// Gets the help text shown.
-        /// </summary>
-        public string HelpText
-        {
-            get { return m_helpText.Text; }
-        }
-
-        /// <summary>
         /// Loads the help of <see cref="OfficeAppType"/>.
         /// </summary>
         /// <exception cref="InvalidOperationException">The help of the application is not installed.</exception>

@@ -40,14 +40,6 @@ namespace Telbeno.Zalsatia.Dialogs
         public bool CancelOperation { get; set; }
 
         /// <summary>
-        /// Gets the status the window shows.
-        /// </summary>
-        public string StatusText
-        {
-            get { return m_statusLabel.Text; }
-        }
-
-        /// <summary>
         /// Shows which pinned item is being attached, and shows the window if it is not showing.
         /// </summary>
         /// <param name="current">The number of the item being attached (from 1).</param>

@@ -45,14 +45,6 @@ namespace Telbeno.Zalsatia.Dialogs
         public bool ScreenResult { get; set; }
 
         /// <summary>
-        /// Gets the text of the step shown.
-        /// </summary>
-        public string StatusText
-        {
-            get { return StatusLabel.Text; }
-        }
-
-        /// <summary>
         /// Runs the queued job once the window shows, and closes the window when the job has ended without closing it.
         /// </summary>
         protected override void OnShown(EventArgs e)

@@ -60,15 +60,6 @@ namespace Telbeno.Zalsatia.Dialogs
         }
 
         /// <summary>
-        /// Gets or sets the password entered.
-        /// </summary>
-        public string Password
-        {
-            get { return m_passwordBox.Text; }
-            set { m_passwordBox.Text = value ?? string.Empty; }
-        }
-
-        /// <summary>
         /// Gets the content of the page loaded from <see cref="NavigateUri"/> (null if none was loaded).
         /// </summary>
         public string PageContent { get; private set; }

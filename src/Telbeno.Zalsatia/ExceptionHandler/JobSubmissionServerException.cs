@@ -9,24 +9,6 @@ namespace Telbeno.Zalsatia.ExceptionHandler
     public class JobSubmissionServerException : TelbenoServiceException
     {
         /// <summary>
-        /// Creates the exception with the default message.
-        /// </summary>
-        public JobSubmissionServerException()
-            : this("The server could not process the submitted job. Please try again later.")
-        {
-        }
-
-        /// <summary>
-        /// Creates the exception with the message the server gave.
-        /// </summary>
-        /// <param name="message">The message for the user.</param>
-        public JobSubmissionServerException(string message)
-            : base(message)
-        {
-            JobSubmissionServerExceptionMessage = message;
-        }
-
-        /// <summary>
         /// Creates the exception with the message the server gave and the failure that caused it.
         /// </summary>
         /// <param name="message">The message for the user.</param>

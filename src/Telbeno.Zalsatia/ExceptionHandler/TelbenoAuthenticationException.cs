@@ -17,15 +17,6 @@ namespace Telbeno.Zalsatia.ExceptionHandler
         }
 
         /// <summary>
-        /// Creates the exception with a message.
-        /// </summary>
-        /// <param name="message">The message for the user.</param>
-        public TelbenoAuthenticationException(string message)
-            : base(message)
-        {
-        }
-
-        /// <summary>
         /// Creates the exception with a message and the failure that caused it.
         /// </summary>
         /// <param name="message">The message for the user.</param>

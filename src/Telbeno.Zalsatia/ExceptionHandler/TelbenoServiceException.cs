@@ -9,14 +9,6 @@ namespace Telbeno.Zalsatia.ExceptionHandler
     public class TelbenoServiceException : Exception
     {
         /// <summary>
-        /// Creates the exception with the default message.
-        /// </summary>
-        public TelbenoServiceException()
-            : base("The Telbeno service could not complete the request.")
-        {
-        }
-
-        /// <summary>
         /// Creates the exception with a message.
         /// </summary>
         /// <param name="message">The message for the user.</param>

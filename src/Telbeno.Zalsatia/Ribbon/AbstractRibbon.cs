@@ -191,16 +191,7 @@ namespace Telbeno.Zalsatia.Ribbon
         /// </summary>
         /// <param name="ctrl">The ribbon control.</param>
         /// <returns>True when the analysis of the window is on.</returns>
-        public virtual bool GetPressed(IRibbonControl ctrl)
-        {
-            if (ctrl == null || Manager == null)
-            {
-                return false;
-            }
-
-            IOfficeWindow window = Manager.HaveOfficeWindow(ctrl.Context);
-            return window != null && window.IsBackgroundClicked;
-        }
+        public abstract bool GetPressed(IRibbonControl ctrl);
 
         /// <summary>
         /// Tells whether the add-in tab is visible for the window of the control.
@@ -218,60 +209,28 @@ namespace Telbeno.Zalsatia.Ribbon
         /// </summary>
         /// <param name="ctrl">The ribbon control.</param>
         /// <param name="isPressed">Whether the toggle button is now pressed.</param>
-        public virtual void OnBackgroundJobClick(IRibbonControl ctrl, bool isPressed)
-        {
-            if (ctrl == null || Manager == null || !Facade.ValidateAndOpenForms())
-            {
-                return;
-            }
-
-            IOfficeWindow window = Manager.GetOfficeWindow(ctrl.Context, true);
-            if (window == null)
-            {
-                return;
-            }
-
-            if (isPressed)
-            {
-                RibbonHelper.ExecuteAnalyze(window, true, null, null);
-            }
-            else
-            {
-                RibbonHelper.ExecuteUndoAnalyze(window);
-            }
-
-            Invalidate(ctrl.Id);
-        }
+        public abstract void OnBackgroundJobClick(IRibbonControl ctrl, bool isPressed);
 
         /// <summary>
         /// Tells whether the WordRake group is visible: only for users entitled to WordRake.
         /// </summary>
         /// <param name="ctrl">The ribbon control.</param>
         /// <returns>True when the user is entitled to WordRake.</returns>
-        public virtual bool GetWordRakeVisible(IRibbonControl ctrl)
-        {
-            return ctrl != null && IsEntitledTo("WordRake");
-        }
+        public abstract bool GetWordRakeVisible(IRibbonControl ctrl);
 
         /// <summary>
         /// Tells whether the WordRake context menu is visible: only for users entitled to WordRake.
         /// </summary>
         /// <param name="ctrl">The ribbon control.</param>
         /// <returns>True when the user is entitled to WordRake.</returns>
-        public virtual bool GetContextMenuWordRakeVisibility(IRibbonControl ctrl)
-        {
-            return ctrl != null && IsEntitledTo("WordRake");
-        }
+        public abstract bool GetContextMenuWordRakeVisibility(IRibbonControl ctrl);
 
         /// <summary>
         /// Tells whether the document of a window still has WordRake suggestions.
         /// </summary>
         /// <param name="oWindow">The office window.</param>
         /// <returns>True when a rake is open on the window.</returns>
-        public virtual bool HasPendingWordRakeSuggestion(IOfficeWindow oWindow)
-        {
-            return oWindow != null && oWindow.IsWordRakeClicked;
-        }
+        public abstract bool HasPendingWordRakeSuggestion(IOfficeWindow oWindow);
 
         /// <summary>
         /// Takes the client id the client sent and refreshes the ribbon.
@@ -606,16 +565,6 @@ namespace Telbeno.Zalsatia.Ribbon
                 _initTabWorker.Dispose();
                 _initTabWorker = null;
             }
-        }
-
-        /// <summary>
-        /// Tells whether the entitlement of the user names a feature.
-        /// </summary>
-        /// <param name="feature">The feature name.</param>
-        /// <returns>True when entitled.</returns>
-        private bool IsEntitledTo(string feature)
-        {
-            return !string.IsNullOrEmpty(UserEntitlement) && UserEntitlement.IndexOf(feature, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
         /// <summary>

@@ -257,7 +257,7 @@ namespace Telbeno.Zalsatia.Outlook
                 // Release the COM object if it is not MailItem
                 if (System.Runtime.InteropServices.Marshal.IsComObject(item))
                 {
-                    if (item != null && System.Runtime.InteropServices.Marshal.IsComObject(item)) System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
                 }
             }
         }
