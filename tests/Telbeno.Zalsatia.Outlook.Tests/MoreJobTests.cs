@@ -11,7 +11,7 @@ namespace OutlookAddInTests
     /// <summary>The jobs started from the ribbon, the toolbar and the automation object.</summary>
     public class MoreJobTests
     {
-        private static string SamplePdf
+        internal static string SamplePdf
         {
             get { return Path.Combine(Path.GetDirectoryName(typeof(MoreJobTests).Assembly.Location), "..", "..", "..", "..", "..", "examples", "sample.pdf"); }
         }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using OutlookHostExample;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Common;
@@ -62,6 +63,23 @@ namespace OutlookAddInTests
             host.Click("btnShepardize", true);
             Assert.Equal("Please review 347 U.S. 483.", mail.Body);
             Assert.Contains("[message] Error occurred while running the background analysis.", host.Messages);
+            host.Quit();
+        }
+
+        [Fact]
+        public void APdfThatCannotBeReadIsListedAsFailedAndTheOthersConvert()
+        {
+            var host = new OutlookHost();
+            Facade.SignIn("alice");
+            string broken = Path.Combine(host.UserFolder, "broken.pdf");
+            File.WriteAllText(broken, "Not a PDF file.");
+            host.Outlook.ActiveExplorer().Select(host.Outlook.AddMail("Mixed", "See attached.", Path.GetFullPath(MoreJobTests.SamplePdf), broken));
+            bool retry = false;
+            host.DialogAnswer = form => { retry = form.Controls.OfType<Button>().Single(button => button.Text == "Retry").Enabled; return DialogResult.OK; };
+            host.Click("btnConvertAttachments");
+            Assert.Contains("  sample.pdf | sample.doc | Converted", host.Messages);
+            Assert.Contains(host.Messages, m => m.StartsWith("  broken.pdf |  | Failed: "));
+            Assert.True(retry);
             host.Quit();
         }
 
