@@ -91,16 +91,16 @@ namespace OutlookHostExample
             return serviceType == typeof(Outlook.Application) ? Outlook : null;
         }
 
-        /// <summary>Finds a control of the ribbon XML (ribbon or context menus) by its id.</summary>
+        /// <summary>Finds a control of the ribbon XML (ribbon or context menus) by its id, or a repurposed command by its idMso.</summary>
         public XElement Control(string id)
         {
-            return m_ribbonDocument.Descendants().FirstOrDefault(e => (string)e.Attribute("id") == id)
+            return m_ribbonDocument.Descendants().FirstOrDefault(e => (string)e.Attribute("id") == id || (e.Name.LocalName == "command" && (string)e.Attribute("idMso") == id))
                 ?? throw new ArgumentException("No control '" + id + "' in the ribbon XML.");
         }
 
         /// <summary>
-        /// Clicks a control: calls its onAction callback as Office does (toggle buttons also get their new state), once Office
-        /// has shown the ribbon of the window, calling the get* callbacks of its controls.
+        /// Clicks a control: calls its onAction callback as Office does (toggle buttons also get their new state, repurposed
+        /// commands their cancelDefault, false), once Office has shown the ribbon of the window, calling the get* callbacks of its controls.
         /// </summary>
         public object Click(string id, bool? pressed = null, object context = null)
         {
@@ -110,6 +110,7 @@ namespace OutlookHostExample
             var ribbonControl = Ribbon.Control(id, context ?? ContextOf(control));
             return control.Name.LocalName == "toggleButton"
                 ? Ribbon.Invoke(onAction, ribbonControl, pressed ?? true)
+                : control.Name.LocalName == "command" ? Ribbon.Invoke(onAction, ribbonControl, false)
                 : Ribbon.Invoke(onAction, ribbonControl);
         }
 

@@ -64,6 +64,12 @@ namespace OutlookHostExample
             var inbox = host.Outlook.GetNamespace("MAPI").GetDefaultFolder(Outlook.OlDefaultFolders.olFolderInbox);
             Func<string, Outlook.MailItem> mail = n => (Outlook.MailItem)inbox.Items[int.Parse(n)];
             Func<System.Collections.Generic.IEnumerable<object>> toolbar = () => host.Outlook.ActiveExplorer().CommandBars.Cast<CommandBar>().First().Controls.Cast<object>();
+            if ((command == "pin" || command == "embed") && host.Pane == null)
+            {
+                Console.WriteLine("There is no task pane in the active window.");
+                return;
+            }
+
             switch (command)
             {
                 case "mail": // mail subject | body | attachment;attachment

@@ -143,11 +143,11 @@ namespace Telbeno.ResearchService
         /// Searches the documents of a source for all the words of a query.
         /// </summary>
         /// <param name="query">The words; empty lists the whole source.</param>
-        /// <param name="source">"PracticeAdvice", or anything else for the cases.</param>
+        /// <param name="source">"PracticeAdvice" (or its page "search/practiceadvice"), or anything else for the cases.</param>
         /// <returns>The documents found.</returns>
         public static IEnumerable<ResearchDocument> Search(string query, string source)
         {
-            string wanted = string.Equals(source, "PracticeAdvice", StringComparison.OrdinalIgnoreCase) ? "PracticeAdvice" : "Cases";
+            string wanted = new[] { "PracticeAdvice", "search/practiceadvice" }.Contains(source, StringComparer.OrdinalIgnoreCase) ? "PracticeAdvice" : "Cases";
             string[] words = (query ?? string.Empty).Split(new[] { ' ', ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
             return Documents.Where(d => d.Source == wanted &&
                 words.All(w => (d.Name + " " + d.Text).IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));

@@ -34,6 +34,17 @@ namespace OutlookAddInTests
         }
 
         [Fact]
+        public void ShepardizeOnASelectionSignalsOnlyTheSelectedCitation()
+        {
+            var host = new OutlookHost { SignInUser = "alice" };
+            var mail = Write(host, "Please review 347 U.S. 483 and 410 U.S. 113.");
+            ((Word.Document)host.Outlook.ActiveInspector().WordEditor).ActiveWindow.Selection.SetRange(31, 43);
+            host.Click("btnShepardize", true);
+            Assert.Equal("Please review 347 U.S. 483 and /410 U.S. 113.", mail.Body);
+            host.Quit();
+        }
+
+        [Fact]
         public void CitedCasesListTheCitedDocumentsWithTheirSignals()
         {
             var host = new OutlookHost { SignInUser = "alice" };
@@ -73,6 +84,20 @@ namespace OutlookAddInTests
             mail.Send();
             Assert.Matches(@"^1\.\s+Brown v\. Board of Education", mail.Body);
             Assert.EndsWith("We relied on /347 U.S. 483.", mail.Body);
+            host.Quit();
+        }
+
+        [Fact]
+        public void ReleasingThePinnedItemsToggleTakesTheListOff()
+        {
+            var host = new OutlookHost { SignInUser = "alice" };
+            Write(host, "We relied on 347 U.S. 483.");
+            host.Click("btnShowCitedCases", true);
+            host.Pin(1);
+            host.Click("btnPinnedItems", true);
+            host.Click("btnPinnedItems", false);
+            Assert.Equal(false, host.State("btnPinnedItems")["getPressed"]);
+            Assert.DoesNotContain("Pinned Items", host.Pane.TabTitles);
             host.Quit();
         }
 

@@ -244,6 +244,7 @@ namespace Telbeno.Zalsatia.Outlook
             AddToolBarButton(m_toolBarButtonShowPaneCaption, m_toolBarButtonShowPaneTag, ShowPaneCmd_Clicked);
             AddToolBarButton(m_toolBarButtonPdfConvertCaption, m_toolBarButtonPdfConvertTag, PdfConvertCmd_Clicked);
             m_btnActiveMatters = AddToolBarButton(m_toolBarButtonActiveMattersCaption, m_toolBarButtonActiveMattersTag, ActiveMattersCmd_Clicked);
+            AddToolBarButton(m_toolBarButtonPreferencesCaption, m_toolBarButtonPreferencesTag, PreferencesCmd_Clicked);
             AddToolBarButton(m_toolBarButtonHelpCaption, m_toolBarButtonHelpTag, HelpCmd_Clicked);
             m_noahToolBar.Visible = true;
         }

@@ -2,6 +2,7 @@ namespace Telbeno.Zalsatia.Client
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Windows.Forms;
     using Microsoft.Office.Tools;
     using Telbeno.Zalsatia.ClientProxy;
@@ -280,7 +281,7 @@ namespace Telbeno.Zalsatia.Client
         }
 
         /// <summary>
-        /// Points the window at the Outlook window that now shows the mail.
+        /// Points the window at the Outlook window that now shows the mail, and at that window's pane of the mail, if any.
         /// </summary>
         /// <param name="outlookWindow">The explorer or inspector.</param>
         /// <param name="mail">The mail.</param>
@@ -288,6 +289,7 @@ namespace Telbeno.Zalsatia.Client
         {
             OutlookWindow = outlookWindow;
             MailItem = mail;
+            m_pane = m_manager.TaskPanes == null ? null : m_manager.TaskPanes.FirstOrDefault(p => p.Window == outlookWindow && p.Control == Notifier.PaneControl);
             Outlook.Inspector inspector = outlookWindow as Outlook.Inspector;
             object editor = inspector != null ? inspector.WordEditor : mail.GetInspector.WordEditor;
             Word.Document document = editor as Word.Document;

@@ -341,7 +341,7 @@ namespace Telbeno.Zalsatia.Outlook
                     if (UIThreadSynchronization.Dispatcher == null)
                         UIThreadSynchronization.Dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
 
-                    UIThreadSynchronization.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, new System.Action(() => Shepardize(researcher, docOperation, progressScreen)));
+                    UIThreadSynchronization.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, new System.Action(() => Shepardize(researcher, docOperation, progressScreen, selectedRange)));
 
                     progressScreen.ShowDialog();
 
@@ -371,7 +371,7 @@ namespace Telbeno.Zalsatia.Outlook
             }
         }
 
-        private void Shepardize(IOfficeWindow researcher, DocumentOperation docOperation, ProgressForm progressScreen)
+        private void Shepardize(IOfficeWindow researcher, DocumentOperation docOperation, ProgressForm progressScreen, Microsoft.Office.Interop.Word.Range selectedRange)
         {
             BackgroundFunction background = null;
             try
@@ -386,7 +386,7 @@ namespace Telbeno.Zalsatia.Outlook
                 var telbenoDocument = researcher.TelbenoDocument;
 
                 DakotaServiceClient.CitationsAndEntites = string.Empty;
-                List<DTCitations> dtCitations = this.GetDTCitations(researcher.Document, telbenoDocument, docOperation, progressScreenViewModel, null);
+                List<DTCitations> dtCitations = this.GetDTCitations(researcher.Document, telbenoDocument, docOperation, progressScreenViewModel, selectedRange);
                 
                 SetControlClicked(true, docOperation, researcher);
                 ToggleControls(m_ribbon);

@@ -132,10 +132,13 @@ namespace Telbeno.Zalsatia.Outlook
 
                 if (w != null)
                 {
-                    w.IsPinnedItemsPressed = true;
+                    w.IsPinnedItemsPressed = isPressed;
 
                     /* To the pinned list and set the focus to pinned items in the taskpane */
-                    RibbonHelper.ExecuteShowPinnedItemList(w, true);
+                    if (isPressed)
+                        RibbonHelper.ExecuteShowPinnedItemList(w, true);
+                    else
+                        w.Notifier.PaneControl.RemoveList(Notifier.PinnedItemsTab);
                 }
             }
             catch (TelbenoServiceException lse)
