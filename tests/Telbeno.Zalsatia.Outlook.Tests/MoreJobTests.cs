@@ -36,6 +36,9 @@ namespace OutlookAddInTests
             mail.Body = "We met in order to decide.";
             mail.Display();
             host.Click("btnwordRake", true);
+            host.Click("btnwordRake", false);
+            host.Click("btnwordRake", true);
+            Assert.Equal("We met in order to decide.", mail.Body);
             Assert.True((bool)host.State("sbAccept")["getEnabled"]);
             host.Click("btnAccept");
             Assert.Contains("We met to decide.", mail.Body);

@@ -40,7 +40,7 @@ namespace Telbeno.Zalsatia.Outlook
                 {
                     m_OutlookApp = (Microsoft.Office.Interop.Outlook.Application)((dynamic)activeItem).Application;
                 }
-                object tempActiveItem = this.GetActiveOutlookWrapperItem(ctrl.Context);
+                object tempActiveItem = this.GetActiveOutlookWrapperItem(ctrl.Context, manager);
 
                 if (tempActiveItem != null)
                 {

@@ -220,9 +220,10 @@ namespace Telbeno.Zalsatia.Outlook
             if (researcher != null)
             {
                 SetControlClicked(false, DocumentOperation.WordRake, researcher);
+                ((dynamic)GetActiveOutlookWrapperItem(((OfficeWindow)researcher).OutlookWindow)).IsWordRakePressed = false;
             }
 
-            InvalidateWordRakeButtons();
+            InValidateRakeIcon();
         }
 
         public bool HasPendingWordRakeSuggestion(Inspector insp)

@@ -41,9 +41,9 @@ namespace Telbeno.Zalsatia.Ribbon
         protected BackgroundWorker _initTabWorker;
 
         /// <summary>
-        /// The WordRake session of the ribbon, created when a rake is first needed.
+        /// The WordRake session of the ribbon: the add-in's WordRake manager.
         /// </summary>
-        protected WordRakeOutlookManager wordRakeManager;
+        protected WordRakeOutlookManager wordRakeManager = WordRakeOutlookManager.Current;
 
         /// <summary>
         /// Whether the add-in tab has been shown once.

@@ -137,6 +137,8 @@ namespace Telbeno.Zalsatia.WordRake
                 m_suggestions = suggestions;
             }
 
+            Word.Selection selection = document.Application.Selection;
+            selection.SetRange(selection.Start, selection.Start);
             AddInTrace.WriteLine("WordRake found " + suggestions.Count + " suggestion(s)");
         }
 
