@@ -34,6 +34,20 @@ namespace OutlookAddInTests
         }
 
         [Fact]
+        public void SaveRemovesTheMarkupAndClosesTheRake()
+        {
+            var host = new OutlookHost { SignInUser = "alice" };
+            var mail = Write(host, "We met in order to review 347 U.S. 483.");
+            host.Click("btnShepardize", true);
+            host.Click("btnwordRake", true);
+            host.Click("FileSave");
+            Assert.Equal("We met in order to review 347 U.S. 483.", mail.Body);
+            Assert.False((bool)host.State("sbAccept")["getEnabled"]);
+            Assert.Equal(false, host.State("btnwordRake")["getPressed"]);
+            host.Quit();
+        }
+
+        [Fact]
         public void ShepardizeOnASelectionSignalsOnlyTheSelectedCitation()
         {
             var host = new OutlookHost { SignInUser = "alice" };

@@ -206,7 +206,7 @@ namespace Telbeno.Zalsatia.Outlook
             }
         }
 
-        public void UndoWordRake(IOfficeWindow researcher)
+        public override void UndoWordRake(IOfficeWindow researcher)
         {
             if (wordRakeManager != null)
             {

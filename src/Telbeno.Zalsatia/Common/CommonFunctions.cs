@@ -25,7 +25,7 @@ namespace Telbeno.Zalsatia.Common
             { "PdfConverterNotInstalledMsg", "Pdf converter is not installed on your system." },
             { "PreferenceControlNullMsg", "The preferences could not be opened for this window." },
             { "PreferencesError", "Error occurred while trying to show Preferences dialog." },
-            { "WordRakeContinueMessage", "The Rake tool will mark suggested edits in the document. Do you want to continue?" },
+            { "WordRakeContinueMessage", "The WordRake suggestions will be removed from the document. Do you want to continue?" },
             { "WordRakeErrorMessage", "Error occurred while processing the Rake suggestions." },
             { "PreparingDoc", "Preparing document..." }
         };

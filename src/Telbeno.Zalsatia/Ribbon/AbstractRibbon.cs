@@ -518,14 +518,14 @@ namespace Telbeno.Zalsatia.Ribbon
                 return;
             }
 
-            if (wordRakeManager != null)
-            {
-                wordRakeManager.CloseRake();
-            }
-
-            SetControlClicked(false, DocumentOperation.WordRake, window);
-            Invalidate("btnwordRake");
+            UndoWordRake(window);
         }
+
+        /// <summary>
+        /// Closes the rake of a window and releases and refreshes the Rake button.
+        /// </summary>
+        /// <param name="researcher">The office window.</param>
+        public abstract void UndoWordRake(IOfficeWindow researcher);
 
         /// <summary>
         /// Opens a feedback mail about a WordRake suggestion of the window.
