@@ -74,5 +74,19 @@ namespace OutlookAddInTests
             Assert.Equal("[Positive] Brown v. Board of Education, 347 U.S. 483", host.Pane.GetItems("Search").Single().ToString());
             host.Quit();
         }
+
+        [Fact]
+        public void Outlook2007BackgroundReportsAnUnreachableResearchService()
+        {
+            var host = new OutlookHost("12.0.0.0") { SignInUser = "alice" };
+            string settings = Path.Combine(host.UserFolder, "TelbenoConfiguration.xml");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("127.0.0.1:8765", "127.0.0.1:9"));
+            host.Outlook.ActiveExplorer().Select(host.Outlook.AddMail("Brief", "Please review 347 U.S. 483."));
+            var background = host.Outlook.ActiveExplorer().CommandBars.Cast<Microsoft.Office.Core.CommandBar>().Single().Controls.OfType<Microsoft.Office.Core.CommandBarButton>().First(b => b.Caption == "Background");
+            background.Execute();
+            Assert.Contains(host.Messages, m => m.Contains("research service"));
+            Assert.Equal(Microsoft.Office.Core.MsoButtonState.msoButtonUp, background.State);
+            host.Quit();
+        }
     }
 }

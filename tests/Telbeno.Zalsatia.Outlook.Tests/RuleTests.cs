@@ -98,6 +98,25 @@ namespace OutlookAddInTests
         }
 
         [Fact]
+        public void AddInLoadsWithoutTheTaskPaneServiceProgram()
+        {
+            string service = Path.Combine(Path.GetDirectoryName(typeof(OutlookHost).Assembly.Location), "OfficeTaskPaneUIService.exe");
+            File.Move(service, service + ".away");
+            try
+            {
+                var host = new OutlookHost { SignInUser = "alice" };
+                DocumentToolTests.Write(host, "Please review 347 U.S. 483.");
+                host.Click("btnShowCitedCases", true);
+                Assert.Equal("[Positive] Brown v. Board of Education, 347 U.S. 483", host.Pane.GetItems("Cited Cases").Single().ToString());
+                host.Quit();
+            }
+            finally
+            {
+                File.Move(service + ".away", service);
+            }
+        }
+
+        [Fact]
         public void EntitlementDecidesWordRakeAndTheDocumentTools()
         {
             var host = new OutlookHost { SignInUser = "alice" };

@@ -78,6 +78,12 @@ namespace Telbeno.Zalsatia.Outlook
         private CommandBarButton m_btnActiveMatters;
         private CommandBarButton m_PdfConvertAttachment;
         private CommandBarComboBox m_cmbSearch;
+        private CommandBarComboBox m_txtSearch;
+        private CommandBarButton m_btnSearch;
+        private CommandBarButton m_btnSuggest;
+        private CommandBarButton m_btnShowPane;
+        private CommandBarButton m_btnPreferences;
+        private CommandBarButton m_btnHelp;
         private List<string> m_toolBarComboSearchItems;
         private Dictionary<string, string> m_toolBarComboSearchValues;
         private int m_toolBarComboSearchDropDownWidth;
@@ -196,7 +202,7 @@ namespace Telbeno.Zalsatia.Outlook
                 explorer.FolderSwitch += Explorer_FolderSwitch;
             }
 
-            if (Version.Equals(m_versionMajor2007))
+            if (Version.Equals(m_versionMajor2007) && explorer != null)
             {
                 AddToolBar(explorer);
                 AddOrRemovePdfCommandBar();
@@ -234,18 +240,18 @@ namespace Telbeno.Zalsatia.Outlook
             m_toolBarComboSearchItems.ForEach(item => m_cmbSearch.AddItem(item, missing));
             m_cmbSearch.Text = m_toolBarComboSearchItems.Count > 0 ? m_toolBarComboSearchItems[0] : string.Empty;
             m_cmbSearch.Change += SearchCombo_Changed;
-            var txtSearch = (CommandBarComboBox)m_noahToolBar.Controls.Add(MsoControlType.msoControlEdit, missing, missing, missing, true);
-            txtSearch.Tag = m_toolBarTextBoxSearchTag;
-            txtSearch.Width = m_toolBarTextBoxSearchWidth;
-            txtSearch.Change += txtSearch_Change;
-            AddToolBarButton(m_toolBarButtonSearchCaption, m_toolBarButtonSearchTag, SearchCmd_Clicked);
+            m_txtSearch = (CommandBarComboBox)m_noahToolBar.Controls.Add(MsoControlType.msoControlEdit, missing, missing, missing, true);
+            m_txtSearch.Tag = m_toolBarTextBoxSearchTag;
+            m_txtSearch.Width = m_toolBarTextBoxSearchWidth;
+            m_txtSearch.Change += txtSearch_Change;
+            m_btnSearch = AddToolBarButton(m_toolBarButtonSearchCaption, m_toolBarButtonSearchTag, SearchCmd_Clicked);
             m_btnBackground = AddToolBarButton(m_toolBarButtonBackgroundCaption, m_toolBarButtonBackgroundTag, BackgroundCmd_Clicked);
-            AddToolBarButton(m_toolBarButtonSuggestCaption, m_toolBarButtonSuggestTag, SuggestCmd_Clicked);
-            AddToolBarButton(m_toolBarButtonShowPaneCaption, m_toolBarButtonShowPaneTag, ShowPaneCmd_Clicked);
-            AddToolBarButton(m_toolBarButtonPdfConvertCaption, m_toolBarButtonPdfConvertTag, PdfConvertCmd_Clicked);
+            m_btnSuggest = AddToolBarButton(m_toolBarButtonSuggestCaption, m_toolBarButtonSuggestTag, SuggestCmd_Clicked);
+            m_btnShowPane = AddToolBarButton(m_toolBarButtonShowPaneCaption, m_toolBarButtonShowPaneTag, ShowPaneCmd_Clicked);
+            m_PdfConvertAttachment = AddToolBarButton(m_toolBarButtonPdfConvertCaption, m_toolBarButtonPdfConvertTag, PdfConvertCmd_Clicked);
             m_btnActiveMatters = AddToolBarButton(m_toolBarButtonActiveMattersCaption, m_toolBarButtonActiveMattersTag, ActiveMattersCmd_Clicked);
-            AddToolBarButton(m_toolBarButtonPreferencesCaption, m_toolBarButtonPreferencesTag, PreferencesCmd_Clicked);
-            AddToolBarButton(m_toolBarButtonHelpCaption, m_toolBarButtonHelpTag, HelpCmd_Clicked);
+            m_btnPreferences = AddToolBarButton(m_toolBarButtonPreferencesCaption, m_toolBarButtonPreferencesTag, PreferencesCmd_Clicked);
+            m_btnHelp = AddToolBarButton(m_toolBarButtonHelpCaption, m_toolBarButtonHelpTag, HelpCmd_Clicked);
             m_noahToolBar.Visible = true;
         }
 

@@ -166,9 +166,7 @@ namespace Telbeno.Zalsatia.Outlook
         {
             try
             {
-                //Start OfficeTaskPaneUIService.exe when the add-in is initialized
                 m_myId = Guid.NewGuid().ToString();
-                Process.Start(string.Concat(TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath, "OfficeTaskPaneUIService.exe"), m_myId);
 
                 EnableTracing();
 
@@ -180,6 +178,9 @@ namespace Telbeno.Zalsatia.Outlook
                 }
                 else
                 {
+                    //Start OfficeTaskPaneUIService.exe when the add-in is initialized
+                    if (File.Exists(string.Concat(telbenoFolderPath, "OfficeTaskPaneUIService.exe")))
+                        Process.Start(string.Concat(telbenoFolderPath, "OfficeTaskPaneUIService.exe"), m_myId);
                     m_version = (Application.Version.Contains("."))
                                      ? Application.Version.Substring(0, Application.Version.IndexOf(".", StringComparison.CurrentCulture))
                                      : string.Empty;
@@ -670,6 +671,7 @@ namespace Telbeno.Zalsatia.Outlook
                     notesPreview = Manager.ClientFacade.UserStorageArea.GetNote(pinGuid);
                 }
 
+                Word.Document document = null;
                 try
                 {
                     if (contentType.StartsWith("text/", StringComparison.CurrentCulture))
@@ -687,7 +689,7 @@ namespace Telbeno.Zalsatia.Outlook
                         object docEncodning = System.Type.Missing;
                         object docEncoding = System.Type.Missing;
                         object docCodePage = System.Type.Missing;
-                        Word.Document document = wordApp.Documents.Open(ref original, ref missing, ref isVisible, ref docMissing, ref passWordMsg, ref passWordDoc,
+                        document = wordApp.Documents.Open(ref original, ref missing, ref isVisible, ref docMissing, ref passWordMsg, ref passWordDoc,
                                                           ref writePwMsg, ref docOpenFormat, ref fileFormat, ref docEncodning, ref docEncoding, ref readOnly,
                                                           ref docCodePage, ref docMissing, ref docMissing, ref docMissing);
                         object filename = wordFileName;
@@ -723,6 +725,7 @@ namespace Telbeno.Zalsatia.Outlook
                 catch (SystemException saveException)
                 {
                     AddInTrace.WriteException(saveException);
+                    if (document != null) document.Close(WdSaveOptions.wdDoNotSaveChanges);
                     docFailedToAttach = true;
                     wordFileName = string.Empty;
                 }
@@ -1235,9 +1238,9 @@ namespace Telbeno.Zalsatia.Outlook
         private static string ConvertColorFormatToString(Word.WdColor docColor)
         {
             var colorval = docColor.ToString("X");
-            string redcolor = colorval.Substring(2, 2);
+            string redcolor = colorval.Substring(6, 2);
             string greencolor = colorval.Substring(4, 2);
-            string bluecolor = colorval.Substring(6, 2);
+            string bluecolor = colorval.Substring(2, 2);
             var i = int.Parse(redcolor, NumberStyles.HexNumber, CultureInfo.CurrentCulture);
             var j = int.Parse(greencolor, NumberStyles.HexNumber, CultureInfo.CurrentCulture);
             var k = int.Parse(bluecolor, NumberStyles.HexNumber, CultureInfo.CurrentCulture);
@@ -1577,8 +1580,6 @@ namespace Telbeno.Zalsatia.Outlook
                 }
                 if (itemProperties != null && Marshal.IsComObject(itemProperties)) Marshal.ReleaseComObject(itemProperties);
                 itemProperties = null;
-                if (item != null && Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
-                item = null;
             }
             return embedMailItem;
         }
@@ -2970,14 +2971,14 @@ namespace Telbeno.Zalsatia.Outlook
         {
             MarqueeProgressBar progressBarWindow = null;
             Telbeno.Zalsatia.Client.OfficeWindow window = null;
-            dynamic result = e.Result;
-            window = result.Researcher;
+            dynamic result = e.Error == null ? e.Result : null;
+            window = result?.Researcher;
 
             try
             {
                 progressBarWindow = (MarqueeProgressBar)sender;
                 if (e.Error != null)
-                    throw new Exception(e.Error.Message, e.Error.InnerException);
+                    ProgressBarStatus.ProgressMessageText = e.Error.Message;
                 else if (e.Cancelled || progressBarWindow.CancelToken.IsCancellationRequested)
                 {
                     if (window.Notifier.IsCancelClicked == true)
