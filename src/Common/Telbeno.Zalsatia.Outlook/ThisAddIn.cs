@@ -394,6 +394,7 @@ namespace Telbeno.Zalsatia.Outlook
                     Outlook.MailItem myItem = Attachment.Parent as Outlook.MailItem;
                     Outlook.Attachments Att = myItem.Attachments;
 
+                    OutlookRibbon.IsConvertAttachmentsVisible = false;
                     for (var i = 1; i <= Att.Count; i++)
                     {
                         var fileName = Att[i].FileName;
@@ -448,6 +449,7 @@ namespace Telbeno.Zalsatia.Outlook
                 string parentGuid = CheckForLNOutlookID(parentProperties);
                 if (!string.IsNullOrEmpty(parentGuid) && parentGuid != "-2147221233")
                 {
+                    if (parentProperties != null && Marshal.IsComObject(parentProperties)) Marshal.ReleaseComObject(parentProperties);
                     if (parentMail != null && Marshal.IsComObject(parentMail)) Marshal.ReleaseComObject(parentMail);
                     parentMail = null;
                     return true;

@@ -295,12 +295,10 @@ namespace Telbeno.Zalsatia.Outlook
             if (Convert.ToBoolean(CommonFunctions.GetConfigValue("PostSharpLoggingOn")))
             {
                 string postsharpLoggingLevel = CommonFunctions.GetConfigValue("PostSharpLoggingLevel");
-                using (TextWriterTraceListener postsharpTraceListener = new TextWriterTraceListener(TelbenoConfiguration.
-                    TelbenoConfigurationInstance.TelbenoUserFolderLogPath + "OutlookPostSharpLog.txt"))
-                {
-                    postsharpTraceListener.Filter = new EventTypeFilter(CommonFunctions.ParseSourceLevel(postsharpLoggingLevel));
-                    Trace.Listeners.Add(postsharpTraceListener);
-                }
+                TextWriterTraceListener postsharpTraceListener = new TextWriterTraceListener(TelbenoConfiguration.
+                    TelbenoConfigurationInstance.TelbenoUserFolderLogPath + "OutlookPostSharpLog.txt");
+                postsharpTraceListener.Filter = new EventTypeFilter(CommonFunctions.ParseSourceLevel(postsharpLoggingLevel));
+                Trace.Listeners.Add(postsharpTraceListener);
                 Trace.AutoFlush = true;
             }
         }
@@ -413,7 +411,6 @@ namespace Telbeno.Zalsatia.Outlook
                                 }
                                 else
                                 {
-                                    Marshal.ReleaseComObject(selection);
                                     selection = null;
 
                                     ReleaseObjects(ref newExplorer, ref mailItem);
@@ -426,7 +423,6 @@ namespace Telbeno.Zalsatia.Outlook
                                 m_currentMailItemEntryId = mailItem.EntryID;
                             }
 
-                            Marshal.ReleaseComObject(mailItem);
                             Marshal.ReleaseComObject(selection);
                             selection = null;
                             mailItem = null;
@@ -557,6 +553,7 @@ namespace Telbeno.Zalsatia.Outlook
                     MailItem mailitem = Attachment.Parent as MailItem;
                     Attachments attachments = mailitem.Attachments;
 
+                    OutlookRibbon.IsConvertAttachmentsVisible = false;
                     for (int attcount = 1; attcount <= attachments.Count; attcount++)
                     {
                         string fileName = attachments[attcount].FileName;
@@ -605,9 +602,9 @@ namespace Telbeno.Zalsatia.Outlook
             cancel = false;
 
             Inspector objInspector = null;
-            objInspector = Globals.OutlookAddIn.Application.Inspectors[1];
+            Microsoft.Office.Interop.Outlook.MailItem objParent = response as Microsoft.Office.Interop.Outlook.MailItem;
 
-            Microsoft.Office.Interop.Outlook.MailItem objParent = objInspector.CurrentItem;
+            if (objParent != null) objInspector = objParent.GetInspector;
             if (objInspector == null) return;
 
             //check if a ConversationIndex is present in the mail which is being replied
@@ -767,6 +764,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                 if (!(string.IsNullOrEmpty(str_LNOutlookID)) && str_LNOutlookID != "-2147221233")
                 {
+                    Marshal.ReleaseComObject(pa);
                     Marshal.ReleaseComObject(objParent);
                     objParent = null;
                     return true;
@@ -967,9 +965,9 @@ namespace Telbeno.Zalsatia.Outlook
             try
             {
                 string redGreenBlue = docColor.ToString("X");
-                string red = redGreenBlue.Substring(2, 2);
+                string red = redGreenBlue.Substring(6, 2);
                 string green = redGreenBlue.Substring(4, 2);
-                string blue = redGreenBlue.Substring(6, 2);
+                string blue = redGreenBlue.Substring(2, 2);
 
                 int redIndex = int.Parse(red, System.Globalization.NumberStyles.HexNumber, CultureInfo.CurrentCulture);
                 int greenIndex = int.Parse(green, System.Globalization.NumberStyles.HexNumber, CultureInfo.CurrentCulture);
@@ -1124,6 +1122,10 @@ namespace Telbeno.Zalsatia.Outlook
                     {
                         return;
                     }
+                    else if (answer == DialogResult.Cancel)
+                    {
+                        cancel = true;
+                    }
 
                 }
             }
@@ -1162,11 +1164,6 @@ namespace Telbeno.Zalsatia.Outlook
                 {
                     Marshal.ReleaseComObject(meetingItem);
                     meetingItem = null;
-                }
-
-                if (item != null && Marshal.IsComObject(item))
-                {
-                    Marshal.ReleaseComObject(item);
                 }
 
                 GC.Collect();
@@ -1248,7 +1245,7 @@ namespace Telbeno.Zalsatia.Outlook
                     {
                         var guid = Guid.NewGuid().ToString();
 
-                        if (!matches[i].Groups[1].Value.Contains("cid:"))
+                        if (!matches[i].Groups[1].Value.Contains("cid:") && matches[i].Groups[1].Value.StartsWith("file:///", StringComparison.OrdinalIgnoreCase))
                         {
                             mail.Attachments.Add(Uri.UnescapeDataString(matches[i].Groups[1].Value.Substring(8)), OlAttachmentType.olByValue, 0, System.Type.Missing);
                             mail.Attachments[mail.Attachments.Count].PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E", guid);
@@ -1274,7 +1271,7 @@ namespace Telbeno.Zalsatia.Outlook
                 this.winHook.ClearHook();
 
                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData("shutdown", null,
-                    OfficeAppType.Word.ToString()));
+                    OfficeAppType.Outlook.ToString()));
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
                 return;
