@@ -217,7 +217,7 @@ namespace Telbeno.Zalsatia.Outlook
 
             if (ctrl.Context is Inspector)
             {
-                currentMailItem = ctrl.Context.CurrentItem;
+                currentMailItem = ctrl.Context.CurrentItem as MailItem;
                 if (currentMailItem == null)
                 {
                     return false;
@@ -350,9 +350,9 @@ namespace Telbeno.Zalsatia.Outlook
                         var emailItems = new List<MailItem>();
                         MailItem emailItem = null;
                         SetOutlookAppObjInInspectorMode(ctrl);
-                        if (m_OutlookApp.ActiveInspector().CurrentItem is MailItem)
+                        if ((ctrl.Context as Inspector).CurrentItem is MailItem)
                         {
-                            emailItem = (MailItem)m_OutlookApp.ActiveInspector().CurrentItem;
+                            emailItem = (MailItem)(ctrl.Context as Inspector).CurrentItem;
                         }
                         else
                         {
@@ -375,6 +375,12 @@ namespace Telbeno.Zalsatia.Outlook
                                     IsConvertAttachmentsVisible = true;
                                 }
                             }
+                            if (allAttachments != null && Marshal.IsComObject(allAttachments))
+                            {
+                                Marshal.ReleaseComObject(allAttachments);
+                            }
+
+                            if (currentEmailItem != null && Marshal.IsComObject(currentEmailItem)) Marshal.ReleaseComObject(currentEmailItem);
                         }
                     }
                     catch (NullReferenceException nullRrefEx)
@@ -444,6 +450,10 @@ namespace Telbeno.Zalsatia.Outlook
                 }
 
                 m_btnClientId = (CommandBarButton)m_noahToolBar.FindControl(MsoControlType.msoControlButton, Type.Missing, labelText, true, true);
+                if (m_btnClientId == null)
+                {
+                    return;
+                }
                 m_btnClientId.Caption = sLabel;
                 m_btnClientId.TooltipText = clientIdValue;
                 return;

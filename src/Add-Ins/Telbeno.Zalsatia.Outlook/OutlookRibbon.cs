@@ -180,12 +180,12 @@ namespace Telbeno.Zalsatia.Outlook
         {
             Microsoft.Office.Interop.Outlook.Explorer expl = m_OutlookApp.ActiveExplorer();
             Microsoft.Office.Interop.Outlook.Inspector inspct = m_OutlookApp.ActiveInspector();
-            MessageBox.Show(m_OutlookApp.ActiveExplorer() as IWin32Window, message,
+            MessageBox.Show(expl as IWin32Window, message,
                             CommonFunctions.GetFromResource("TelbenoNexisCaption"),
                             MessageBoxButtons.OK,
                             MessageBoxIcon.Warning);
-            m_OutlookApp.ActiveExplorer();
-            m_OutlookApp.ActiveInspector();
+            if (expl != null && Marshal.IsComObject(expl)) Marshal.ReleaseComObject(expl);
+            if (inspct != null && Marshal.IsComObject(inspct)) Marshal.ReleaseComObject(inspct);
         }
 
         [SuppressMessage("Microsoft.Design", "CA1011:ConsiderPassingBaseTypesAsParameters")]      
@@ -215,6 +215,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                 if (mailItem != null && Marshal.IsComObject(mailItem)) Marshal.ReleaseComObject(mailItem);
                 mailItem = null;
+                if (activeInspector != null && Marshal.IsComObject(activeInspector)) Marshal.ReleaseComObject(activeInspector);
             return guidExists;
         }
 
@@ -373,7 +374,17 @@ namespace Telbeno.Zalsatia.Outlook
                         "wa_ErrorMessage:" + ex.Message.ToString() + "|"
                         + Preferences.Current.LNSessionId.ToString() + "||"));
 
-                
+                if (ProgressBarStatus.IsShowing == false)
+                {
+                    MessageBox.Show(ex.Message, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                            MessageBoxButtons.OK,
+                            MessageBoxIcon.Warning);
+                }
+                else
+                {
+                    ProgressBarStatus.ProgressMessageText = ex.Message;
+                }
+                AddInTrace.WriteException(ex);
             }
             finally
             {

@@ -68,14 +68,17 @@ namespace Telbeno.Zalsatia.Outlook
                     else if (oWindow is Explorer)
                     {
                         explorer = oWindow as Explorer;
-                        foreach (var currentItem in explorer.Selection)
+                        Microsoft.Office.Interop.Outlook.Selection selection = explorer.Selection;
+                        foreach (var currentItem in selection)
                         {
                             if (currentItem is MailItem)
                             {
+                                if (itemIn != null && Marshal.IsComObject(itemIn)) Marshal.ReleaseComObject(itemIn);
                                 itemIn = (MailItem)currentItem;
                                 listAttachments.Add(itemIn.Attachments);
                             }
                         }
+                        if (selection != null && Marshal.IsComObject(selection)) Marshal.ReleaseComObject(selection);
                     }
                 }
                 
@@ -102,6 +105,7 @@ namespace Telbeno.Zalsatia.Outlook
                 filenames = new string[totalAttachmentCount];
                 int pdfIndex = 0;
                 string activeDir = CreateOrCleanTempPdfFilesFolder();
+                if (activeDir == null) { return null; }
 
                 int sameNameCount = 1;
 
@@ -129,7 +133,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                             filenames[pdfIndex] = filename;
 
-                            if (File.Exists(filePathOnDisk))
+                            while (File.Exists(filePathOnDisk))
                             {
                                 filenames[pdfIndex] = (filename.Substring(0, filename.Length - (fileExtension.Length + 1))) + sameNameCount + "." + fileExtension;
                                 filePathOnDisk = activeDir + filenames[pdfIndex];
@@ -152,6 +156,7 @@ namespace Telbeno.Zalsatia.Outlook
             catch (COMException exception)
             {
                 AddInTrace.WriteException(exception);
+                filenames = null;
             }
             finally
             {
@@ -450,7 +455,7 @@ namespace Telbeno.Zalsatia.Outlook
             {
                 if (inspector != null)
                 {
-                    inspector.Close(OlInspectorClose.olSave);
+                    inspector.Close(OlInspectorClose.olDiscard);
                     inspector = null;
                 }
             }

@@ -85,9 +85,9 @@ namespace Telbeno.Zalsatia.Outlook
                         List<MailItem> mailItems = new List<MailItem>();
                         MailItem mailItem = null;
                         SetOutlookAppObjInInspectorMode(ctrl);
-                        if (m_OutlookApp.ActiveInspector().CurrentItem is MailItem)
+                        if ((ctrl.Context as Inspector).CurrentItem is MailItem)
                         {
-                            mailItem = m_OutlookApp.ActiveInspector().CurrentItem as MailItem;
+                            mailItem = (ctrl.Context as Inspector).CurrentItem as MailItem;
                         }
                         else
                         {
@@ -106,6 +106,13 @@ namespace Telbeno.Zalsatia.Outlook
                                     IsConvertAttachmentsVisible = true;
                                 }
                             }
+
+                            if (attchmnts != null && Marshal.IsComObject(attchmnts))
+                            {
+                                Marshal.ReleaseComObject(attchmnts);
+                            }
+
+                            if (item != null && Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                         }
                     }
                     catch (NullReferenceException ex)

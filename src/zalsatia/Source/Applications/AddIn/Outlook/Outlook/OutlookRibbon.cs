@@ -254,15 +254,19 @@ namespace Telbeno.Zalsatia.Outlook
                         else if (tempObj is Outlook.Explorer)
                         {
                             explorer = (Outlook.Explorer)tempObj;
-                            foreach (var item in explorer.Selection)
+                            Outlook.Selection selection = explorer.Selection;
+                            foreach (var item in selection)
                             {
                                 if (item is Outlook.MailItem)
                                 {
                                     /* Add each item's attachments to the collection */
+                                    if (selItem != null && Marshal.IsComObject(selItem)) Marshal.ReleaseComObject(selItem);
                                     selItem = (Outlook.MailItem)item;
                                     collAttachments.Add(selItem.Attachments);
                                 }
                             }
+
+                            if (selection != null && Marshal.IsComObject(selection)) Marshal.ReleaseComObject(selection);
                         }
                     }
 
@@ -375,7 +379,7 @@ namespace Telbeno.Zalsatia.Outlook
                                     saveAsFileNames[indexOfSaveAsFiles] = strFileName;
 
                                     /* Condition check for filename and counter*/
-                                    if (System.IO.File.Exists(strConstructSaveAsFilePath))
+                                    while (System.IO.File.Exists(strConstructSaveAsFilePath))
                                     {
                                         /* This is to handle the already existing pdf check for the file path and read of this process/function.*/
                                         saveAsFileNames[indexOfSaveAsFiles] = strFileName.Substring(0, (strFileName.Length - (strExtension.Length + 1))) + counter.ToString() + "." + strExtension;
@@ -410,6 +414,7 @@ namespace Telbeno.Zalsatia.Outlook
             catch (COMException ex)
             {
                 AddInTrace.WriteException(ex);
+                saveAsFileNames = null;
             }
             finally
             {
