@@ -172,7 +172,7 @@ namespace OutlookHostExample
                     var method = host.AddIn.AutomationObject.GetType().GetMethod(apiArgs[0]);
                     var values = method.GetParameters().Select(p => p.ParameterType == typeof(string) ? (object)(apiArgs.Length > 1 ? apiArgs[1] : string.Empty)
                         : p.ParameterType == typeof(int) ? 0
-                        : p.ParameterType == typeof(System.Collections.Generic.Dictionary<string, string>) ? (apiArgs.Length > 1 ? apiArgs[1] : string.Empty).Split(',').Where(s => s.Contains("=")).ToDictionary(s => s.Split('=')[0], s => s.Split('=')[1])
+                        : p.ParameterType == typeof(System.Collections.Generic.Dictionary<string, string>) ? (apiArgs.Length > 1 ? apiArgs[1] : string.Empty).Split(',').Where(s => s.Contains("=")).ToDictionary(s => s.Split('=')[0], s => s.Split(new[] { '=' }, 2)[1])
                         : host.Outlook.ActiveInspector()?.WordEditor).ToArray(); // a Document: the open mail's
                     var instrumentation = Telbeno.Zalsatia.Diagnostics.Instrumentation.Current;
                     int logged = instrumentation.LogEntries.Count, errors = instrumentation.ErrorEntries.Count;

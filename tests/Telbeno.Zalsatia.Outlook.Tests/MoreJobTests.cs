@@ -55,9 +55,26 @@ namespace OutlookAddInTests
             Facade.SignIn("alice");
             const string Request = "<Request><Vol>347</Vol><Reporter>U.S.</Reporter><PinPage>483</PinPage></Request>";
             Assert.Contains("name=\"Brown v. Board of Education\"", api.GetCitations(new System.Collections.Generic.Dictionary<string, string> { { Request, string.Empty } })[Request]);
+            Assert.Empty(api.GetCitations(new System.Collections.Generic.Dictionary<string, string>()));
+            Assert.Empty(api.GetCitations(null));
             var documents = api.GetCitedDocuments(new System.Collections.Generic.Dictionary<string, string> { { "410 U.S. 113", string.Empty }, { "1 X 1", string.Empty } });
             Assert.Equal("http://127.0.0.1:8765/document?cite=410%20U.S.%20113", documents["410 U.S. 113"]);
             Assert.Equal(string.Empty, documents["1 X 1"]);
+            host.Quit();
+        }
+
+        [Fact]
+        public void ClosingTheExplorerPaneOfAMailOpenedSinceRaisesNoError()
+        {
+            var host = new OutlookHost { SignInUser = "alice" };
+            ((IRibbon)host.Ribbon.Ribbon).UpdateEntitlement("doctools");
+            var mail = host.Outlook.AddMail("Brief", "Please review 347 U.S. 483.");
+            host.Outlook.ActiveExplorer().Select(mail);
+            host.Click("btnShowCitedCases", true);
+            var explorerPane = host.AddIn.CustomTaskPanes.Single();
+            host.Outlook.OpenInspector(mail);
+            host.State("btnShowCitedCases");
+            Assert.Null(Record.Exception(() => explorerPane.Visible = false));
             host.Quit();
         }
 

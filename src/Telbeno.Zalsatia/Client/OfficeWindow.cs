@@ -245,7 +245,7 @@ namespace Telbeno.Zalsatia.Client
                 {
                     if (m_manager.Client != null)
                     {
-                        m_manager.Client.PaneVisibilityChanged(m_pane.Visible);
+                        m_manager.Client.PaneVisibilityChanged(((CustomTaskPane)sender).Visible);
                     }
                 };
             }

@@ -188,13 +188,7 @@ namespace Telbeno.Zalsatia.Outlook
         {
             if (searchTerms == null || searchTerms.Keys.Count == 0)
             {
-                searchTerms = new Dictionary<string, string>();
-                string request = @"<Request>
-                                      <Vol>213</Vol>
-                                      <Reporter>va</Reporter>
-                                      <PinPage>152</PinPage>
-                                    </Request>";
-                searchTerms.Add(request, String.Empty);
+                return new Dictionary<string, string>();
             }
             
             return Services.CitationServiceClient.Instance.GetCitations(searchTerms);
