@@ -92,9 +92,8 @@ namespace OutlookAddInTests
             string storage = Path.Combine(host.UserFolder, "PinnedItems.xml");
             const string Stored = "<PinnedItems><Mail id=\"0f8fad5b-d9cb-469f-a165-70867728950e\"><Pin id=\"7c9e6679-7425-40de-944b-e07fc1f90ae7\" title=\"Roe v. Wade\">";
             File.WriteAllText(storage, Stored);
-            var failure = Record.Exception(() => host.Pin(1));
+            host.Pin(1);
             Assert.Equal(Stored, File.ReadAllText(storage));
-            Assert.IsType<System.Xml.XmlException>(failure);
             host.Quit();
         }
 

@@ -2436,7 +2436,7 @@ namespace Telbeno.Zalsatia.Outlook
                         {
                             sourceLocation = destLocation + fileName;
                             destFiles[destFolder] = fileName;
-                            if (File.Exists(sourceLocation))    //if a file with that name exists, use a numbered name
+                            while (File.Exists(sourceLocation))    //while a file with that name exists, use a numbered name
                             {
                                 destFiles[destFolder] = fileName.Substring(0, fileName.Length - (pdfExtension.Length + 1)) + count.ToString(CultureInfo.CurrentCulture) + "." + pdfExtension;
                                 sourceLocation = destLocation + destFiles[destFolder];

@@ -158,7 +158,12 @@ namespace Telbeno.Zalsatia.Client
             Guid pinId = Guid.NewGuid();
             lock (m_lock)
             {
-                XDocument storage = File.Exists(StoragePath) ? XDocument.Load(StoragePath) : new XDocument(new XElement("PinnedItems"));
+                XDocument storage = Load();
+                if (storage == null)
+                {
+                    return Guid.Empty;
+                }
+
                 string id = mailId.ToString("D", CultureInfo.InvariantCulture);
                 XElement mail = storage.Root.Elements("Mail").FirstOrDefault(m => string.Equals((string)m.Attribute("id"), id, StringComparison.OrdinalIgnoreCase));
                 if (mail == null)
