@@ -179,6 +179,12 @@ namespace Telbeno.Zalsatia.Outlook
             }
             catch (Exception exception)
             {
+                this.Invalidate("btnShowCitedCases");
+                if (researcher != null)
+                {
+                    researcher.IsProcessing = false;
+                }
+                MessageBox.Show(CommonFunctions.GetFromResource("GenericUserMessageOnFinalException"), CommonFunctions.GetFromResource("TelbenoNexisCaption"), MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, 0);
                 AddInTrace.WriteException(exception);
                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.ShowCitedCasesJob.ToString(), InstrumentationCategory.ShowCitedCasesJob.ToString(), OfficeAppType.Outlook.ToString(), null, null, null, null, "wa_ErrorMessage:" + exception.Message.ToString() + "|" + Preferences.Current.LNSessionId.ToString() + "||"));
             }

@@ -100,7 +100,9 @@ namespace OutlookHostExample
 
         /// <summary>
         /// Clicks a control: calls its onAction callback as Office does (toggle buttons also get their new state, repurposed
-        /// commands their cancelDefault, false), once Office has shown the ribbon of the window, calling the get* callbacks of its controls.
+        /// commands their cancelDefault by ref, true), once Office has shown the ribbon of the window, calling the get* callbacks of its controls.
+        /// A repurposed command's built-in behaviour runs only when the callback set cancelDefault to false (FileSave saves the
+        /// inspector's item); it returns "cancelDefault = " and the flag.
         /// </summary>
         public object Click(string id, bool? pressed = null, object context = null)
         {
@@ -108,9 +110,20 @@ namespace OutlookHostExample
             var control = Control(id);
             string onAction = (string)control.Attribute("onAction") ?? throw new ArgumentException("'" + id + "' has no onAction.");
             var ribbonControl = Ribbon.Control(id, context ?? ContextOf(control));
+            if (control.Name.LocalName == "command")
+            {
+                var args = new object[] { ribbonControl, true };
+                Ribbon.Invoke(onAction, args);
+                if (!(bool)args[1] && id == "FileSave")
+                {
+                    ((ribbonControl.Context as Outlook.Inspector)?.CurrentItem as Outlook.MailItem)?.Save();
+                }
+
+                return "cancelDefault = " + args[1];
+            }
+
             return control.Name.LocalName == "toggleButton"
                 ? Ribbon.Invoke(onAction, ribbonControl, pressed ?? true)
-                : control.Name.LocalName == "command" ? Ribbon.Invoke(onAction, ribbonControl, false)
                 : Ribbon.Invoke(onAction, ribbonControl);
         }
 

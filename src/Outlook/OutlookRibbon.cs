@@ -105,6 +105,12 @@ namespace Telbeno.Zalsatia.Outlook
 
         private void IntiTabBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                AddInTrace.WriteException(e.Error);
+                AsyncUtilities.ClearBackgroundWorker(ref _initTabWorker);
+                return;
+            }
             dynamic result = e.Result;
             IRibbonControl ctrl = result.Ctrl as IRibbonControl;
             bool isWordRakeEnabled = result.WordRakeHasSuggestions;

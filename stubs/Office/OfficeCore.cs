@@ -60,7 +60,10 @@ namespace Microsoft.Office.Core
         /// <summary>A control as a callback receives it.</summary>
         public IRibbonControl Control(string id, object context, string tag = null) => new ControlInstance(id, context, tag);
 
-        /// <summary>Calls the ribbon's public callback by name with these arguments (missing optional ones take their defaults).</summary>
+        /// <summary>
+        /// Calls the ribbon's public callback by name with these arguments (missing optional ones take their defaults);
+        /// what the callback sets to a ref parameter (a repurposed command's cancelDefault) comes back in args.
+        /// </summary>
         public object Invoke(string callback, params object[] args)
         {
             args = args ?? new object[0];
@@ -74,7 +77,9 @@ namespace Microsoft.Office.Core
             var all = args.Concat(Enumerable.Repeat(Type.Missing, method.GetParameters().Length - args.Length)).ToArray();
             try
             {
-                return method.Invoke(Ribbon, all);
+                var result = method.Invoke(Ribbon, all);
+                Array.Copy(all, args, args.Length);
+                return result;
             }
             catch (TargetInvocationException e) when (e.InnerException != null)
             {

@@ -40,8 +40,9 @@ namespace OutlookAddInTests
             var mail = Write(host, "We met in order to review 347 U.S. 483.");
             host.Click("btnShepardize", true);
             host.Click("btnwordRake", true);
-            host.Click("FileSave");
+            Assert.Equal("cancelDefault = False", host.Click("FileSave"));
             Assert.Equal("We met in order to review 347 U.S. 483.", mail.Body);
+            Assert.NotNull(mail.EntryID);
             Assert.False((bool)host.State("sbAccept")["getEnabled"]);
             Assert.Equal(false, host.State("btnwordRake")["getPressed"]);
             host.Quit();

@@ -58,11 +58,14 @@ namespace OutlookAddInTests
         {
             var host = new OutlookHost { SignInUser = "alice" };
             var mail = DocumentToolTests.Write(host, "Please review 347 U.S. 483.");
-            string settings = Path.Combine(host.UserFolder, "TelbenoConfiguration.xml");
-            File.WriteAllText(settings, File.ReadAllText(settings).Replace("127.0.0.1:8765", "127.0.0.1:9"));
+            string settings = Path.Combine(host.UserFolder, "TelbenoConfiguration.xml"), reachable = File.ReadAllText(settings);
+            File.WriteAllText(settings, reachable.Replace("127.0.0.1:8765", "127.0.0.1:9"));
             host.Click("btnShepardize", true);
             Assert.Equal("Please review 347 U.S. 483.", mail.Body);
             Assert.Contains("[message] Error occurred while running the background analysis.", host.Messages);
+            File.WriteAllText(settings, reachable);
+            host.Click("btnAnalyze", true);
+            Assert.Equal(true, host.State("btnAnalyze")["getPressed"]);
             host.Quit();
         }
 

@@ -71,7 +71,8 @@ namespace Telbeno.Zalsatia.Outlook
 
                             if (!string.IsNullOrEmpty(stringContent.Trim()))
                             {
-                                ((dynamic)tempActiveItem).IsWordRakePressed = true;
+                                if (tempActiveItem != null)
+                                    ((dynamic)tempActiveItem).IsWordRakePressed = true;
                                 InValidateRakeIcon();
 
                                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(string.Concat(InstrumentationCategory.WORD_RAKE), null, OfficeAppType.OUTLOOK.ToString(), null));
@@ -81,7 +82,8 @@ namespace Telbeno.Zalsatia.Outlook
                                 if (!WROutlookManager.Current.IsDocHasPendingSuggestion(manager))
                                 {
                                     //Reset email's current rackstatus
-                                    ((dynamic)tempActiveItem).IsWordRakePressed = false;
+                                    if (tempActiveItem != null)
+                                        ((dynamic)tempActiveItem).IsWordRakePressed = false;
 
                                     InValidateRakeIcon();
                                     // UJMS: when rake has no suggestions
@@ -91,7 +93,8 @@ namespace Telbeno.Zalsatia.Outlook
                                 {
                                     // Set the Pressed State Icon,SuggestionCount Flag to true, check current pending suggestions 
                                     manager.IsWordRakePressed = true;
-                                    ((dynamic)tempActiveItem).IsWordRakePressed = true;
+                                    if (tempActiveItem != null)
+                                        ((dynamic)tempActiveItem).IsWordRakePressed = true;
                                     InValidateRakeIcon();
                                 }
 
@@ -103,14 +106,16 @@ namespace Telbeno.Zalsatia.Outlook
                                 MessageBox.Show("The current document does not contain any text.", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
                                 manager.IsWordRakePressed = false;
-                                ((dynamic)tempActiveItem).IsWordRakePressed = false;
+                                if (tempActiveItem != null)
+                                    ((dynamic)tempActiveItem).IsWordRakePressed = false;
                                 InValidateRakeIcon();
                             }
                         }
                     }
                     else
                     {
-                        ((dynamic)tempActiveItem).IsWordRakePressed = isPressed;
+                        if (tempActiveItem != null)
+                            ((dynamic)tempActiveItem).IsWordRakePressed = isPressed;
                         manager.IsWordRakePressed = isPressed;
                         InValidateRakeIcon();
                         if (manager != null)
@@ -155,7 +160,8 @@ namespace Telbeno.Zalsatia.Outlook
                     if (!WROutlookManager.Current.IsDocHasPendingSuggestion(manager))
                     {
                         InValidateRakeIcon();
-                        ((dynamic)tempActiveItem).IsWordRakePressed = false;
+                        if (tempActiveItem != null)
+                            ((dynamic)tempActiveItem).IsWordRakePressed = false;
 
                     }
                     #endregion

@@ -298,7 +298,7 @@ namespace Telbeno.Zalsatia.Outlook
             e)
         {
             MarqueeProgressBar progressBar = null;
-            dynamic dContext = e.Result;
+            dynamic dContext = e.Error != null || e.Cancelled ? ((MarqueeProgressBar)sender).Argument : e.Result;
             Client.OfficeWindow officeWindow = dContext.Researcher;
             try
             {

@@ -61,7 +61,7 @@ namespace Telbeno.Zalsatia.Outlook {
                         Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(
                                     InstrumentationFunctionality.LPA_PREFERENCE_OPEN.ToString(),
                                     InstrumentationCategory.SO.ToString(),
-                                    OfficeAppType.Word.ToString(),
+                                    OfficeAppType.Outlook.ToString(),
                                     null, null, null, null, null));
                         Client.Facade.ShowPreferenceForm(PreferenceCallerType.RHP_LPAPreference);
                     } else {
@@ -87,6 +87,10 @@ namespace Telbeno.Zalsatia.Outlook {
                     window.IsProcessing = false;
                 MessageBox.Show(CommonFunctions.GetFromResource("PreferencesError"), CommonFunctions.GetFromResource("TelbenoNexisCaption"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 AddInTrace.WriteException(exception);
+            } catch (Exception) {
+                if (window != null)
+                    window.IsProcessing = false;
+                throw;
             }
         }
 
@@ -291,7 +295,7 @@ namespace Telbeno.Zalsatia.Outlook {
                                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(
                                                         InstrumentationFunctionality.LPA.ToString() + CommonConstant.SEMICOLON + ctrl.Id.ToString(),
                                                         null,
-                                                        OfficeAppType.Word.ToString(),
+                                                        OfficeAppType.Outlook.ToString(),
                                                         null, null, null, null, null));
                                 window.IsProcessing = true;
 
@@ -304,7 +308,7 @@ namespace Telbeno.Zalsatia.Outlook {
                                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(
                                                         InstrumentationFunctionality.LPA.ToString() + CommonConstant.SEMICOLON + ctrl.Id.ToString(),
                                                         null,
-                                                        OfficeAppType.Word.ToString(),
+                                                        OfficeAppType.Outlook.ToString(),
                                                         null, null, null, null, null));
                                 window.IsProcessing = true;
                                 window.Notifier.ShowPracticeAdvice(window.SearchText, "PracticeAdvice");
@@ -315,7 +319,7 @@ namespace Telbeno.Zalsatia.Outlook {
                             Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(
                                                         InstrumentationFunctionality.LPA.ToString() + CommonConstant.SEMICOLON + ctrl.Id.ToString(),
                                                         null,
-                                                        OfficeAppType.Word.ToString(),
+                                                        OfficeAppType.Outlook.ToString(),
                                                         null, null, null, null, null));
                             window.IsProcessing = true;
                             window.Notifier.ShowPracticeAdvice(string.Empty, "LPABrowse");
@@ -340,7 +344,7 @@ namespace Telbeno.Zalsatia.Outlook {
                             InstrumentationHelper.PrepareInstrumentationData(
                                     InstrumentationFunctionality.LPA.ToString(),
                                     InstrumentationCategory.SO.ToString() + CommonConstant.SEMICOLON + controlId,
-                                    OfficeAppType.Word.ToString(),
+                                    OfficeAppType.Outlook.ToString(),
                                     null, null, null, null, "wa_ErrorMessage:" + exception.Message.ToString() + '|' + Preferences.Current.LNSessionId.ToString() + "||"));
             }
         }
@@ -447,7 +451,7 @@ namespace Telbeno.Zalsatia.Outlook {
         /// </summary>
         /// <param name="ctrl">IRibbonControl object</param>
         /// <param name="cancel">bool cancel</param>
-        public void OnFileSave(IRibbonControl ctrl, bool cancel) {
+        public void OnFileSave(IRibbonControl ctrl, ref bool cancel) {
             try
             {
                 undoMarkup(ctrl);
@@ -465,7 +469,7 @@ namespace Telbeno.Zalsatia.Outlook {
         /// </summary>
         /// <param name="ctrl">IRibbonControl object</param>
         /// <param name="cancel">bool cancel</param>
-        public void OnFileSaveAs(IRibbonControl ctrl, bool cancel) {
+        public void OnFileSaveAs(IRibbonControl ctrl, ref bool cancel) {
             try
             {
                 undoMarkup(ctrl);

@@ -48,7 +48,7 @@ namespace Telbeno.Zalsatia.Outlook
                     case "btnAnalyze":
                         if (office_window != null)
                         {
-                            if (outlook_item.IsWordRakePressed)
+                            if (outlook_item != null && outlook_item.IsWordRakePressed)
                             {
                                 DialogResult result_msg = MessageBox.Show("Do you want to remove Rake suggestions?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
 
@@ -89,7 +89,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                         if (office_window != null)
                         {
-                            if (outlook_item.IsBackgroundPressed)
+                            if (outlook_item != null && outlook_item.IsBackgroundPressed)
                             {
                                 if ((office_window.Pane as CustomTaskPane).Visible)
                                 {
@@ -98,6 +98,7 @@ namespace Telbeno.Zalsatia.Outlook
                                     {
                                         office_window.HideCustomTaskPane();
                                         outlook_item.IsBackgroundPressed = false;
+                                        office_window.IsBackgroundClicked = false;
                                         this.Invalidate("btnAnalyze");
                                         //Undo Analyze
                                         office_window.Notifier.ShowUndoMarqueeProgressBarOnRightPane();

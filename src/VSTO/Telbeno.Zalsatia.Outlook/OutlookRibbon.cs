@@ -37,6 +37,8 @@ namespace Telbeno.Zalsatia.Outlook
         private void ExecuteBackground(IOfficeWindow researcher, DocumentOperation docOperation, ProgressForm progressScreen, Microsoft.Office.Interop.Word.Range selectedRange)
         {
             BackgroundFunction background = null;
+            JobExceptionThrown = false;
+            ExceptionThrown = false;
             try
             {
                 LM.AnalyzeManager analyzeManager = new LM.AnalyzeManager();
@@ -143,8 +145,8 @@ namespace Telbeno.Zalsatia.Outlook
                 {
                     if (progressScreen != null)
                     {
-                        if ((!this.AuthenticationExceptionThrown && !this.JobExceptionThrown && !this.ExceptionThrown &&
-                        background.CitationsCount > 0) || background.EntitiesCount > 0)
+                        if (!this.AuthenticationExceptionThrown && !this.JobExceptionThrown && !this.ExceptionThrown &&
+                        (background.CitationsCount > 0 || background.EntitiesCount > 0))
                         {
                             progressScreen.ScreenResult = true;
                         }
@@ -196,7 +198,7 @@ namespace Telbeno.Zalsatia.Outlook
                 officeWindow = Manager.GetOfficeWindow(context, true);
                 DocumentOperation docOperation = DocumentOperation.Cite;
 
-                var selectedRange = officeWindow.Document.Application.Selection.Range;
+                var selectedRange = officeWindow?.Document.Application.Selection.Range;
                 
                 if (officeWindow != null)
                 {
@@ -374,6 +376,8 @@ namespace Telbeno.Zalsatia.Outlook
         private void Shepardize(IOfficeWindow researcher, DocumentOperation docOperation, ProgressForm progressScreen, Microsoft.Office.Interop.Word.Range selectedRange)
         {
             BackgroundFunction background = null;
+            JobExceptionThrown = false;
+            ExceptionThrown = false;
             try
             {
                 background = new BackgroundFunction(DocumentWindowManager.GetDocumentWindow(researcher.Document));

@@ -50,7 +50,7 @@ namespace Telbeno.Zalsatia.Outlook
                     this.m_OutlookApp = ((dynamic)controlContext).Application;
                 }
 
-                var inspector = (Microsoft.Office.Interop.Outlook.Inspector)this.m_OutlookApp.ActiveInspector();
+                var inspector = (Microsoft.Office.Interop.Outlook.Inspector)controlContext;
                 var mailItem = inspector.CurrentItem as Microsoft.Office.Interop.Outlook.MailItem;
 
                 if (mailItem == null)
@@ -256,11 +256,12 @@ namespace Telbeno.Zalsatia.Outlook
                     this.m_OutlookApp = ((dynamic)controlContext).Application;
                 }
 
-                var inspector = (Microsoft.Office.Interop.Outlook.Inspector)this.m_OutlookApp.ActiveInspector();
+                var inspector = (Microsoft.Office.Interop.Outlook.Inspector)controlContext;
                 var mailItem = inspector.CurrentItem as Microsoft.Office.Interop.Outlook.MailItem;
 
                 if (mailItem == null)
                 {
+                    if (inspector != null && Marshal.IsComObject(inspector)) Marshal.ReleaseComObject(inspector);
                     return false;
                 }
 

@@ -49,7 +49,7 @@ namespace Telbeno.Zalsatia.Outlook
                 researcher = Manager.GetOfficeWindow(context, true);
                 DocumentOperation docOperation = DocumentOperation.UNDEFINED;
 
-                Range selectedRange = researcher.Document.Application.Selection.Range;
+                Range selectedRange = researcher?.Document.Application.Selection.Range;
                 if (researcher != null)
                 {
                     if (m_OutlookApp == null)
@@ -303,6 +303,7 @@ namespace Telbeno.Zalsatia.Outlook
             catch (Exception exception)
             {
                 AddInTrace.WriteException(exception);
+                throw;
             }
             #endregion
         }
