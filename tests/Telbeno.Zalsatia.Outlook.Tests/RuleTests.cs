@@ -64,6 +64,8 @@ namespace OutlookAddInTests
             Assert.Equal("Please review 347 U.S. 483.", mail.Body);
             Assert.Contains("[message] Error occurred while running the background analysis.", host.Messages);
             File.WriteAllText(settings, reachable);
+            host.Click("btnShowCitedCases", true);
+            Assert.Equal(true, host.State("btnShowCitedCases")["getPressed"]);
             host.Click("btnAnalyze", true);
             Assert.Equal(true, host.State("btnAnalyze")["getPressed"]);
             host.Quit();

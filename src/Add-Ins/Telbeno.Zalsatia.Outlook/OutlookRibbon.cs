@@ -25,6 +25,8 @@ namespace Telbeno.Zalsatia.Outlook
                                     ProgressForm progressScreen, Microsoft.Office.Interop.Word.Range selectedRange = null)
         {
             BackgroundFunction backStateGCD = null;
+            JobExceptionThrown = false;
+            ExceptionThrown = false;
 
             try
             {
