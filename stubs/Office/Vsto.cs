@@ -61,6 +61,8 @@ namespace Microsoft.Office.Tools
             return pane;
         }
 
+        public bool Remove(CustomTaskPane pane) => panes.Remove(pane);
+
         public void BeginInit() { }   // nothing to defer: panes live in memory
         public void EndInit() { }
 

@@ -300,13 +300,14 @@ namespace Telbeno.Zalsatia.Client
         }
 
         /// <summary>
-        /// Hides the task pane of the window when the manager forgets it (the pane goes with its Outlook window).
+        /// Hides the task pane of the window and removes it from the add-in's task panes when the manager forgets it.
         /// </summary>
         internal void Close()
         {
             if (m_pane != null)
             {
                 m_pane.Visible = false;
+                m_manager.TaskPanes.Remove(m_pane);
                 m_pane = null;
             }
         }
