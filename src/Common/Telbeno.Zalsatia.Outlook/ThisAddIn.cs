@@ -179,8 +179,9 @@ namespace Telbeno.Zalsatia.Outlook
                 else
                 {
                     //Start OfficeTaskPaneUIService.exe when the add-in is initialized
-                    if (File.Exists(string.Concat(telbenoFolderPath, "OfficeTaskPaneUIService.exe")))
-                        Process.Start(string.Concat(telbenoFolderPath, "OfficeTaskPaneUIService.exe"), m_myId);
+                    string taskPaneService = string.Concat(telbenoFolderPath, "OfficeTaskPaneUIService.exe");
+                    if (File.Exists(taskPaneService))
+                        Process.Start(taskPaneService, m_myId);
                     m_version = (Application.Version.Contains("."))
                                      ? Application.Version.Substring(0, Application.Version.IndexOf(".", StringComparison.CurrentCulture))
                                      : string.Empty;
