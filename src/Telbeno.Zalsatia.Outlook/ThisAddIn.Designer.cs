@@ -1,5 +1,5 @@
 // The parts of OutlookAddIn that Visual Studio generates for a VSTO add-in (constructor, Globals, InternalStartup, the
-// designer fields) and the ones the program takes from the other version's OutlookAddIn.cs (ConsumerApps/Outlook).
+// designer fields) and the ones the program takes from the other version's OutlookAddIn (OutlookAddIn.OtherVersion.cs).
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
