@@ -505,7 +505,7 @@ namespace Telbeno.Zalsatia.Outlook
                 }
 
                 if (obj != null && (window.SendMailOption == "Do not include these items") == false &&
-                    (window.SendMailOption == "Embed this list as links") == true)
+                    (window.SendMailOption == OfficeWindow.EmbedAsLinks) == true)
                 {
                     SendMailAppendText(wrapper.MailItem, obj);
                 }
@@ -1044,7 +1044,7 @@ namespace Telbeno.Zalsatia.Outlook
                         var idValue = CheckForLNOutlookID(mailItemProperties);
                         if (!String.IsNullOrEmpty(idValue) && idValue != "-2147221233")
                         {
-                            string guid = mailItemProperties.GetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID");
+                            string guid = mailItemProperties.GetProperty(AbstractRibbon.OutlookIdProperty);
                             mailId = new Guid(guid);
                         }
                         if (mailItemProperties != null && Marshal.IsComObject(mailItemProperties)) Marshal.ReleaseComObject(mailItemProperties);
@@ -1525,7 +1525,7 @@ namespace Telbeno.Zalsatia.Outlook
             {
                 Outlook.MailItem item = inspector.CurrentItem as Outlook.MailItem;
 
-                if (item != null && (sendOption == "Embed this list as links"))
+                if (item != null && (sendOption == OfficeWindow.EmbedAsLinks))
                 {
                     SendMailAppendText(item, item);
                 }
@@ -1551,7 +1551,7 @@ namespace Telbeno.Zalsatia.Outlook
         private static string CheckForLNOutlookID(Outlook.PropertyAccessor properties)
         {
             string[] prop = new string[1];
-            prop[0] = "http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID";
+            prop[0] = AbstractRibbon.OutlookIdProperty;
             dynamic objProp = properties.GetProperties(prop);
             return Convert.ToString(objProp[0]);
         }
@@ -1572,7 +1572,7 @@ namespace Telbeno.Zalsatia.Outlook
                 var itemGuid = CheckForLNOutlookID(itemProperties);
                 if (!string.IsNullOrEmpty(itemGuid) && itemGuid != "-2147221233")
                 {
-                    string guid = itemProperties.GetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID");
+                    string guid = itemProperties.GetProperty(AbstractRibbon.OutlookIdProperty);
 
                     var thromosGuid = new Guid(guid);
                     if (thromosGuid == id)
