@@ -692,8 +692,8 @@ namespace Telbeno.Zalsatia.Outlook
                         object docEncodning = System.Type.Missing;
                         object docEncoding = System.Type.Missing;
                         object docCodePage = System.Type.Missing;
-                        document = wordApp.Documents.Open(ref original, ref missing, ref isVisible, ref docMissing, ref passWordMsg, ref passWordDoc,
-                                                          ref writePwMsg, ref docOpenFormat, ref fileFormat, ref docEncodning, ref docEncoding, ref readOnly,
+                        document = wordApp.Documents.Open(ref original, ref missing, ref readOnly, ref docMissing, ref passWordMsg, ref passWordDoc,
+                                                          ref writePwMsg, ref docOpenFormat, ref fileFormat, ref docEncodning, ref docEncoding, ref isVisible,
                                                           ref docCodePage, ref docMissing, ref docMissing, ref docMissing);
                         object filename = wordFileName;
                         object fileFormat2 = WdSaveFormat.wdFormatDocumentDefault;
@@ -903,8 +903,8 @@ namespace Telbeno.Zalsatia.Outlook
                     object docEncodning = System.Type.Missing;
                     object docEncoding = System.Type.Missing;
                     object docCodePage = System.Type.Missing;
-                    Word.Document document = wordApp.Documents.Open(@fileName + ".htm", ref missing, ref isVisible, ref docMissing, ref passWordMsg, ref passWordDoc,
-                                                      ref writePwMsg, ref docOpenFormat, ref fileFormat, ref docEncodning, ref docEncoding, ref readOnly,
+                    Word.Document document = wordApp.Documents.Open(@fileName + ".htm", ref missing, ref readOnly, ref docMissing, ref passWordMsg, ref passWordDoc,
+                                                      ref writePwMsg, ref docOpenFormat, ref fileFormat, ref docEncodning, ref docEncoding, ref isVisible,
                                                       ref docCodePage, ref docMissing, ref docMissing, ref docMissing);
 
                     object filename = original;
