@@ -751,9 +751,9 @@ namespace Telbeno.Zalsatia.Outlook
         /// <param name="activeDir">path of the document opened in background window</param>
         /// <param name="pinnedItem">Instance of collection of pinned items</param>
         /// <returns>True when the operation is performed succesfully, False when the operation is cancelled</returns>
-        private bool PerformDcumentDelivery(Outlook._MailItem newMailItem, string activeDir, PinnedItem pinnedItem)
+        private bool PerformDocumentDelivery(Outlook._MailItem newMailItem, string activeDir, PinnedItem pinnedItem)
         {
-            String fullTextDeliveroUrl = string.Empty;
+            String fullTextDeliveryUrl = string.Empty;
             Uri deliveryUrl = null;
 
             deliveryUrl = pinnedItem.Citation.CitationDeliveryUrl;
@@ -770,11 +770,11 @@ namespace Telbeno.Zalsatia.Outlook
                 }
                 if (!String.IsNullOrEmpty(refreshxml))
                 {
-                    fullTextDeliveroUrl = ExtractLink(refreshxml, "downloadURL");
+                    fullTextDeliveryUrl = ExtractLink(refreshxml, "downloadURL");
                 }
             }
 
-            if (String.IsNullOrEmpty(fullTextDeliveroUrl))
+            if (String.IsNullOrEmpty(fullTextDeliveryUrl))
             {
                 docFailedToAttach = true;
                 try
@@ -798,7 +798,7 @@ namespace Telbeno.Zalsatia.Outlook
             continueOnFail = true;
             while (continueOnFail)
             {
-                var downloadUri = new Uri(PinNotesHelper.UnEscape(fullTextDeliveroUrl, null));
+                var downloadUri = new Uri(PinNotesHelper.UnEscape(fullTextDeliveryUrl, null));
                 var fileNameQueryStringVal = HttpUtility.ParseQueryString(downloadUri.Query).Get("fileName");
                 var regTitleName = new Regex(@"[\\\/:\*\?""<>|]");
                 fileNameQueryStringVal = regTitleName.Replace(fileNameQueryStringVal, string.Empty);
@@ -813,7 +813,7 @@ namespace Telbeno.Zalsatia.Outlook
                     }
                     return false;
                 }
-                bool fmsUpload = Facade.ExecuteDownloadFile(fileName, fullTextDeliveroUrl);
+                bool fmsUpload = Facade.ExecuteDownloadFile(fileName, fullTextDeliveryUrl);
                 wordFileName = fileName;
                 if (!fmsUpload)
                 {
@@ -857,7 +857,7 @@ namespace Telbeno.Zalsatia.Outlook
 
         private static string ExtractLink(string refreshXml, string tag)
         {
-            String fullTextDeliveroUrl = String.Empty;
+            String link = String.Empty;
             try
             {
                 var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
@@ -866,7 +866,7 @@ namespace Telbeno.Zalsatia.Outlook
                     XElement refreshInfo = XElement.Load(reader);
                     if (refreshInfo != null && refreshInfo.Name == tag)
                     {
-                        fullTextDeliveroUrl = refreshInfo.Value;
+                        link = refreshInfo.Value;
                     }
                 }
             }
@@ -874,7 +874,7 @@ namespace Telbeno.Zalsatia.Outlook
             {
                 AddInTrace.WriteException(exc);
             }
-            return fullTextDeliveroUrl;
+            return link;
         }
 
 
@@ -1053,15 +1053,15 @@ namespace Telbeno.Zalsatia.Outlook
                     {
                         return; //no message shown in outlook, as we are sending in forward
                     }
-                    var pinnedItemsColection = Manager.ClientFacade.UserStorageArea.GetPinnedItems(mailId, string.Empty, false);
-                    if (pinnedItemsColection == null)
+                    var pinnedItemsCollection = Manager.ClientFacade.UserStorageArea.GetPinnedItems(mailId, string.Empty, false);
+                    if (pinnedItemsCollection == null)
                     {
                         MessageBox.Show("We are currently unable to either save any new pins or save changes you've made to existing pins. Please try again in a few minutes.", "Unable to Save Changes ",
                                       MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                     else
                     {
-                        if (pinnedItemsColection.Count() > 0)
+                        if (pinnedItemsCollection.Count() > 0)
                         {
                             if (obj.BodyFormat == Outlook.OlBodyFormat.olFormatPlain)
                             {
@@ -1074,11 +1074,11 @@ namespace Telbeno.Zalsatia.Outlook
                             }
                             if (objParent != obj)
                             {
-                                FormatTextToEmbedReadOnly(document, pinnedItemsColection);
+                                FormatTextToEmbedReadOnly(document, pinnedItemsCollection);
                             }
                             else
                             {
-                                FormatTextToEmbed(document, pinnedItemsColection);
+                                FormatTextToEmbed(document, pinnedItemsCollection);
                             }
                         }
                     }
@@ -1104,8 +1104,8 @@ namespace Telbeno.Zalsatia.Outlook
         /// Formats the text to embed read only.
         /// </summary>
         /// <param name="document">The Microsoft Word Document.</param>
-        /// <param name="pinnedItemsColection">Collection of PinItems.</param>
-        private void FormatTextToEmbedReadOnly(Word.Document document, Collection<PinnedItem> pinnedItemsColection)
+        /// <param name="pinnedItemsCollection">Collection of PinItems.</param>
+        private void FormatTextToEmbedReadOnly(Word.Document document, Collection<PinnedItem> pinnedItemsCollection)
         {
             var htmlNamedColorValue = ConvertColorFormatToString(document.Content.Font.Color);
             var fontFamily = document.Content.Font.Name;
@@ -1113,7 +1113,7 @@ namespace Telbeno.Zalsatia.Outlook
             string header = PinNotesHelper.GetHeader();
             string footer = PinNotesHelper.GetFooter();
             string body = string.Empty;
-            body = PinNotesHelper.GetBody(htmlNamedColorValue, fontFamily, pinnedItemsColection,OfficeWindowManager.Current.ClientFacade.UserStorageArea);
+            body = PinNotesHelper.GetBody(htmlNamedColorValue, fontFamily, pinnedItemsCollection,OfficeWindowManager.Current.ClientFacade.UserStorageArea);
 
             var textStr = header + body + footer;
             //create a html memory stream, should not delete this until all operations are completed
@@ -1208,8 +1208,8 @@ namespace Telbeno.Zalsatia.Outlook
         ///Format the content pin to be embedded
         /// </summary>
         /// <param name="document">Instance of MS Word document</param>
-        /// <param name="pinnedItemsColection">Pinned items collection</param>
-        private static void FormatTextToEmbed(Word.Document document, Collection<PinnedItem> pinnedItemsColection)
+        /// <param name="pinnedItemsCollection">Pinned items collection</param>
+        private static void FormatTextToEmbed(Word.Document document, Collection<PinnedItem> pinnedItemsCollection)
         {
             var htmlNamedColorValue = ConvertColorFormatToString(document.Content.Font.Color);
             var fontFamily = document.Content.Font.Name;
@@ -1217,7 +1217,7 @@ namespace Telbeno.Zalsatia.Outlook
             string header = PinNotesHelper.GetHeader();
             string footer = PinNotesHelper.GetFooter();
             string body = string.Empty;
-            body = PinNotesHelper.GetBody(htmlNamedColorValue, fontFamily, pinnedItemsColection, OfficeWindowManager.Current.ClientFacade.UserStorageArea);
+            body = PinNotesHelper.GetBody(htmlNamedColorValue, fontFamily, pinnedItemsCollection, OfficeWindowManager.Current.ClientFacade.UserStorageArea);
 
             var textStr = header + body + footer;
             //create a html memory stream, should not delete this until all operations are completed
@@ -1314,8 +1314,8 @@ namespace Telbeno.Zalsatia.Outlook
         private void FindParentMessage(Outlook.MailItem obj)
         {
             if (m_IsPinAttached) return;
-            var conversationindex = obj.ConversationIndex;
-            var parentConversationIndex = conversationindex.Substring(0, conversationindex.Length - 10);
+            var conversationIndex = obj.ConversationIndex;
+            var parentConversationIndex = conversationIndex.Substring(0, conversationIndex.Length - 10);
             if (PinnedItemGuidsByConversationIndex.ContainsKey(parentConversationIndex))
             {
                 var parentWrapper = InspectorWrappers.FirstOrDefault
@@ -1574,8 +1574,8 @@ namespace Telbeno.Zalsatia.Outlook
                 {
                     string guid = itemProperties.GetProperty(AbstractRibbon.OutlookIdProperty);
 
-                    var thromosGuid = new Guid(guid);
-                    if (thromosGuid == id)
+                    var mailGuid = new Guid(guid);
+                    if (mailGuid == id)
                     {
                         embedMailItem = item;
                         return embedMailItem;
