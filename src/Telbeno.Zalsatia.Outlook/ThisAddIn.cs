@@ -269,11 +269,11 @@ namespace Telbeno.Zalsatia.Outlook
             {
                 return;
             }
-            var fnew = ObjFileName.ToString();
+            var pdfFileName = ObjFileName.ToString();
             var startInfoPdf = new ProcessStartInfo()
             {
                 FileName = PDFManager.InstallLocation + "NPDFAssist.exe",
-                Arguments = "-o1 " + "\"" + fnew + "\""
+                Arguments = "-o1 " + "\"" + pdfFileName + "\""
             };
             using (Process.Start(startInfoPdf))
             {
@@ -1150,11 +1150,11 @@ namespace Telbeno.Zalsatia.Outlook
             object mystart = 0;
             object end = 0;
             var tmpRange = document.Range(ref mystart, ref end);
-            object m = document.Range(ref mystart, ref end);
+            object pictureRange = document.Range(ref mystart, ref end);
             object missing = Type.Missing;
             object saveWithDocument = true;
             var notePicture = tmpRange.InlineShapes.AddPicture(TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath + @"PushPin\editNote1.png",
-                                                               ref missing, ref saveWithDocument, ref m);
+                                                               ref missing, ref saveWithDocument, ref pictureRange);
 
             mystart = notePicture.Range.End;
             end = notePicture.Range.End;
@@ -1244,11 +1244,11 @@ namespace Telbeno.Zalsatia.Outlook
             string redcolor = colorval.Substring(6, 2);
             string greencolor = colorval.Substring(4, 2);
             string bluecolor = colorval.Substring(2, 2);
-            var i = int.Parse(redcolor, NumberStyles.HexNumber, CultureInfo.CurrentCulture);
-            var j = int.Parse(greencolor, NumberStyles.HexNumber, CultureInfo.CurrentCulture);
-            var k = int.Parse(bluecolor, NumberStyles.HexNumber, CultureInfo.CurrentCulture);
+            var red = int.Parse(redcolor, NumberStyles.HexNumber, CultureInfo.CurrentCulture);
+            var green = int.Parse(greencolor, NumberStyles.HexNumber, CultureInfo.CurrentCulture);
+            var blue = int.Parse(bluecolor, NumberStyles.HexNumber, CultureInfo.CurrentCulture);
 
-            return Color.FromArgb(i, j, k).Name;
+            return Color.FromArgb(red, green, blue).Name;
         }
 
         /// <summary>
@@ -1417,8 +1417,8 @@ namespace Telbeno.Zalsatia.Outlook
                 AddInTrace.WriteLine("Outlook Add-in is shut down");
                 if (Manager != null)
                 {
-                    var node = Helpers.GetProcessesByName("OfficeTaskPaneUIService");
-                    if (node.Length > 0)
+                    var taskPaneServices = Helpers.GetProcessesByName("OfficeTaskPaneUIService");
+                    if (taskPaneServices.Length > 0)
                     {
                         Facade.UnregisterMe(m_myId);
                     }
@@ -2058,19 +2058,19 @@ namespace Telbeno.Zalsatia.Outlook
         {
             Bitmap mask = new Bitmap(16, 16);
             Color pixelColor = original.GetPixel(0, 0);
-            for (int y = original.Width - 1; y >= 0; y--)
+            for (int x = original.Width - 1; x >= 0; x--)
             {
-                for (int x = original.Height - 1; x >= 0; x--)
+                for (int y = original.Height - 1; y >= 0; y--)
                 {
                     try
                     {
-                        if (original.GetPixel(y, x) == pixelColor)
+                        if (original.GetPixel(x, y) == pixelColor)
                         {
-                            mask.SetPixel(y, x, Color.White);
+                            mask.SetPixel(x, y, Color.White);
                         }
                         else
                         {
-                            mask.SetPixel(y, x, Color.Black);
+                            mask.SetPixel(x, y, Color.Black);
                         }
                     }
                     catch (ArgumentOutOfRangeException)
@@ -2177,7 +2177,7 @@ namespace Telbeno.Zalsatia.Outlook
         /// <param name="isVisible">If true state down else vice-versa.</param>
         private void SetStateOfShowPanelControl(bool isVisible)
         {
-            var flag = false;
+            var paneFound = false;
             Microsoft.Office.Tools.CustomTaskPane paneOutlook = null;
             if (Version.Equals(m_versionMajor2007))
             {
@@ -2191,7 +2191,7 @@ namespace Telbeno.Zalsatia.Outlook
                         {
                             if (taskPane.Window is Outlook._Explorer)
                             {
-                                flag = true;
+                                paneFound = true;
                                 paneOutlook = taskPane;
                                 break;
                             }
@@ -2202,7 +2202,7 @@ namespace Telbeno.Zalsatia.Outlook
                         }
                     }
                     //If there is no Telbeno pane for this Explorer, we can simply return
-                    if (!flag) return;
+                    if (!paneFound) return;
 
                     var findButton = explorer.CommandBars.FindControl(missing, missing, m_toolBarButtonShowPaneTag, missing) as CommandBarButton;
 
@@ -2749,11 +2749,11 @@ namespace Telbeno.Zalsatia.Outlook
                         Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationFunctionality.Analyze.ToString(), null, OfficeAppType.Outlook.ToString(), null));
                         btnBackground.State = MsoButtonState.msoButtonDown;
 
-                        var mar = new MarqueeProgressBar();
-                        mar.DoWork += ProgressBar_DoWork;
-                        mar.WorkCompleted += ProgressBar_WorkCompleted;
-                        mar.Argument = new { Researcher = officeWindow, IsPressed = true };
-                        mar.ShowDialog();
+                        var progressBar = new MarqueeProgressBar();
+                        progressBar.DoWork += ProgressBar_DoWork;
+                        progressBar.WorkCompleted += ProgressBar_WorkCompleted;
+                        progressBar.Argument = new { Researcher = officeWindow, IsPressed = true };
+                        progressBar.ShowDialog();
 
                         officeWindow.Notifier.HideMarqueeProgressBarOnRightPane();
                         if (officeWindow.EntitiesCount == 0 && officeWindow.CitationsCount == 0)
