@@ -592,9 +592,9 @@ namespace Telbeno.Zalsatia.Outlook
 
                     wordApp.DisplayAlerts = Word.WdAlertLevel.wdAlertsNone;
                 }
-                catch (SystemException saveException)
+                catch (SystemException wordException)
                 {
-                    AddInTrace.WriteException(saveException);
+                    AddInTrace.WriteException(wordException);
                     if (wordApp != null)
                     {
                         wordApp.DisplayAlerts = WdAlertLevel.wdAlertsNone;
@@ -603,9 +603,9 @@ namespace Telbeno.Zalsatia.Outlook
             }
             var permaUri = pinnedItem.Citation.CitationPermaUrl;
             var regTitleName = new Regex(@"[\\\/:\*\?""<>|]");
-            var sbName = regTitleName.Replace(pinnedItem.Title, string.Empty);
+            var safeTitle = regTitleName.Replace(pinnedItem.Title, string.Empty);
             var extension = ".docx";
-            fileName = (string.Concat(tempFiles, @"\", sbName));
+            fileName = (string.Concat(tempFiles, @"\", safeTitle));
 
             var webClient = new WebClient();
             webClient.UseDefaultCredentials = true;
@@ -626,7 +626,7 @@ namespace Telbeno.Zalsatia.Outlook
                     var doc = webClient.DownloadData(pinnedItem.Citation.CitationPermaUrl);
                     File.WriteAllBytes(fileName + ".htm", doc);
                     continueOnFail = false;
-                    wordFileName = string.Concat(activeDir, @"\", sbName, extension);
+                    wordFileName = string.Concat(activeDir, @"\", safeTitle, extension);
                 }
                 catch (SystemException ex)
                 {
@@ -645,7 +645,7 @@ namespace Telbeno.Zalsatia.Outlook
                     if (newMailItem != null) //To be displayed (retried button) when mailitem is not null
                     {
                         m_retryForm = new RetryForm();
-                        m_retryForm.SetDocumentName(sbName + extension);
+                        m_retryForm.SetDocumentName(safeTitle + extension);
                         switch (m_retryForm.ShowDialog())
                         {
                             case DialogResult.OK:
@@ -720,7 +720,7 @@ namespace Telbeno.Zalsatia.Outlook
                     else if (contentType.StartsWith("application/", StringComparison.CurrentCulture))
                     {
                         extension = Path.GetExtension(pinnedItem.Citation.CitationPermaUrl.ToString());
-                        fileName = string.Concat(activeDir, @"\", sbName, extension);
+                        fileName = string.Concat(activeDir, @"\", safeTitle, extension);
                         webClient.DownloadFile(pinnedItem.Citation.CitationPermaUrl, fileName);
                         wordFileName = fileName;
                     }
@@ -788,9 +788,9 @@ namespace Telbeno.Zalsatia.Outlook
                         mailAttachmentProgress.UpdateFilesAttached(count, PinnedItemsCol.Count);
                     }
                 }
-                catch (SystemException saveException)
+                catch (SystemException exception)
                 {
-                    AddInTrace.WriteException(saveException);
+                    AddInTrace.WriteException(exception);
                 }
                 return true;
             }
@@ -813,9 +813,9 @@ namespace Telbeno.Zalsatia.Outlook
                     }
                     return false;
                 }
-                bool fmsUpload = Facade.ExecuteDownloadFile(fileName, fullTextDeliveryUrl);
+                bool downloaded = Facade.ExecuteDownloadFile(fileName, fullTextDeliveryUrl);
                 wordFileName = fileName;
-                if (!fmsUpload)
+                if (!downloaded)
                 {
                     if (mailAttachmentProgress != null && mailAttachmentProgress.CancelOperation) //Cancel Button check
                     {
@@ -1283,11 +1283,11 @@ namespace Telbeno.Zalsatia.Outlook
                 noteDataheader = noteDataheader + "<img src='" + imageURI + "' height=15 width=15>&nbsp;";
             }
 
-            var pinItem = OfficeWindowManager.Current.ClientFacade.UserStorageArea;
+            var userStorageArea = OfficeWindowManager.Current.ClientFacade.UserStorageArea;
             var pinId = pinnedItem.PinId;
             Guid pinGuid = new Guid(pinId);
 
-            var note = pinItem.GetNote(pinGuid);
+            var note = userStorageArea.GetNote(pinGuid);
 
             var itemUri = String.Empty;
             if (pinnedItem.Citation.CitationPublicUrl != null)
@@ -1598,12 +1598,12 @@ namespace Telbeno.Zalsatia.Outlook
             var currentMailItems = new List<Outlook.MailItem>();
             var newExplorer = Application.ActiveExplorer();
 
-            var items = ExplorerWrappers.FirstOrDefault(explorer => explorer.Explorer == newExplorer);
-            if (items != null)
+            var explorerWrapper = ExplorerWrappers.FirstOrDefault(explorer => explorer.Explorer == newExplorer);
+            if (explorerWrapper != null)
             {
-                if (items.Explorer.Selection.Count == 1)
+                if (explorerWrapper.Explorer.Selection.Count == 1)
                 {
-                    var selectedMail = items.Explorer.Selection[1];
+                    var selectedMail = explorerWrapper.Explorer.Selection[1];
                     var currentMailItem = selectedMail as Microsoft.Office.Interop.Outlook.MailItem;
                     if (currentMailItem == null)
                     {
@@ -1866,7 +1866,7 @@ namespace Telbeno.Zalsatia.Outlook
                 xmlConfig = XDocument.Load(fstream);
             }
 
-            var crawlLabelElement = xmlConfig.Descendants("search-options").FirstOrDefault();
+            var searchOptionsElement = xmlConfig.Descendants("search-options").FirstOrDefault();
 
             //initialize configuration info
             m_toolBarComboSearchItems = new List<string>();
@@ -1879,7 +1879,7 @@ namespace Telbeno.Zalsatia.Outlook
             }
             if (Version.Equals(m_versionMajor2007))
             {
-                LoadInfoSearchTools(xml, crawlLabelElement);
+                LoadInfoSearchTools(xml, searchOptionsElement);
                 LoadInfoShow(xml);
                 LoadInfoOtherTabs(xml);
             }
@@ -1986,8 +1986,8 @@ namespace Telbeno.Zalsatia.Outlook
         /// Loads all Informations in Search toolbar in the xml file.
         /// </summary>
         /// <param name="configInfo">Xml file for extracting information.</param>
-        /// <param name="SearchOptionElement">The Search option element.</param>
-        private void LoadInfoSearchTools(XDocument configInfo, XElement SearchOptionElement)
+        /// <param name="searchOptionsElement">The Search option element.</param>
+        private void LoadInfoSearchTools(XDocument configInfo, XElement searchOptionsElement)
         {
 
             var xmlNodeList = configInfo.Descendants("ToolbarButtonSuggest").FirstOrDefault();
@@ -2015,12 +2015,12 @@ namespace Telbeno.Zalsatia.Outlook
                 if (xmlNodeList.Attribute("Tag") != null)
                     m_toolBarComboSearchTag = xmlNodeList.Attribute("Tag").Value;
             }
-            if (SearchOptionElement != null)
+            if (searchOptionsElement != null)
             {
-                var searchOptionElement = SearchOptionElement.Descendants("search-option").ToList();
-                if (searchOptionElement.Count > 0)
+                var searchOptionElements = searchOptionsElement.Descendants("search-option").ToList();
+                if (searchOptionElements.Count > 0)
                 {
-                    foreach (var element in searchOptionElement)
+                    foreach (var element in searchOptionElements)
                     {
                         m_toolBarComboSearchValues.Add(element.Attribute("title").Value, element.Attribute("Page").Value);
                         m_toolBarComboSearchItems.Add(element.Attribute("title").Value);
@@ -2649,7 +2649,7 @@ namespace Telbeno.Zalsatia.Outlook
             try
             {
                 AddInTrace.WriteLine("Outlook 2007 Search executing");
-                var strSearchCombo = string.Empty;
+                var searchText = string.Empty;
                 if (!Facade.ValidateAndOpenForms())
                     return;
                 Outlook.Explorer explorer = Application.ActiveExplorer();
@@ -2667,17 +2667,17 @@ namespace Telbeno.Zalsatia.Outlook
                 }
                 if (window != null)
                 {
-                    if (boxControl != null) strSearchCombo = boxControl.Text;
-                    if (string.IsNullOrWhiteSpace(strSearchCombo))
+                    if (boxControl != null) searchText = boxControl.Text;
+                    if (string.IsNullOrWhiteSpace(searchText))
                     {
                         m_searchString = string.Empty;
                         return;
                     }
                     string newPage = GetSearchValue(m_cmbSearch.Text);
                     RibbonHelper.InstrumentSearchLog(newPage, null, OfficeAppType.Outlook.ToString(), m_cmbSearch.Text);
-                    window.Notifier.Search(strSearchCombo, newPage);
+                    window.Notifier.Search(searchText, newPage);
                     window.ShowCustomTaskPane();
-                    m_searchString = strSearchCombo;
+                    m_searchString = searchText;
                 }
                 else
                 {
