@@ -254,8 +254,7 @@ namespace Telbeno.Zalsatia.Outlook
             else
             {
                 PDFManager.Activate();
-                object pdfFileName = fileName;
-                ThreadPool.QueueUserWorkItem(StartPDF, pdfFileName);
+                ThreadPool.QueueUserWorkItem(StartPDF, fileName);
             }
         }
 
@@ -754,13 +753,10 @@ namespace Telbeno.Zalsatia.Outlook
         private bool PerformDocumentDelivery(Outlook._MailItem newMailItem, string activeDir, PinnedItem pinnedItem)
         {
             String fullTextDeliveryUrl = string.Empty;
-            Uri deliveryUrl = null;
-
-            deliveryUrl = pinnedItem.Citation.CitationDeliveryUrl;
+            Uri deliveryUrl = pinnedItem.Citation.CitationDeliveryUrl;
 
             string refreshTextUrl = Facade.ExecuteGetDeliveryUrl(deliveryUrl.AbsoluteUri, pinnedItem.PinId, pinnedItem.NotesPreview);
-            String downLoadOperationUrl = String.Empty;
-            downLoadOperationUrl = ExtractLink(refreshTextUrl, "refreshURL");
+            String downLoadOperationUrl = ExtractLink(refreshTextUrl, "refreshURL");
             if (!String.IsNullOrEmpty(downLoadOperationUrl))
             {
                 var refreshxml = String.Empty;
@@ -948,12 +944,10 @@ namespace Telbeno.Zalsatia.Outlook
         /// <returns>True when window closed</returns>
         private bool CloseWindow()
         {
-            bool status = true;
-
             mailAttachmentProgress.Close();
             mailAttachmentProgress = null;
 
-            return status;
+            return true;
         }
 
         /// <summary>
@@ -1112,16 +1106,14 @@ namespace Telbeno.Zalsatia.Outlook
 
             string header = PinNotesHelper.GetHeader();
             string footer = PinNotesHelper.GetFooter();
-            string body = string.Empty;
-            body = PinNotesHelper.GetBody(htmlNamedColorValue, fontFamily, pinnedItemsCollection,OfficeWindowManager.Current.ClientFacade.UserStorageArea);
+            string body = PinNotesHelper.GetBody(htmlNamedColorValue, fontFamily, pinnedItemsCollection,OfficeWindowManager.Current.ClientFacade.UserStorageArea);
 
             var textStr = header + body + footer;
             //create a html memory stream, should not delete this until all operations are completed
             var guid = Guid.NewGuid();
             var tempFilePath = TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath + @"\" + guid.ToString("N", CultureInfo.CurrentCulture) + ".htm";
             var fstream = File.Create(tempFilePath);
-            StreamWriter writeStm = null;
-            writeStm = new StreamWriter(fstream, System.Text.Encoding.GetEncoding(1252));
+            StreamWriter writeStm = new StreamWriter(fstream, System.Text.Encoding.GetEncoding(1252));
             writeStm.Write(textStr);
             writeStm.Close();
             fstream.Dispose();
@@ -1216,16 +1208,14 @@ namespace Telbeno.Zalsatia.Outlook
 
             string header = PinNotesHelper.GetHeader();
             string footer = PinNotesHelper.GetFooter();
-            string body = string.Empty;
-            body = PinNotesHelper.GetBody(htmlNamedColorValue, fontFamily, pinnedItemsCollection, OfficeWindowManager.Current.ClientFacade.UserStorageArea);
+            string body = PinNotesHelper.GetBody(htmlNamedColorValue, fontFamily, pinnedItemsCollection, OfficeWindowManager.Current.ClientFacade.UserStorageArea);
 
             var textStr = header + body + footer;
             //create a html memory stream, should not delete this until all operations are completed
             var guid = Guid.NewGuid();
             var tempFilePath = TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath + @"\" + guid.ToString("N", CultureInfo.CurrentCulture) + ".htm";
             var fstream = File.Create(tempFilePath);
-            StreamWriter writeStm = null;
-            writeStm = new StreamWriter(fstream, System.Text.Encoding.GetEncoding(1252));
+            StreamWriter writeStm = new StreamWriter(fstream, System.Text.Encoding.GetEncoding(1252));
             writeStm.Write(textStr);
             writeStm.Close();
             fstream.Dispose();
@@ -1375,16 +1365,13 @@ namespace Telbeno.Zalsatia.Outlook
 
         private object GetActiveOutlookWrapperItem(object context)
         {
-            var result = context;
-            if (result is Microsoft.Office.Interop.Outlook.Explorer)
+            if (context is Microsoft.Office.Interop.Outlook.Explorer)
             {
-                var wOb = Globals.OutlookAddIn.ExplorerWrappers.FirstOrDefault(explorer => explorer.Explorer == Globals.OutlookAddIn.Application.ActiveExplorer());
-                return wOb;
+                return Globals.OutlookAddIn.ExplorerWrappers.FirstOrDefault(explorer => explorer.Explorer == Globals.OutlookAddIn.Application.ActiveExplorer());
             }
-            if (result is Microsoft.Office.Interop.Outlook.Inspector)
+            if (context is Microsoft.Office.Interop.Outlook.Inspector)
             {
-                var wOb = Globals.OutlookAddIn.InspectorWrappers.FirstOrDefault(inspector => inspector.Inspector == Globals.OutlookAddIn.Application.ActiveInspector());
-                return wOb;
+                return Globals.OutlookAddIn.InspectorWrappers.FirstOrDefault(inspector => inspector.Inspector == Globals.OutlookAddIn.Application.ActiveInspector());
             }
             return null;
         }
@@ -2973,9 +2960,8 @@ namespace Telbeno.Zalsatia.Outlook
         void ProgressBar_WorkCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             MarqueeProgressBar progressBarWindow = null;
-            Telbeno.Zalsatia.Client.OfficeWindow window = null;
             dynamic result = e.Error == null ? e.Result : null;
-            window = result?.Researcher;
+            Telbeno.Zalsatia.Client.OfficeWindow window = result?.Researcher;
 
             try
             {
