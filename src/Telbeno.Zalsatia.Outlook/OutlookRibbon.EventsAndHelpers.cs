@@ -184,7 +184,7 @@ namespace Telbeno.Zalsatia.Outlook
         /// Gets the path of the Outlook ribbon definition file.
         /// </summary>
         /// <returns>Path of the Outlook ribbon definition file</returns>
-        private static string GetUserLicensingInformation()
+        private static string GetRibbonDefinitionPath()
         {
             return TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath + "Ribbons\\OutlookRibbons\\OutlookRibbon.xml";
         }

@@ -155,8 +155,7 @@ namespace Telbeno.Zalsatia.Outlook
         public string GetCustomUI(string RibbonID)
         {
             CurAppType = OfficeAppType.Outlook;
-            string licensingInformation = GetUserLicensingInformation();
-            return this.GetResourceText(licensingInformation);
+            return this.GetResourceText(GetRibbonDefinitionPath());
         }
 
         /// <summary>
