@@ -198,7 +198,7 @@ namespace Telbeno.Zalsatia.Outlook
         {
             if (this.m_OutlookApp == null)
             {
-                this.m_OutlookApp = (ctrl.Context as Outlook.Inspector).Application as Outlook.Application;
+                this.m_OutlookApp = (ctrl.Context as Outlook.Inspector).Application;
             }
         }
 
@@ -269,20 +269,15 @@ namespace Telbeno.Zalsatia.Outlook
         /// <returns>Returns the document wrapper object</returns>
         private object GetActiveOutlookWrapperItem(object context)
         {
-            object item = context;
-            if (item is Outlook.Explorer)
+            if (context is Outlook.Explorer)
             {
-                var explorerWrapper = Globals.OutlookAddIn.ExplorerWrappers.FirstOrDefault
+                return Globals.OutlookAddIn.ExplorerWrappers.FirstOrDefault
                     (explorer => (explorer.Explorer == Globals.OutlookAddIn.Application.ActiveExplorer()));
-
-                return explorerWrapper;
             }
-            else if (item is Outlook.Inspector)
+            else if (context is Outlook.Inspector)
             {
-                InspectorWrapper inspectorWrapper = Globals.OutlookAddIn.InspectorWrappers.FirstOrDefault
+                return Globals.OutlookAddIn.InspectorWrappers.FirstOrDefault
                         (inspector => inspector.Inspector == Globals.OutlookAddIn.Application.ActiveInspector());
-
-                return inspectorWrapper;
             }
 
             return null; 
@@ -308,8 +303,7 @@ namespace Telbeno.Zalsatia.Outlook
                     {
                         try
                         {
-                            var applicationInstance = Globals.OutlookAddIn.Application;
-                            Version = applicationInstance.Version.Substring(0, 2);
+                            Version = Globals.OutlookAddIn.Application.Version.Substring(0, 2);
                         }
                         catch (COMException comExp)
                         {
@@ -318,8 +312,7 @@ namespace Telbeno.Zalsatia.Outlook
                     }
 
                     string[] versions = new string[] { "14", "15", "16" };
-                    var result = versions.Any(p => p == Version);
-                    if (result)
+                    if (versions.Any(p => p == Version))
                     {
                         xRibbonXmNameSpace = @"http://schemas.microsoft.com/office/2009/07/customui";
                         string xAllText = xRibbonDoc.ToString();
@@ -359,8 +352,7 @@ namespace Telbeno.Zalsatia.Outlook
             }
             else
             {
-                XElement contextMenu = XElement.Parse(result);
-                return contextMenu;
+                return XElement.Parse(result);
             }
         }
 

@@ -558,8 +558,7 @@ namespace Telbeno.Zalsatia.Outlook
         /// <returns></returns>
         public List<DTCitations> GetDTCitations(dynamic wordDocumentInstance, dynamic lmoAPIFromOutlook = null)
         {
-            List<DTCitations> citationsResult = FindDTCitations(wordDocumentInstance, lmoAPIFromOutlook);
-            return citationsResult;
+            return FindDTCitations(wordDocumentInstance, lmoAPIFromOutlook);
         }
 
         #region Handle Pinned Animation on Explorer/Window/Item Activation
