@@ -46,12 +46,12 @@ namespace Telbeno.Zalsatia.Outlook
                 }
 
                 dynamic outlookWrapperItem = this.GetActiveOutlookWrapperItem(ctrl.Context);
-                IOfficeWindow outlookInstance = OfficeWindowManager.GetOfficeWindow(Manager, ctrl.Context);
+                IOfficeWindow officeWindow = OfficeWindowManager.GetOfficeWindow(Manager, ctrl.Context);
                 if (WROutlookManager.Current != null)
                 {
                         WROutlookManager.Current.Accept();
                         Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationCategory.WordRakeAcceptDialog.ToString(), null, OfficeAppType.OUTLOOK.ToString(), null));
-                        if(!WROutlookManager.Current.IsDocHasPendingSuggestion(outlookInstance))
+                        if(!WROutlookManager.Current.IsDocHasPendingSuggestion(officeWindow))
                         {
                             this.InValidateRakeIcon();
                             outlookWrapperItem.IsWordRakePressed = false;
