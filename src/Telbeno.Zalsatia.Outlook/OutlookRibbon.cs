@@ -382,9 +382,9 @@ namespace Telbeno.Zalsatia.Outlook
                             if (currentEmailItem != null && Marshal.IsComObject(currentEmailItem)) Marshal.ReleaseComObject(currentEmailItem);
                         }
                     }
-                    catch (NullReferenceException nullRrefEx)
+                    catch (NullReferenceException nullRefEx)
                     {
-                        AddInTrace.WriteException(nullRrefEx);
+                        AddInTrace.WriteException(nullRefEx);
                         return false;
                     }
                     catch (COMException comEx)
