@@ -423,9 +423,9 @@ namespace Telbeno.Zalsatia.Outlook
                     return;
                 }
 
-                CommandBars b = m_OutlookApp.ActiveExplorer().CommandBars;
+                CommandBars commandBars = m_OutlookApp.ActiveExplorer().CommandBars;
 
-                m_noahToolBar = b[TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("TelbenoTabLabel")];
+                m_noahToolBar = commandBars[TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("TelbenoTabLabel")];
                 if (m_noahToolBar == null)
                 {
                     return;
@@ -437,15 +437,15 @@ namespace Telbeno.Zalsatia.Outlook
                     doc = XDocument.Load(configFileStream);
                 }
 
-                var e = from xml2 in doc.Descendants("ToolbarButtonClientId")
-                        select xml2;
-                var tb = e.FirstOrDefault();
+                var clientIdElements = from element in doc.Descendants("ToolbarButtonClientId")
+                        select element;
+                var clientIdElement = clientIdElements.FirstOrDefault();
 
                 string labelText = string.Empty;
-                if (null != tb)
+                if (null != clientIdElement)
                 {
-                    if (null != tb.Attribute("Caption"))
-                        labelText = tb.Attribute("Caption").Value;
+                    if (null != clientIdElement.Attribute("Caption"))
+                        labelText = clientIdElement.Attribute("Caption").Value;
                 }
 
                 m_btnClientId = (CommandBarButton)m_noahToolBar.FindControl(MsoControlType.msoControlButton, Type.Missing, labelText, true, true);
