@@ -46,12 +46,12 @@ namespace Telbeno.Zalsatia.Outlook
                 }
 
                 dynamic outlookWrapperItem = this.GetActiveOutlookWrapperItem(ctrl.Context);
-                IOfficeWindow outlookInstance = OfficeWindowManager.GetOfficeWindow(Manager, ctrl.Context);
+                IOfficeWindow officeWindow = OfficeWindowManager.GetOfficeWindow(Manager, ctrl.Context);
                 if (WROutlookManager.Current != null)
                 {
                         WROutlookManager.Current.Accept();
                         Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationCategory.WordRakeAcceptDialog.ToString(), null, OfficeAppType.OUTLOOK.ToString(), null));
-                        if(!WROutlookManager.Current.IsDocHasPendingSuggestion(outlookInstance))
+                        if(!WROutlookManager.Current.IsDocHasPendingSuggestion(officeWindow))
                         {
                             this.InValidateRakeIcon();
                             outlookWrapperItem.IsWordRakePressed = false;
@@ -184,7 +184,7 @@ namespace Telbeno.Zalsatia.Outlook
         /// Gets the path of the Outlook ribbon definition file.
         /// </summary>
         /// <returns>Path of the Outlook ribbon definition file</returns>
-        private static string GetUserLicensingInformation()
+        private static string GetRibbonDefinitionPath()
         {
             return TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoFolderPath + "Ribbons\\OutlookRibbons\\OutlookRibbon.xml";
         }
@@ -198,7 +198,7 @@ namespace Telbeno.Zalsatia.Outlook
         {
             if (this.m_OutlookApp == null)
             {
-                this.m_OutlookApp = (ctrl.Context as Outlook.Inspector).Application as Outlook.Application;
+                this.m_OutlookApp = (ctrl.Context as Outlook.Inspector).Application;
             }
         }
 
@@ -269,20 +269,15 @@ namespace Telbeno.Zalsatia.Outlook
         /// <returns>Returns the document wrapper object</returns>
         private object GetActiveOutlookWrapperItem(object context)
         {
-            object item = context;
-            if (item is Outlook.Explorer)
+            if (context is Outlook.Explorer)
             {
-                var explorerWrapper = Globals.OutlookAddIn.ExplorerWrappers.FirstOrDefault
+                return Globals.OutlookAddIn.ExplorerWrappers.FirstOrDefault
                     (explorer => (explorer.Explorer == Globals.OutlookAddIn.Application.ActiveExplorer()));
-
-                return explorerWrapper;
             }
-            else if (item is Outlook.Inspector)
+            else if (context is Outlook.Inspector)
             {
-                InspectorWrapper inspectorWrapper = Globals.OutlookAddIn.InspectorWrappers.FirstOrDefault
+                return Globals.OutlookAddIn.InspectorWrappers.FirstOrDefault
                         (inspector => inspector.Inspector == Globals.OutlookAddIn.Application.ActiveInspector());
-
-                return inspectorWrapper;
             }
 
             return null; 
@@ -308,8 +303,7 @@ namespace Telbeno.Zalsatia.Outlook
                     {
                         try
                         {
-                            var applicationInstance = Globals.OutlookAddIn.Application;
-                            Version = applicationInstance.Version.Substring(0, 2);
+                            Version = Globals.OutlookAddIn.Application.Version.Substring(0, 2);
                         }
                         catch (COMException comExp)
                         {
@@ -318,8 +312,7 @@ namespace Telbeno.Zalsatia.Outlook
                     }
 
                     string[] versions = new string[] { "14", "15", "16" };
-                    var result = versions.Any(p => p == Version);
-                    if (result)
+                    if (versions.Any(p => p == Version))
                     {
                         xRibbonXmNameSpace = @"http://schemas.microsoft.com/office/2009/07/customui";
                         string xAllText = xRibbonDoc.ToString();
@@ -359,8 +352,7 @@ namespace Telbeno.Zalsatia.Outlook
             }
             else
             {
-                XElement contextMenu = XElement.Parse(result);
-                return contextMenu;
+                return XElement.Parse(result);
             }
         }
 

@@ -155,8 +155,7 @@ namespace Telbeno.Zalsatia.Outlook
         public string GetCustomUI(string RibbonID)
         {
             CurAppType = OfficeAppType.Outlook;
-            string licensingInformation = GetUserLicensingInformation();
-            return this.GetResourceText(licensingInformation);
+            return this.GetResourceText(GetRibbonDefinitionPath());
         }
 
         /// <summary>
@@ -383,9 +382,9 @@ namespace Telbeno.Zalsatia.Outlook
                             if (currentEmailItem != null && Marshal.IsComObject(currentEmailItem)) Marshal.ReleaseComObject(currentEmailItem);
                         }
                     }
-                    catch (NullReferenceException nullRrefEx)
+                    catch (NullReferenceException nullRefEx)
                     {
-                        AddInTrace.WriteException(nullRrefEx);
+                        AddInTrace.WriteException(nullRefEx);
                         return false;
                     }
                     catch (COMException comEx)
@@ -424,9 +423,9 @@ namespace Telbeno.Zalsatia.Outlook
                     return;
                 }
 
-                CommandBars b = m_OutlookApp.ActiveExplorer().CommandBars;
+                CommandBars commandBars = m_OutlookApp.ActiveExplorer().CommandBars;
 
-                m_noahToolBar = b[TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("TelbenoTabLabel")];
+                m_noahToolBar = commandBars[TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("TelbenoTabLabel")];
                 if (m_noahToolBar == null)
                 {
                     return;
@@ -438,15 +437,15 @@ namespace Telbeno.Zalsatia.Outlook
                     doc = XDocument.Load(configFileStream);
                 }
 
-                var e = from xml2 in doc.Descendants("ToolbarButtonClientId")
-                        select xml2;
-                var tb = e.FirstOrDefault();
+                var clientIdElements = from element in doc.Descendants("ToolbarButtonClientId")
+                        select element;
+                var clientIdElement = clientIdElements.FirstOrDefault();
 
                 string labelText = string.Empty;
-                if (null != tb)
+                if (null != clientIdElement)
                 {
-                    if (null != tb.Attribute("Caption"))
-                        labelText = tb.Attribute("Caption").Value;
+                    if (null != clientIdElement.Attribute("Caption"))
+                        labelText = clientIdElement.Attribute("Caption").Value;
                 }
 
                 m_btnClientId = (CommandBarButton)m_noahToolBar.FindControl(MsoControlType.msoControlButton, Type.Missing, labelText, true, true);
@@ -559,8 +558,7 @@ namespace Telbeno.Zalsatia.Outlook
         /// <returns></returns>
         public List<DTCitations> GetDTCitations(dynamic wordDocumentInstance, dynamic lmoAPIFromOutlook = null)
         {
-            List<DTCitations> citationsResult = FindDTCitations(wordDocumentInstance, lmoAPIFromOutlook);
-            return citationsResult;
+            return FindDTCitations(wordDocumentInstance, lmoAPIFromOutlook);
         }
 
         #region Handle Pinned Animation on Explorer/Window/Item Activation
