@@ -55,8 +55,8 @@ namespace Telbeno.Zalsatia.Outlook
                 if (isOutlookWindow && _initTabWorker == null)
                 {
                     AsyncUtilities.CreateNewBackgroundWorker(ref _initTabWorker);
-                    _initTabWorker.DoWork += new DoWorkEventHandler(IntiTabBackgroundWorker_DoWork);
-                    _initTabWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(IntiTabBackgroundWorker_RunWorkerCompleted);
+                    _initTabWorker.DoWork += new DoWorkEventHandler(InitTabBackgroundWorker_DoWork);
+                    _initTabWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(InitTabBackgroundWorker_RunWorkerCompleted);
                     _initTabWorker.RunWorkerAsync(ctrl);
                 }
             }
@@ -68,7 +68,7 @@ namespace Telbeno.Zalsatia.Outlook
             return base.TabSelected(ctrl);
         }
 
-        private void IntiTabBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void InitTabBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             IRibbonControl ctrl = e.Argument as IRibbonControl;
             bool isWordRakeEnabled = false;
@@ -103,7 +103,7 @@ namespace Telbeno.Zalsatia.Outlook
             e.Result = new { Ctrl = ctrl, WordRakeHasSuggestions = isWordRakeEnabled };
         }
 
-        private void IntiTabBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void InitTabBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (e.Error != null)
             {
