@@ -71,7 +71,7 @@ namespace Telbeno.Zalsatia.Outlook
         private void InitTabBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             IRibbonControl ctrl = e.Argument as IRibbonControl;
-            bool isWordRakeEnabled = false;
+            bool hasWordRakeSuggestions = false;
             dynamic inspector = ctrl.Context;
 
             ///Wait in the background until OfficeWindowManager.Current.IsInitialized is true.
@@ -96,11 +96,11 @@ namespace Telbeno.Zalsatia.Outlook
 
                 if (activeInspectorWhenChanged != null)
                 {
-                    isWordRakeEnabled = this.HasPendingWordRakeSuggestion(activeInspectorWhenChanged);
+                    hasWordRakeSuggestions = this.HasPendingWordRakeSuggestion(activeInspectorWhenChanged);
 
                 }
             }
-            e.Result = new { Ctrl = ctrl, WordRakeHasSuggestions = isWordRakeEnabled };
+            e.Result = new { Ctrl = ctrl, WordRakeHasSuggestions = hasWordRakeSuggestions };
         }
 
         private void InitTabBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -113,12 +113,12 @@ namespace Telbeno.Zalsatia.Outlook
             }
             dynamic result = e.Result;
             IRibbonControl ctrl = result.Ctrl as IRibbonControl;
-            bool isWordRakeEnabled = result.WordRakeHasSuggestions;
+            bool hasWordRakeSuggestions = result.WordRakeHasSuggestions;
 
             IOfficeWindow customWindow = OfficeWindowManager.Current.GetOfficeWindow(Manager, ctrl.Context, false);
-            if (isWordRakeEnabled && customWindow != null)
+            if (hasWordRakeSuggestions && customWindow != null)
             {
-                customWindow.IsWordRakeClicked = isWordRakeEnabled;
+                customWindow.IsWordRakeClicked = hasWordRakeSuggestions;
                 this.InvalidateWordRakeButtons();
             }
             AsyncUtilities.ClearBackgroundWorker(ref _initTabWorker);
