@@ -24,7 +24,7 @@ namespace Telbeno.Zalsatia.Outlook
         private void ShowCitedCases(IOfficeWindow researcher, DocumentOperation docOperation,
                                     ProgressForm progressScreen, Microsoft.Office.Interop.Word.Range selectedRange = null)
         {
-            BackgroundFunction backStateGCD = null;
+            BackgroundFunction background = null;
             JobExceptionThrown = false;
             ExceptionThrown = false;
 
@@ -32,7 +32,7 @@ namespace Telbeno.Zalsatia.Outlook
             {
                 AnalyzeManager analyzeManager = new AnalyzeManager();
 
-                backStateGCD = new BackgroundFunction(DocumentWindowManager.GetDocumentWindow(researcher.Document));
+                background = new BackgroundFunction(DocumentWindowManager.GetDocumentWindow(researcher.Document));
 
                 progressScreen.ViewModel.UpdateProgress("PreparingDoc");
                 System.Windows.Forms.Application.DoEvents();
@@ -64,22 +64,22 @@ namespace Telbeno.Zalsatia.Outlook
 
                 bool includeHyperlinkInGCD = Preferences.Current.IncludeHyperlinkinGCD;
 
-                backStateGCD.ExecuteShepardize(args, progressScreen.ViewModel,
+                background.ExecuteShepardize(args, progressScreen.ViewModel,
                                     TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.TelbenoSytezaAdaptation,
                                     onlySignalsQualifyingAdverse, dontShowSignalGCD, includeHyperlinkInGCD);
 
-                if (backStateGCD.CitationsCount != 0)
+                if (background.CitationsCount != 0)
                 {
-                    backStateGCD.SortAllCitations();
+                    background.SortAllCitations();
 
-                    researcher.Notifier.ContextChanged(backStateGCD.Context);
+                    researcher.Notifier.ContextChanged(background.Context);
 
-                    ICitation citation = backStateGCD.FirstCitation;
+                    ICitation citation = background.FirstCitation;
 
                     if (citation != null)
                     {
-                        int count = backStateGCD.Context.CitationCount;
-                        researcher.Notifier.ShowCitedCases(citation, 1, backStateGCD.Context, count);
+                        int count = background.Context.CitationCount;
+                        researcher.Notifier.ShowCitedCases(citation, 1, background.Context, count);
                         researcher.ShowCustomTaskPane();
                     }
                 }
@@ -148,15 +148,15 @@ namespace Telbeno.Zalsatia.Outlook
                                              MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
 
-                if (null != researcher && null != backStateGCD)
+                if (null != researcher && null != background)
                 {
                     if ((null != progressScreen) && (!AuthenticationExceptionThrown) && (!JobExceptionThrown) &&
-                        (!ExceptionThrown) && backStateGCD.CitationsCount > 0)
+                        (!ExceptionThrown) && background.CitationsCount > 0)
                     {
                         progressScreen.ScreenResult = true;
                     }
 
-                    if (!progressScreen.CancelToken.IsCancellationRequested && (!researcher.IsAnalyzed && backStateGCD.CitationsCount == 0 || (researcher.IsAnalyzed && backStateGCD.CitationsCount == 0 && backStateGCD.EntitiesCount == 0)))
+                    if (!progressScreen.CancelToken.IsCancellationRequested && (!researcher.IsAnalyzed && background.CitationsCount == 0 || (researcher.IsAnalyzed && background.CitationsCount == 0 && background.EntitiesCount == 0)))
                     {
                         if (null != progressScreen)
                         {
