@@ -191,9 +191,9 @@ namespace Telbeno.Zalsatia.Outlook
         }
 
         [SuppressMessage("Microsoft.Design", "CA1011:ConsiderPassingBaseTypesAsParameters")]      
-        private static bool GuidExists(Microsoft.Office.Interop.Outlook.Application m_OutlookApp)
+        private static bool GuidExists(Microsoft.Office.Interop.Outlook.Application outlookApp)
         {
-            var activeInspector = m_OutlookApp.ActiveInspector();
+            var activeInspector = outlookApp.ActiveInspector();
             var mailItem = (Microsoft.Office.Interop.Outlook.MailItem)activeInspector.CurrentItem;
             bool guidExists = false;
 
