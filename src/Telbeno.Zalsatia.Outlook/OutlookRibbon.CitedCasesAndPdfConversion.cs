@@ -279,9 +279,9 @@ namespace Telbeno.Zalsatia.Outlook
                     return;
                 }
 
-                ConvertPdfsToMSWord ConvertPdfsToWord = new ConvertPdfsToMSWord(listofPdfs);
-                ConvertPdfsToWord.FileNames = Globals.OutlookAddIn.AttachedFileNames;
-                ConvertPdfsToWord.ShowDialog();
+                ConvertPdfsToMSWord convertPdfsToWord = new ConvertPdfsToMSWord(listofPdfs);
+                convertPdfsToWord.FileNames = Globals.OutlookAddIn.AttachedFileNames;
+                convertPdfsToWord.ShowDialog();
             }
             catch (TelbenoServiceException leSException)
             {
