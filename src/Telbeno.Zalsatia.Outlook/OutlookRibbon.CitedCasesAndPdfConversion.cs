@@ -283,7 +283,7 @@ namespace Telbeno.Zalsatia.Outlook
                 convertPdfsToWord.FileNames = Globals.OutlookAddIn.AttachedFileNames;
                 convertPdfsToWord.ShowDialog();
             }
-            catch (TelbenoServiceException leSException)
+            catch (TelbenoServiceException serviceException)
             {
                 Instrumentation.Current.InstrumentLog(
                     InstrumentationHelper.PrepareInstrumentationData(
@@ -294,21 +294,21 @@ namespace Telbeno.Zalsatia.Outlook
                         null,
                         null,
                         null,
-                        "wa_ErrorMessage:" + leSException.Message.ToString() + "|" 
+                        "wa_ErrorMessage:" + serviceException.Message.ToString() + "|" 
                         + Preferences.Current.LNSessionId.ToString() + "||"));
 
                 if (ProgressBarStatus.IsShowing == false)
                 {
-                    MessageBox.Show(leSException.Message, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                    MessageBox.Show(serviceException.Message, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
                             MessageBoxButtons.OK,
                             MessageBoxIcon.Error);
                 }
                 else
                 {
-                    ProgressBarStatus.ProgressMessageText = leSException.Message;
+                    ProgressBarStatus.ProgressMessageText = serviceException.Message;
                 }
 
-                AddInTrace.WriteException(leSException);
+                AddInTrace.WriteException(serviceException);
             }
             catch (NullReferenceException nullRefEx)
             {
