@@ -56,7 +56,7 @@ namespace Telbeno.Zalsatia.Outlook
                     context = null;
                 }
 
-                AnalyzeEventArgs args = new AnalyzeEventArgs() { Context = context, IsDTCitation = dtCitationsList == null ? false : true };
+                AnalyzeEventArgs args = new AnalyzeEventArgs() { Context = context, IsDTCitation = dtCitationsList != null };
 
                 bool onlySignalsQualifyingAdverse = Preferences.Current.OnlyShowNegativeSignalsGCD;
 

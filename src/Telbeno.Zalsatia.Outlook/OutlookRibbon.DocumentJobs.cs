@@ -69,7 +69,7 @@ namespace Telbeno.Zalsatia.Outlook
                 if (string.IsNullOrEmpty(query))
                     context = null;
 
-                var eArgs = new AnalyzeEventArgs() { Context = context, IsDTCitation = dtCitations != null ? true : false };
+                var eArgs = new AnalyzeEventArgs() { Context = context, IsDTCitation = dtCitations != null };
                 background.ExecuteAnalyze(eArgs, progressScreenViewModel, Common.TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation.Equals(TelbenoAdaptation.PracticalGuidance));
                 researcher.Notifier.ContextChanged(context);
 
@@ -407,7 +407,7 @@ namespace Telbeno.Zalsatia.Outlook
                 if (string.IsNullOrEmpty(query))
                     context = null;
 
-                var eArgs = new AnalyzeEventArgs() { Context = context, IsDTCitation = dtCitations != null ? true : false };
+                var eArgs = new AnalyzeEventArgs() { Context = context, IsDTCitation = dtCitations != null };
                 background.ExecuteShepardize(eArgs, progressScreenViewModel, false, false, false, true);
                 researcher.Notifier.ContextChanged(context);
 
