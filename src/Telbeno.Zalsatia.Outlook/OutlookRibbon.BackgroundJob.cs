@@ -71,7 +71,7 @@ namespace Telbeno.Zalsatia.Outlook
                     }
 
                     // Close Cites and Stats task pane
-                    ((IView)researcher).Notifier.UndoShowCitedCases();
+                    researcher.Notifier.UndoShowCitedCases();
 
                     // Sets the Cases and Legislation button label
                     researcher.CasesandLegislationButtonLabel = "Cases and Legislation";
