@@ -24,7 +24,7 @@ namespace Telbeno.Zalsatia.Outlook
         private void ShowCitedCases(IOfficeWindow researcher, DocumentOperation docOperation,
                                     ProgressForm progressScreen, Microsoft.Office.Interop.Word.Range selectedRange = null)
         {
-            BackgroundFunction backStateGCD = null;
+            BackgroundFunction background = null;
             JobExceptionThrown = false;
             ExceptionThrown = false;
 
@@ -32,7 +32,7 @@ namespace Telbeno.Zalsatia.Outlook
             {
                 AnalyzeManager analyzeManager = new AnalyzeManager();
 
-                backStateGCD = new BackgroundFunction(DocumentWindowManager.GetDocumentWindow(researcher.Document));
+                background = new BackgroundFunction(DocumentWindowManager.GetDocumentWindow(researcher.Document));
 
                 progressScreen.ViewModel.UpdateProgress("PreparingDoc");
                 System.Windows.Forms.Application.DoEvents();
@@ -56,7 +56,7 @@ namespace Telbeno.Zalsatia.Outlook
                     context = null;
                 }
 
-                AnalyzeEventArgs args = new AnalyzeEventArgs() { Context = context, IsDTCitation = dtCitationsList == null ? false : true };
+                AnalyzeEventArgs args = new AnalyzeEventArgs() { Context = context, IsDTCitation = dtCitationsList != null };
 
                 bool onlySignalsQualifyingAdverse = Preferences.Current.OnlyShowNegativeSignalsGCD;
 
@@ -64,22 +64,22 @@ namespace Telbeno.Zalsatia.Outlook
 
                 bool includeHyperlinkInGCD = Preferences.Current.IncludeHyperlinkinGCD;
 
-                backStateGCD.ExecuteShepardize(args, progressScreen.ViewModel,
+                background.ExecuteShepardize(args, progressScreen.ViewModel,
                                     TelbenoConfiguration.TelbenoConfigurationInstance.Adaptation == TelbenoAdaptation.TelbenoSytezaAdaptation,
                                     onlySignalsQualifyingAdverse, dontShowSignalGCD, includeHyperlinkInGCD);
 
-                if (backStateGCD.CitationsCount != 0)
+                if (background.CitationsCount != 0)
                 {
-                    backStateGCD.SortAllCitations();
+                    background.SortAllCitations();
 
-                    researcher.Notifier.ContextChanged(backStateGCD.Context);
+                    researcher.Notifier.ContextChanged(background.Context);
 
-                    ICitation citation = backStateGCD.FirstCitation;
+                    ICitation citation = background.FirstCitation;
 
                     if (citation != null)
                     {
-                        int count = backStateGCD.Context.CitationCount;
-                        researcher.Notifier.ShowCitedCases(citation, 1, backStateGCD.Context, count);
+                        int count = background.Context.CitationCount;
+                        researcher.Notifier.ShowCitedCases(citation, 1, background.Context, count);
                         researcher.ShowCustomTaskPane();
                     }
                 }
@@ -148,15 +148,15 @@ namespace Telbeno.Zalsatia.Outlook
                                              MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
 
-                if (null != researcher && null != backStateGCD)
+                if (null != researcher && null != background)
                 {
                     if ((null != progressScreen) && (!AuthenticationExceptionThrown) && (!JobExceptionThrown) &&
-                        (!ExceptionThrown) && backStateGCD.CitationsCount > 0)
+                        (!ExceptionThrown) && background.CitationsCount > 0)
                     {
                         progressScreen.ScreenResult = true;
                     }
 
-                    if (!progressScreen.CancelToken.IsCancellationRequested && (!researcher.IsAnalyzed && backStateGCD.CitationsCount == 0 || (researcher.IsAnalyzed && backStateGCD.CitationsCount == 0 && backStateGCD.EntitiesCount == 0)))
+                    if (!progressScreen.CancelToken.IsCancellationRequested && (!researcher.IsAnalyzed && background.CitationsCount == 0 || (researcher.IsAnalyzed && background.CitationsCount == 0 && background.EntitiesCount == 0)))
                     {
                         if (null != progressScreen)
                         {
@@ -191,9 +191,9 @@ namespace Telbeno.Zalsatia.Outlook
         }
 
         [SuppressMessage("Microsoft.Design", "CA1011:ConsiderPassingBaseTypesAsParameters")]      
-        private static bool GuidExists(Microsoft.Office.Interop.Outlook.Application m_OutlookApp)
+        private static bool GuidExists(Microsoft.Office.Interop.Outlook.Application outlookApp)
         {
-            var activeInspector = m_OutlookApp.ActiveInspector();
+            var activeInspector = outlookApp.ActiveInspector();
             var mailItem = (Microsoft.Office.Interop.Outlook.MailItem)activeInspector.CurrentItem;
             bool guidExists = false;
 
@@ -279,11 +279,11 @@ namespace Telbeno.Zalsatia.Outlook
                     return;
                 }
 
-                ConvertPdfsToMSWord ConvertPdfsToWord = new ConvertPdfsToMSWord(listofPdfs);
-                ConvertPdfsToWord.FileNames = Globals.OutlookAddIn.AttachedFileNames;
-                ConvertPdfsToWord.ShowDialog();
+                ConvertPdfsToMSWord convertPdfsToWord = new ConvertPdfsToMSWord(listofPdfs);
+                convertPdfsToWord.FileNames = Globals.OutlookAddIn.AttachedFileNames;
+                convertPdfsToWord.ShowDialog();
             }
-            catch (TelbenoServiceException leSException)
+            catch (TelbenoServiceException serviceException)
             {
                 Instrumentation.Current.InstrumentLog(
                     InstrumentationHelper.PrepareInstrumentationData(
@@ -294,21 +294,21 @@ namespace Telbeno.Zalsatia.Outlook
                         null,
                         null,
                         null,
-                        "wa_ErrorMessage:" + leSException.Message.ToString() + "|" 
+                        "wa_ErrorMessage:" + serviceException.Message.ToString() + "|" 
                         + Preferences.Current.LNSessionId.ToString() + "||"));
 
                 if (ProgressBarStatus.IsShowing == false)
                 {
-                    MessageBox.Show(leSException.Message, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
+                    MessageBox.Show(serviceException.Message, CommonFunctions.GetFromResource("TelbenoNexisCaption"),
                             MessageBoxButtons.OK,
                             MessageBoxIcon.Error);
                 }
                 else
                 {
-                    ProgressBarStatus.ProgressMessageText = leSException.Message;
+                    ProgressBarStatus.ProgressMessageText = serviceException.Message;
                 }
 
-                AddInTrace.WriteException(leSException);
+                AddInTrace.WriteException(serviceException);
             }
             catch (NullReferenceException nullRefEx)
             {

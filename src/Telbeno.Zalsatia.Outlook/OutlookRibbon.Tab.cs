@@ -55,8 +55,8 @@ namespace Telbeno.Zalsatia.Outlook
                 if (isOutlookWindow && _initTabWorker == null)
                 {
                     AsyncUtilities.CreateNewBackgroundWorker(ref _initTabWorker);
-                    _initTabWorker.DoWork += new DoWorkEventHandler(IntiTabBackgroundWorker_DoWork);
-                    _initTabWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(IntiTabBackgroundWorker_RunWorkerCompleted);
+                    _initTabWorker.DoWork += new DoWorkEventHandler(InitTabBackgroundWorker_DoWork);
+                    _initTabWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(InitTabBackgroundWorker_RunWorkerCompleted);
                     _initTabWorker.RunWorkerAsync(ctrl);
                 }
             }
@@ -68,10 +68,10 @@ namespace Telbeno.Zalsatia.Outlook
             return base.TabSelected(ctrl);
         }
 
-        private void IntiTabBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void InitTabBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             IRibbonControl ctrl = e.Argument as IRibbonControl;
-            bool isWordRakeEnabled = false;
+            bool hasWordRakeSuggestions = false;
             dynamic inspector = ctrl.Context;
 
             ///Wait in the background until OfficeWindowManager.Current.IsInitialized is true.
@@ -96,14 +96,14 @@ namespace Telbeno.Zalsatia.Outlook
 
                 if (activeInspectorWhenChanged != null)
                 {
-                    isWordRakeEnabled = this.HasPendingWordRakeSuggestion(activeInspectorWhenChanged);
+                    hasWordRakeSuggestions = this.HasPendingWordRakeSuggestion(activeInspectorWhenChanged);
 
                 }
             }
-            e.Result = new { Ctrl = ctrl, WordRakeHasSuggestions = isWordRakeEnabled };
+            e.Result = new { Ctrl = ctrl, WordRakeHasSuggestions = hasWordRakeSuggestions };
         }
 
-        private void IntiTabBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void InitTabBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -113,12 +113,12 @@ namespace Telbeno.Zalsatia.Outlook
             }
             dynamic result = e.Result;
             IRibbonControl ctrl = result.Ctrl as IRibbonControl;
-            bool isWordRakeEnabled = result.WordRakeHasSuggestions;
+            bool hasWordRakeSuggestions = result.WordRakeHasSuggestions;
 
             IOfficeWindow customWindow = OfficeWindowManager.Current.GetOfficeWindow(Manager, ctrl.Context, false);
-            if (isWordRakeEnabled && customWindow != null)
+            if (hasWordRakeSuggestions && customWindow != null)
             {
-                customWindow.IsWordRakeClicked = isWordRakeEnabled;
+                customWindow.IsWordRakeClicked = hasWordRakeSuggestions;
                 this.InvalidateWordRakeButtons();
             }
             AsyncUtilities.ClearBackgroundWorker(ref _initTabWorker);
