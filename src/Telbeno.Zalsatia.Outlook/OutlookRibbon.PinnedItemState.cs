@@ -132,11 +132,11 @@ namespace Telbeno.Zalsatia.Outlook
                     if (!GuidExists(this.m_OutlookApp))
                     {
                         checkid = Guid.NewGuid();
-                        localAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID", checkid.ToString("D", CultureInfo.CurrentCulture));
+                        localAccessor.SetProperty(OutlookIdProperty, checkid.ToString("D", CultureInfo.CurrentCulture));
                     }
                     else
                     {
-                        string value = (string)localAccessor.GetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID");
+                        string value = (string)localAccessor.GetProperty(OutlookIdProperty);
                         checkid = new Guid(value);
                     }
 
@@ -161,7 +161,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                     if(GuidExists(this.m_OutlookApp))
                     { 
-                        string value = (string)localAccessor.GetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID");
+                        string value = (string)localAccessor.GetProperty(OutlookIdProperty);
                         var checkid = new Guid(value);
                         var items = Manager.GetPinnedItems(checkid);
                         if (items != null)

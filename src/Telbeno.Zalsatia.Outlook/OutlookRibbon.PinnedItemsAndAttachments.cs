@@ -76,7 +76,7 @@ namespace Telbeno.Zalsatia.Outlook
                     if (selItem != null)
                     {
                         oPropertyAccessor = selItem.PropertyAccessor;
-                        sGuid = oPropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID");
+                        sGuid = oPropertyAccessor.GetProperty(OutlookIdProperty);
 
                         /* Restore Guid from PA value */
                         documentsManagerGuid = new Guid(sGuid);
