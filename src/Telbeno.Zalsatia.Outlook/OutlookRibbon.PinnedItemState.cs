@@ -102,8 +102,8 @@ namespace Telbeno.Zalsatia.Outlook
                     return "Pinned Items: 0";
                 }
 
-                IOfficeWindow OfficeWindow = Manager.HaveOfficeWindow(ctrl.Context);
-                int NumberOfPinnedItems = 0;
+                IOfficeWindow officeWindow = Manager.HaveOfficeWindow(ctrl.Context);
+                int pinnedItemCount = 0;
 
                 object controlContext = ctrl.Context;
                 if (this.m_OutlookApp == null)
@@ -126,7 +126,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                 localAccessor = localMailItem.PropertyAccessor;
 
-                if(OfficeWindow != null)				
+                if(officeWindow != null)				
 				{
                     Guid checkid;
                     if (!GuidExists(this.m_OutlookApp))
@@ -140,23 +140,23 @@ namespace Telbeno.Zalsatia.Outlook
                         checkid = new Guid(value);
                     }
 
-                    NumberOfPinnedItems = Manager.ClientFacade.UserStorageArea.GetPinCount(checkid, String.Empty);
+                    pinnedItemCount = Manager.ClientFacade.UserStorageArea.GetPinCount(checkid, String.Empty);
 
-                    if (NumberOfPinnedItems < 0)
+                    if (pinnedItemCount < 0)
                     {
                         return "Pinned Items: N/A";
                     }
 
                     if (m_pinnedItemsPerWindow.ContainsKey(controlContext))
                     {
-                        m_pinnedItemsPerWindow[controlContext] = NumberOfPinnedItems;
+                        m_pinnedItemsPerWindow[controlContext] = pinnedItemCount;
                     }
                 }
                 else
 				{						
                     if (!m_pinnedItemsPerWindow.ContainsKey(controlContext))
                     {
-                        m_pinnedItemsPerWindow.Add(controlContext, NumberOfPinnedItems);
+                        m_pinnedItemsPerWindow.Add(controlContext, pinnedItemCount);
                     }
 
                     if(GuidExists(this.m_OutlookApp))
@@ -166,19 +166,19 @@ namespace Telbeno.Zalsatia.Outlook
                         var items = Manager.GetPinnedItems(checkid);
                         if (items != null)
                         {
-                          NumberOfPinnedItems = items.Count;
+                          pinnedItemCount = items.Count;
                         }
                         else
                         {
                           return "Pinned Items: N/A";
                         }
 
-                        m_pinnedItemsPerWindow[controlContext] = NumberOfPinnedItems;
+                        m_pinnedItemsPerWindow[controlContext] = pinnedItemCount;
                     }
 				}
 
 								
-                retValue += NumberOfPinnedItems.ToString("G", CultureInfo.CurrentCulture);
+                retValue += pinnedItemCount.ToString("G", CultureInfo.CurrentCulture);
             }
             catch (Telbeno.Zalsatia.ExceptionHandler.TelbenoServiceException ex)
             {
@@ -220,14 +220,14 @@ namespace Telbeno.Zalsatia.Outlook
         /// <summary>
         /// Method to handle state of toggle button
         /// </summary>
-        public bool GetPinnedItemToggle(IRibbonControl ribbonUI)
+        public bool GetPinnedItemToggle(IRibbonControl ctrl)
         {
             if (string.IsNullOrEmpty(this.ToString()))
             {
                 return false;
             }
 
-            if (ribbonUI == null)
+            if (ctrl == null)
             {
                 return false;
             }
@@ -239,18 +239,18 @@ namespace Telbeno.Zalsatia.Outlook
                     return false;
                 }
 
-                if (ribbonUI == null || ribbonUI.Context == null)
+                if (ctrl == null || ctrl.Context == null)
                 {
                     return false;
                 }
 
-                var explorer = ribbonUI.Context as Microsoft.Office.Interop.Outlook.Explorer;
+                var explorer = ctrl.Context as Microsoft.Office.Interop.Outlook.Explorer;
                 if (explorer != null)
                 {
                     return false;
                 }
 
-                object controlContext = ribbonUI.Context;
+                object controlContext = ctrl.Context;
                 if (this.m_OutlookApp == null)
                 {
                     this.m_OutlookApp = ((dynamic)controlContext).Application;
@@ -265,7 +265,7 @@ namespace Telbeno.Zalsatia.Outlook
                     return false;
                 }
 
-                IOfficeWindow window = Manager.HaveOfficeWindow(ribbonUI.Context);
+                IOfficeWindow window = Manager.HaveOfficeWindow(ctrl.Context);
 
                 if (window == null)
                 {
