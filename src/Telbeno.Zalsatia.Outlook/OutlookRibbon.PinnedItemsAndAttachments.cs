@@ -38,10 +38,10 @@ namespace Telbeno.Zalsatia.Outlook
             try
             {
                 /* Ensure OTP process is running. If Not, Raise an exception and call the lCE service to restart the process. */
-                Process[] pname = Helpers.GetProcessesByName("OfficeTaskPaneUIService");
+                Process[] processes = Helpers.GetProcessesByName("OfficeTaskPaneUIService");
 
                 /* If OTP process Not Exist */
-                if (pname.Length == 0)
+                if (processes.Length == 0)
                 {
                     /* Remove all the Office windows from the collection and create a new window */
                     Manager.RemoveOfficeWindow(ctrl.Context, false);
@@ -128,17 +128,17 @@ namespace Telbeno.Zalsatia.Outlook
                 }
 
                 /* Retrieve the office window of the current context */
-                IOfficeWindow w = Manager.GetOfficeWindow(ctrl.Context);
+                IOfficeWindow window = Manager.GetOfficeWindow(ctrl.Context);
 
-                if (w != null)
+                if (window != null)
                 {
-                    w.IsPinnedItemsPressed = isPressed;
+                    window.IsPinnedItemsPressed = isPressed;
 
                     /* To the pinned list and set the focus to pinned items in the taskpane */
                     if (isPressed)
-                        RibbonHelper.ExecuteShowPinnedItemList(w, true);
+                        RibbonHelper.ExecuteShowPinnedItemList(window, true);
                     else
-                        w.Notifier.PaneControl.RemoveList(Notifier.PinnedItemsTab);
+                        window.Notifier.PaneControl.RemoveList(Notifier.PinnedItemsTab);
                 }
             }
             catch (TelbenoServiceException lse)
@@ -186,10 +186,10 @@ namespace Telbeno.Zalsatia.Outlook
         private static bool GetOTPProcess()
         {
             /* Ensure OTP process is running. If Not, Raise an exception and call the lCE service to restart the process. */
-            Process[] pname = Helpers.GetProcessesByName("OfficeTaskPaneUIService");
+            Process[] processes = Helpers.GetProcessesByName("OfficeTaskPaneUIService");
 
             /* If OTP process Not Exist */
-            if (pname.Length == 0)
+            if (processes.Length == 0)
             {
                 return true;
             }
@@ -235,12 +235,12 @@ namespace Telbeno.Zalsatia.Outlook
 
                     if (m_OutlookApp != null)
                     {
-                        var tempObj = m_OutlookApp.ActiveWindow();
+                        var activeWindow = m_OutlookApp.ActiveWindow();
 
                         /* If context comes from an Inspector window (opened mail item) */
-                        if (tempObj is Outlook.Inspector)
+                        if (activeWindow is Outlook.Inspector)
                         {
-                            activeInspector = (Outlook.Inspector)tempObj;
+                            activeInspector = (Outlook.Inspector)activeWindow;
                             var currentItem = activeInspector.CurrentItem;
 
                             if (currentItem is Outlook.MailItem)
@@ -251,9 +251,9 @@ namespace Telbeno.Zalsatia.Outlook
                             else return null;
                         }
                         /* If context comes from Explorer window (Ex: Inbox, Archive, Deletedfolder)*/
-                        else if (tempObj is Outlook.Explorer)
+                        else if (activeWindow is Outlook.Explorer)
                         {
-                            explorer = (Outlook.Explorer)tempObj;
+                            explorer = (Outlook.Explorer)activeWindow;
                             Outlook.Selection selection = explorer.Selection;
                             foreach (var item in selection)
                             {
@@ -464,8 +464,8 @@ namespace Telbeno.Zalsatia.Outlook
 
             if (System.IO.Directory.Exists(sTempPdfFilesFolderPath))
             {
-                var directories = System.IO.Directory.GetFiles(sTempPdfFilesFolderPath);
-                foreach (var item in directories)
+                var files = System.IO.Directory.GetFiles(sTempPdfFilesFolderPath);
+                foreach (var item in files)
                 {
                     if (item.Split('.').Last().ToLower(System.Globalization.CultureInfo.CurrentCulture) == "pdf")
                     {
