@@ -180,10 +180,10 @@ namespace Telbeno.Zalsatia.Outlook
 
 
         /// <summary>
-        /// Ensure OTP process is running. If Not, Raise an exception and call the lCE service to restart the process.
+        /// Checks whether the OTP process (OfficeTaskPaneUIService) is not running.
         /// </summary>
-        /// <returns>true for process initiate else false</returns>
-        private static bool GetOTPProcess()
+        /// <returns>true if the OTP process is not running, else false</returns>
+        private static bool IsOTPProcessMissing()
         {
             /* Ensure OTP process is running. If Not, Raise an exception and call the lCE service to restart the process. */
             Process[] processes = Helpers.GetProcessesByName("OfficeTaskPaneUIService");
