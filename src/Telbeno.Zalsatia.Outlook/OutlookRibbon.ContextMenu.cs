@@ -122,15 +122,15 @@ namespace Telbeno.Zalsatia.Outlook
                     PDFManager.Activate();
                 }
 
-                string[] AttachedFiles = this.SaveAttachmentsTotempFolder(ctrl);
+                string[] attachedFiles = this.SaveAttachmentsTotempFolder(ctrl);
 
-                if (AttachedFiles == null)
+                if (attachedFiles == null)
                     return;
                 List<string> pdfFiles = new List<string>();
 
-                foreach (string Filename in AttachedFiles)
+                foreach (string fileName in attachedFiles)
                 {
-                    pdfFiles.Add(Filename);
+                    pdfFiles.Add(fileName);
                 }
                 if (pdfFiles.Count > 0)
                 {
@@ -189,8 +189,8 @@ namespace Telbeno.Zalsatia.Outlook
             try
             {
                 var isEnable = true;
-                var isExplorer = context as Microsoft.Office.Interop.Outlook.Explorer;
-                if (isExplorer != null)
+                var explorer = context as Microsoft.Office.Interop.Outlook.Explorer;
+                if (explorer != null)
                 {
                     return false;
                 }
@@ -234,8 +234,8 @@ namespace Telbeno.Zalsatia.Outlook
             try
             {
                 var isEnable = true;
-                var isExplorer = context as Microsoft.Office.Interop.Outlook.Explorer;
-                if (isExplorer != null)
+                var explorer = context as Microsoft.Office.Interop.Outlook.Explorer;
+                if (explorer != null)
                 {
                     return false;
                 }
@@ -286,11 +286,11 @@ namespace Telbeno.Zalsatia.Outlook
             dynamic dContext = e.Argument;
             Client.OfficeWindow officeWindow = dContext.Researcher;
 
-            bool isKeyPressed = dContext.IsPressed;
+            bool isPressed = dContext.IsPressed;
 
             Client.RibbonHelper.ExecuteAnalyze(officeWindow, true, worker.worker, null);
             e.Result = new
-                { Researcher = officeWindow, IsPressed = isKeyPressed };
+                { Researcher = officeWindow, IsPressed = isPressed };
         }
 
 
