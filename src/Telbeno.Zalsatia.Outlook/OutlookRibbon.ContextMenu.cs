@@ -38,7 +38,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                     for (int i = 1; i <= objAttachmentSelection.Count; i++)
                     {
-                        Microsoft.Office.Interop.Outlook.Attachment objAttachment = (Microsoft.Office.Interop.Outlook.Attachment)objAttachmentSelection[i];
+                        Microsoft.Office.Interop.Outlook.Attachment objAttachment = objAttachmentSelection[i];
                         string sTempFileName = objAttachment.FileName;
                         if (string.IsNullOrEmpty(sTempFileName))
                         { return false; }
