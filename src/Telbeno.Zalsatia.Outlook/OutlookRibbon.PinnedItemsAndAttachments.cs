@@ -141,11 +141,11 @@ namespace Telbeno.Zalsatia.Outlook
                         window.Notifier.PaneControl.RemoveList(Notifier.PinnedItemsTab);
                 }
             }
-            catch (TelbenoServiceException lse)
+            catch (TelbenoServiceException exception)
             {
-                AddInTrace.WriteException(lse);
+                AddInTrace.WriteException(exception);
                 var instrumentationError = InstrumentationHelper.PrepareFunctionalityErrorData(ErrorCategory.PinnedItemsButtonClick.ToString(),
-                    lse.Message, lse.StackTrace, OfficeAppType.OUTLOOK.ToString());
+                    exception.Message, exception.StackTrace, OfficeAppType.OUTLOOK.ToString());
                 Instrumentation.Current.InstrumentError(instrumentationError);
             }
             finally
