@@ -38,10 +38,10 @@ namespace Telbeno.Zalsatia.Outlook
             try
             {
                 /* Ensure OTP process is running. If Not, Raise an exception and call the lCE service to restart the process. */
-                Process[] pname = Helpers.GetProcessesByName("OfficeTaskPaneUIService");
+                Process[] processes = Helpers.GetProcessesByName("OfficeTaskPaneUIService");
 
                 /* If OTP process Not Exist */
-                if (pname.Length == 0)
+                if (processes.Length == 0)
                 {
                     /* Remove all the Office windows from the collection and create a new window */
                     Manager.RemoveOfficeWindow(ctrl.Context, false);
@@ -76,7 +76,7 @@ namespace Telbeno.Zalsatia.Outlook
                     if (selItem != null)
                     {
                         oPropertyAccessor = selItem.PropertyAccessor;
-                        sGuid = oPropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/string/{FFF40745-D92F-4C11-9E14-92701F001EB3}/ZalsaRenOutlookID");
+                        sGuid = oPropertyAccessor.GetProperty(OutlookIdProperty);
 
                         /* Restore Guid from PA value */
                         documentsManagerGuid = new Guid(sGuid);
@@ -128,24 +128,24 @@ namespace Telbeno.Zalsatia.Outlook
                 }
 
                 /* Retrieve the office window of the current context */
-                IOfficeWindow w = Manager.GetOfficeWindow(ctrl.Context);
+                IOfficeWindow window = Manager.GetOfficeWindow(ctrl.Context);
 
-                if (w != null)
+                if (window != null)
                 {
-                    w.IsPinnedItemsPressed = isPressed;
+                    window.IsPinnedItemsPressed = isPressed;
 
                     /* To the pinned list and set the focus to pinned items in the taskpane */
                     if (isPressed)
-                        RibbonHelper.ExecuteShowPinnedItemList(w, true);
+                        RibbonHelper.ExecuteShowPinnedItemList(window, true);
                     else
-                        w.Notifier.PaneControl.RemoveList(Notifier.PinnedItemsTab);
+                        window.Notifier.PaneControl.RemoveList(Notifier.PinnedItemsTab);
                 }
             }
-            catch (TelbenoServiceException lse)
+            catch (TelbenoServiceException exception)
             {
-                AddInTrace.WriteException(lse);
+                AddInTrace.WriteException(exception);
                 var instrumentationError = InstrumentationHelper.PrepareFunctionalityErrorData(ErrorCategory.PinnedItemsButtonClick.ToString(),
-                    lse.Message, lse.StackTrace, OfficeAppType.OUTLOOK.ToString());
+                    exception.Message, exception.StackTrace, OfficeAppType.OUTLOOK.ToString());
                 Instrumentation.Current.InstrumentError(instrumentationError);
             }
             finally
@@ -180,16 +180,16 @@ namespace Telbeno.Zalsatia.Outlook
 
 
         /// <summary>
-        /// Ensure OTP process is running. If Not, Raise an exception and call the lCE service to restart the process.
+        /// Checks whether the OTP process (OfficeTaskPaneUIService) is not running.
         /// </summary>
-        /// <returns>true for process initiate else false</returns>
-        private static bool GetOTPProcess()
+        /// <returns>true if the OTP process is not running, else false</returns>
+        private static bool IsOTPProcessMissing()
         {
             /* Ensure OTP process is running. If Not, Raise an exception and call the lCE service to restart the process. */
-            Process[] pname = Helpers.GetProcessesByName("OfficeTaskPaneUIService");
+            Process[] processes = Helpers.GetProcessesByName("OfficeTaskPaneUIService");
 
             /* If OTP process Not Exist */
-            if (pname.Length == 0)
+            if (processes.Length == 0)
             {
                 return true;
             }
@@ -235,12 +235,12 @@ namespace Telbeno.Zalsatia.Outlook
 
                     if (m_OutlookApp != null)
                     {
-                        var tempObj = m_OutlookApp.ActiveWindow();
+                        var activeWindow = m_OutlookApp.ActiveWindow();
 
                         /* If context comes from an Inspector window (opened mail item) */
-                        if (tempObj is Outlook.Inspector)
+                        if (activeWindow is Outlook.Inspector)
                         {
-                            activeInspector = (Outlook.Inspector)tempObj;
+                            activeInspector = (Outlook.Inspector)activeWindow;
                             var currentItem = activeInspector.CurrentItem;
 
                             if (currentItem is Outlook.MailItem)
@@ -251,9 +251,9 @@ namespace Telbeno.Zalsatia.Outlook
                             else return null;
                         }
                         /* If context comes from Explorer window (Ex: Inbox, Archive, Deletedfolder)*/
-                        else if (tempObj is Outlook.Explorer)
+                        else if (activeWindow is Outlook.Explorer)
                         {
-                            explorer = (Outlook.Explorer)tempObj;
+                            explorer = (Outlook.Explorer)activeWindow;
                             Outlook.Selection selection = explorer.Selection;
                             foreach (var item in selection)
                             {
@@ -464,8 +464,8 @@ namespace Telbeno.Zalsatia.Outlook
 
             if (System.IO.Directory.Exists(sTempPdfFilesFolderPath))
             {
-                var directories = System.IO.Directory.GetFiles(sTempPdfFilesFolderPath);
-                foreach (var item in directories)
+                var files = System.IO.Directory.GetFiles(sTempPdfFilesFolderPath);
+                foreach (var item in files)
                 {
                     if (item.Split('.').Last().ToLower(System.Globalization.CultureInfo.CurrentCulture) == "pdf")
                     {
