@@ -26,11 +26,11 @@ namespace Telbeno.Zalsatia.Outlook
         /// <param name="isPressed">bool.</param>
         public void OnWordRakeClick(IRibbonControl ctrl, bool isPressed)
         {
-            IOfficeWindow manager = null;
+            IOfficeWindow officeWindow = null;
             try
             {
                 AddInTrace.WriteLine("WordRake is clicked");
-                manager = Manager.GetOfficeWindow(ctrl.Context);
+                officeWindow = Manager.GetOfficeWindow(ctrl.Context);
 
 
                 #region Rake Handling
@@ -40,7 +40,7 @@ namespace Telbeno.Zalsatia.Outlook
                 {
                     m_OutlookApp = (Microsoft.Office.Interop.Outlook.Application)((dynamic)activeItem).Application;
                 }
-                object tempActiveItem = this.GetActiveOutlookWrapperItem(ctrl.Context, manager);
+                object tempActiveItem = this.GetActiveOutlookWrapperItem(ctrl.Context, officeWindow);
 
                 if (tempActiveItem != null)
                 {
@@ -56,7 +56,7 @@ namespace Telbeno.Zalsatia.Outlook
                 //Set performance parameters to decide Enable/Disable Rake and Reject All.
                 SetPerformanceParameters();
 
-                if (isRakeAction && manager != null)
+                if (isRakeAction && officeWindow != null)
                 {
                     if (!Facade.ValidateAndOpenForms())
                         return;
@@ -67,7 +67,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                             ////LMOREP-26 -  Checking if any text is present other wise give message and return.
 
-                            var stringContent = ((Microsoft.Office.Interop.Word._Document)manager.Document).Content.Text;
+                            var stringContent = ((Microsoft.Office.Interop.Word._Document)officeWindow.Document).Content.Text;
 
                             if (!string.IsNullOrEmpty(stringContent.Trim()))
                             {
@@ -76,10 +76,10 @@ namespace Telbeno.Zalsatia.Outlook
                                 InValidateRakeIcon();
 
                                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(string.Concat(InstrumentationCategory.WORD_RAKE), null, OfficeAppType.OUTLOOK.ToString(), null));
-                                WROutlookManager.Current.PerformRake(manager);
+                                WROutlookManager.Current.PerformRake(officeWindow);
                                 WROutlookManager.Current.AcceptGotoNext();
 
-                                if (!WROutlookManager.Current.IsDocHasPendingSuggestion(manager))
+                                if (!WROutlookManager.Current.IsDocHasPendingSuggestion(officeWindow))
                                 {
                                     //Reset email's current rackstatus
                                     if (tempActiveItem != null)
@@ -92,7 +92,7 @@ namespace Telbeno.Zalsatia.Outlook
                                 else
                                 {
                                     // Set the Pressed State Icon,SuggestionCount Flag to true, check current pending suggestions 
-                                    manager.IsWordRakePressed = true;
+                                    officeWindow.IsWordRakePressed = true;
                                     if (tempActiveItem != null)
                                         ((dynamic)tempActiveItem).IsWordRakePressed = true;
                                     InValidateRakeIcon();
@@ -105,7 +105,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                                 MessageBox.Show("The current document does not contain any text.", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
-                                manager.IsWordRakePressed = false;
+                                officeWindow.IsWordRakePressed = false;
                                 if (tempActiveItem != null)
                                     ((dynamic)tempActiveItem).IsWordRakePressed = false;
                                 InValidateRakeIcon();
@@ -116,12 +116,12 @@ namespace Telbeno.Zalsatia.Outlook
                     {
                         if (tempActiveItem != null)
                             ((dynamic)tempActiveItem).IsWordRakePressed = isPressed;
-                        manager.IsWordRakePressed = isPressed;
+                        officeWindow.IsWordRakePressed = isPressed;
                         InValidateRakeIcon();
-                        if (manager != null)
+                        if (officeWindow != null)
                         {
                             // rejecting all active suggestions
-                            WROutlookManager.Current.RejectAll(manager);
+                            WROutlookManager.Current.RejectAll(officeWindow);
                         }
 
 
@@ -140,7 +140,7 @@ namespace Telbeno.Zalsatia.Outlook
 
         public void RejectNext_Click(IRibbonControl ctrl, bool isPressed = true)
         {
-            IOfficeWindow manager = null;
+            IOfficeWindow officeWindow = null;
             try
             {
                 object activeItem = ctrl.Context;
@@ -149,7 +149,7 @@ namespace Telbeno.Zalsatia.Outlook
                     m_OutlookApp = (Microsoft.Office.Interop.Outlook.Application)((dynamic)activeItem).Application;
                 }
                 object tempActiveItem = this.GetActiveOutlookWrapperItem(ctrl.Context);
-                manager = Manager.GetOfficeWindow(ctrl.Context);
+                officeWindow = Manager.GetOfficeWindow(ctrl.Context);
 
                 if (WROutlookManager.Current != null)
                 {
@@ -157,7 +157,7 @@ namespace Telbeno.Zalsatia.Outlook
                     Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(string.Concat(InstrumentationCategory.WORD_REJECT), null, OfficeAppType.OUTLOOK.ToString(), null));
                     WROutlookManager.Current.Reject();
                     // Reset Pressed Flag once all suggestions are processed
-                    if (!WROutlookManager.Current.IsDocHasPendingSuggestion(manager))
+                    if (!WROutlookManager.Current.IsDocHasPendingSuggestion(officeWindow))
                     {
                         InValidateRakeIcon();
                         if (tempActiveItem != null)
