@@ -29,9 +29,8 @@ namespace Telbeno.Zalsatia.Outlook
             try
             {
                 AddInTrace.WriteLine("WordRake is clicked");
-                IOfficeWindow office_window = null;
 
-                office_window = Manager.GetOfficeWindow(ctrl.Context);
+                IOfficeWindow officeWindow = Manager.GetOfficeWindow(ctrl.Context);
                 dynamic ctx = ctrl.Context;
 
                 if (m_OutlookApp == null)
@@ -46,7 +45,7 @@ namespace Telbeno.Zalsatia.Outlook
                 switch (ctrl.Id)
                 {
                     case "btnAnalyze":
-                        if (office_window != null)
+                        if (officeWindow != null)
                         {
                             if (outlook_item != null && outlook_item.IsWordRakePressed)
                             {
@@ -55,26 +54,26 @@ namespace Telbeno.Zalsatia.Outlook
                                 if (result_msg == DialogResult.Yes)
                                 {
                                     outlook_item.IsWordRakePressed = false;
-                                    office_window.IsWordRakePressed = false;
+                                    officeWindow.IsWordRakePressed = false;
                                     this.InValidateRakeIcon();
                                     if (Telbeno.Zalsatia.WordRake.WROutlookManager.Current != null)
                                     {
-                                        Telbeno.Zalsatia.WordRake.WROutlookManager.Current.RejectAll(office_window);
+                                        Telbeno.Zalsatia.WordRake.WROutlookManager.Current.RejectAll(officeWindow);
                                     }
                                     outlook_item.IsBackgroundPressed = true;
 
                                     
-                                    office_window.IsBackgroundClicked = true;
+                                    officeWindow.IsBackgroundClicked = true;
                                     this.Invalidate(ctrl.Id);
 
                                 }
                                 else
                                 {
                                     outlook_item.IsWordRakePressed = true;
-                                    office_window.IsWordRakePressed = true;
+                                    officeWindow.IsWordRakePressed = true;
                                     this.InValidateRakeIcon();
                                     outlook_item.IsBackgroundPressed = false;
-                                    office_window.IsBackgroundClicked = false;
+                                    officeWindow.IsBackgroundClicked = false;
                                     this.Invalidate(ctrl.Id);
                                     flag = false;
                                     break;
@@ -87,27 +86,27 @@ namespace Telbeno.Zalsatia.Outlook
 
                     case "btnwordRake":// If word Rake is clicked first time, when you clicked show the version which is analyzed
 
-                        if (office_window != null)
+                        if (officeWindow != null)
                         {
                             if (outlook_item != null && outlook_item.IsBackgroundPressed)
                             {
-                                if ((office_window.Pane as CustomTaskPane).Visible)
+                                if (officeWindow.Pane.Visible)
                                 {
                                     var result_msg2 = MessageBox.Show("Do you want to Close the Telbeno Pane?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
                                     if (result_msg2 == DialogResult.Yes)
                                     {
-                                        office_window.HideCustomTaskPane();
+                                        officeWindow.HideCustomTaskPane();
                                         outlook_item.IsBackgroundPressed = false;
-                                        office_window.IsBackgroundClicked = false;
+                                        officeWindow.IsBackgroundClicked = false;
                                         this.Invalidate("btnAnalyze");
                                         //Undo Analyze
-                                        office_window.Notifier.ShowUndoMarqueeProgressBarOnRightPane();
-                                        RibbonHelper.ExecuteUndoAnalyze(office_window);
-                                        office_window.Notifier.HideUndoMarqueeProgressBarOnRightPane();
+                                        officeWindow.Notifier.ShowUndoMarqueeProgressBarOnRightPane();
+                                        RibbonHelper.ExecuteUndoAnalyze(officeWindow);
+                                        officeWindow.Notifier.HideUndoMarqueeProgressBarOnRightPane();
 
                                         outlook_item.IsWordRakePressed = true;
                                         //from here used for mail analyze function
-                                        office_window.IsWordRakePressed = true;
+                                        officeWindow.IsWordRakePressed = true;
 
                                         this.InValidateRakeIcon();
                                         flag = true;
@@ -118,7 +117,7 @@ namespace Telbeno.Zalsatia.Outlook
                                         outlook_item.IsBackgroundPressed = true;
                                         outlook_item.IsWordRakePressed = false;
                                         this.Invalidate("btnAnalyze");
-                                        office_window.IsWordRakePressed = false;
+                                        officeWindow.IsWordRakePressed = false;
                                         this.InValidateRakeIcon();
                                         flag = false;
                                         break;
@@ -126,13 +125,13 @@ namespace Telbeno.Zalsatia.Outlook
                                 }
 
                                 outlook_item.IsBackgroundPressed = false;
-                                office_window.IsBackgroundClicked = false;
+                                officeWindow.IsBackgroundClicked = false;
                                 this.Invalidate("btnAnalyze");
-                                office_window.Notifier.ShowUndoMarqueeProgressBarOnRightPane();
-                                RibbonHelper.ExecuteUndoAnalyze(office_window);
-                                office_window.Notifier.HideUndoMarqueeProgressBarOnRightPane();
+                                officeWindow.Notifier.ShowUndoMarqueeProgressBarOnRightPane();
+                                RibbonHelper.ExecuteUndoAnalyze(officeWindow);
+                                officeWindow.Notifier.HideUndoMarqueeProgressBarOnRightPane();
                                 outlook_item.IsWordRakePressed = true;
-                                office_window.IsWordRakePressed = true;
+                                officeWindow.IsWordRakePressed = true;
                                 this.InValidateRakeIcon();
                             }
                         }
