@@ -38,7 +38,7 @@ namespace Telbeno.Zalsatia.Outlook
                     m_OutlookApp = ctx.Application;
                 }
 
-                dynamic outlook_item = this.GetActiveOutlookWrapperItem(ctrl.Context);
+                dynamic outlookItem = this.GetActiveOutlookWrapperItem(ctrl.Context);
 
                 bool flag = false;
 
@@ -47,20 +47,20 @@ namespace Telbeno.Zalsatia.Outlook
                     case "btnAnalyze":
                         if (officeWindow != null)
                         {
-                            if (outlook_item != null && outlook_item.IsWordRakePressed)
+                            if (outlookItem != null && outlookItem.IsWordRakePressed)
                             {
                                 DialogResult result_msg = MessageBox.Show("Do you want to remove Rake suggestions?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
 
                                 if (result_msg == DialogResult.Yes)
                                 {
-                                    outlook_item.IsWordRakePressed = false;
+                                    outlookItem.IsWordRakePressed = false;
                                     officeWindow.IsWordRakePressed = false;
                                     this.InValidateRakeIcon();
                                     if (Telbeno.Zalsatia.WordRake.WROutlookManager.Current != null)
                                     {
                                         Telbeno.Zalsatia.WordRake.WROutlookManager.Current.RejectAll(officeWindow);
                                     }
-                                    outlook_item.IsBackgroundPressed = true;
+                                    outlookItem.IsBackgroundPressed = true;
 
                                     
                                     officeWindow.IsBackgroundClicked = true;
@@ -69,10 +69,10 @@ namespace Telbeno.Zalsatia.Outlook
                                 }
                                 else
                                 {
-                                    outlook_item.IsWordRakePressed = true;
+                                    outlookItem.IsWordRakePressed = true;
                                     officeWindow.IsWordRakePressed = true;
                                     this.InValidateRakeIcon();
-                                    outlook_item.IsBackgroundPressed = false;
+                                    outlookItem.IsBackgroundPressed = false;
                                     officeWindow.IsBackgroundClicked = false;
                                     this.Invalidate(ctrl.Id);
                                     flag = false;
@@ -88,7 +88,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                         if (officeWindow != null)
                         {
-                            if (outlook_item != null && outlook_item.IsBackgroundPressed)
+                            if (outlookItem != null && outlookItem.IsBackgroundPressed)
                             {
                                 if (officeWindow.Pane.Visible)
                                 {
@@ -96,7 +96,7 @@ namespace Telbeno.Zalsatia.Outlook
                                     if (result_msg2 == DialogResult.Yes)
                                     {
                                         officeWindow.HideCustomTaskPane();
-                                        outlook_item.IsBackgroundPressed = false;
+                                        outlookItem.IsBackgroundPressed = false;
                                         officeWindow.IsBackgroundClicked = false;
                                         this.Invalidate("btnAnalyze");
                                         //Undo Analyze
@@ -104,7 +104,7 @@ namespace Telbeno.Zalsatia.Outlook
                                         RibbonHelper.ExecuteUndoAnalyze(officeWindow);
                                         officeWindow.Notifier.HideUndoMarqueeProgressBarOnRightPane();
 
-                                        outlook_item.IsWordRakePressed = true;
+                                        outlookItem.IsWordRakePressed = true;
                                         //from here used for mail analyze function
                                         officeWindow.IsWordRakePressed = true;
 
@@ -114,8 +114,8 @@ namespace Telbeno.Zalsatia.Outlook
                                     }
                                     else
                                     {
-                                        outlook_item.IsBackgroundPressed = true;
-                                        outlook_item.IsWordRakePressed = false;
+                                        outlookItem.IsBackgroundPressed = true;
+                                        outlookItem.IsWordRakePressed = false;
                                         this.Invalidate("btnAnalyze");
                                         officeWindow.IsWordRakePressed = false;
                                         this.InValidateRakeIcon();
@@ -124,13 +124,13 @@ namespace Telbeno.Zalsatia.Outlook
                                     }
                                 }
 
-                                outlook_item.IsBackgroundPressed = false;
+                                outlookItem.IsBackgroundPressed = false;
                                 officeWindow.IsBackgroundClicked = false;
                                 this.Invalidate("btnAnalyze");
                                 officeWindow.Notifier.ShowUndoMarqueeProgressBarOnRightPane();
                                 RibbonHelper.ExecuteUndoAnalyze(officeWindow);
                                 officeWindow.Notifier.HideUndoMarqueeProgressBarOnRightPane();
-                                outlook_item.IsWordRakePressed = true;
+                                outlookItem.IsWordRakePressed = true;
                                 officeWindow.IsWordRakePressed = true;
                                 this.InValidateRakeIcon();
                             }
