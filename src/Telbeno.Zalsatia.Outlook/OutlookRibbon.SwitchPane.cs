@@ -49,9 +49,9 @@ namespace Telbeno.Zalsatia.Outlook
                         {
                             if (outlookItem != null && outlookItem.IsWordRakePressed)
                             {
-                                DialogResult result_msg = MessageBox.Show("Do you want to remove Rake suggestions?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
+                                DialogResult removeRakeAnswer = MessageBox.Show("Do you want to remove Rake suggestions?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
 
-                                if (result_msg == DialogResult.Yes)
+                                if (removeRakeAnswer == DialogResult.Yes)
                                 {
                                     outlookItem.IsWordRakePressed = false;
                                     officeWindow.IsWordRakePressed = false;
@@ -92,8 +92,8 @@ namespace Telbeno.Zalsatia.Outlook
                             {
                                 if (officeWindow.Pane.Visible)
                                 {
-                                    var result_msg2 = MessageBox.Show("Do you want to Close the Telbeno Pane?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
-                                    if (result_msg2 == DialogResult.Yes)
+                                    var closePaneAnswer = MessageBox.Show("Do you want to Close the Telbeno Pane?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
+                                    if (closePaneAnswer == DialogResult.Yes)
                                     {
                                         officeWindow.HideCustomTaskPane();
                                         outlookItem.IsBackgroundPressed = false;
