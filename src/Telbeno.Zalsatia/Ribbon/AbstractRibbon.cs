@@ -274,15 +274,15 @@ namespace Telbeno.Zalsatia.Ribbon
         /// Fills the drop-downs of the ribbon definition that have no items with the search options of Config.xml.
         /// </summary>
         /// <param name="xRibbonDoc">The ribbon definition.</param>
-        /// <param name="xRibbonXmNameSpace">The namespace of the ribbon definition.</param>
-        protected void ReadDropDownItemsFromConfig(XDocument xRibbonDoc, string xRibbonXmNameSpace)
+        /// <param name="xRibbonXmlNamespace">The namespace of the ribbon definition.</param>
+        protected void ReadDropDownItemsFromConfig(XDocument xRibbonDoc, string xRibbonXmlNamespace)
         {
             if (xRibbonDoc == null)
             {
                 return;
             }
 
-            XNamespace ns = xRibbonXmNameSpace ?? string.Empty;
+            XNamespace ns = xRibbonXmlNamespace ?? string.Empty;
             List<XElement> dropDowns = xRibbonDoc.Descendants(ns + "dropDown").Concat(xRibbonDoc.Descendants(ns + "comboBox")).ToList();
             string configPath = TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoUserFolderPath + "Config.xml";
             if (dropDowns.Count == 0 || !File.Exists(configPath))
