@@ -546,7 +546,7 @@ namespace Telbeno.Zalsatia.Ribbon
         }
 
         /// <summary>
-        /// Releases the WordRake session and the tab worker.
+        /// Releases the tab worker.
         /// </summary>
         public void Dispose()
         {
@@ -555,7 +555,7 @@ namespace Telbeno.Zalsatia.Ribbon
         }
 
         /// <summary>
-        /// Releases the WordRake session and the tab worker.
+        /// Releases the tab worker.
         /// </summary>
         /// <param name="disposing">True when called from Dispose.</param>
         protected virtual void Dispose(bool disposing)
