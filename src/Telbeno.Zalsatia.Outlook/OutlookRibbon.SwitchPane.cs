@@ -29,9 +29,8 @@ namespace Telbeno.Zalsatia.Outlook
             try
             {
                 AddInTrace.WriteLine("WordRake is clicked");
-                IOfficeWindow office_window = null;
 
-                office_window = Manager.GetOfficeWindow(ctrl.Context);
+                IOfficeWindow officeWindow = Manager.GetOfficeWindow(ctrl.Context);
                 dynamic ctx = ctrl.Context;
 
                 if (m_OutlookApp == null)
@@ -39,42 +38,42 @@ namespace Telbeno.Zalsatia.Outlook
                     m_OutlookApp = ctx.Application;
                 }
 
-                dynamic outlook_item = this.GetActiveOutlookWrapperItem(ctrl.Context);
+                dynamic outlookItem = this.GetActiveOutlookWrapperItem(ctrl.Context);
 
                 bool flag = false;
 
                 switch (ctrl.Id)
                 {
                     case "btnAnalyze":
-                        if (office_window != null)
+                        if (officeWindow != null)
                         {
-                            if (outlook_item != null && outlook_item.IsWordRakePressed)
+                            if (outlookItem != null && outlookItem.IsWordRakePressed)
                             {
-                                DialogResult result_msg = MessageBox.Show("Do you want to remove Rake suggestions?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
+                                DialogResult removeRakeAnswer = MessageBox.Show("Do you want to remove Rake suggestions?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
 
-                                if (result_msg == DialogResult.Yes)
+                                if (removeRakeAnswer == DialogResult.Yes)
                                 {
-                                    outlook_item.IsWordRakePressed = false;
-                                    office_window.IsWordRakePressed = false;
+                                    outlookItem.IsWordRakePressed = false;
+                                    officeWindow.IsWordRakePressed = false;
                                     this.InValidateRakeIcon();
                                     if (Telbeno.Zalsatia.WordRake.WROutlookManager.Current != null)
                                     {
-                                        Telbeno.Zalsatia.WordRake.WROutlookManager.Current.RejectAll(office_window);
+                                        Telbeno.Zalsatia.WordRake.WROutlookManager.Current.RejectAll(officeWindow);
                                     }
-                                    outlook_item.IsBackgroundPressed = true;
+                                    outlookItem.IsBackgroundPressed = true;
 
                                     
-                                    office_window.IsBackgroundClicked = true;
+                                    officeWindow.IsBackgroundClicked = true;
                                     this.Invalidate(ctrl.Id);
 
                                 }
                                 else
                                 {
-                                    outlook_item.IsWordRakePressed = true;
-                                    office_window.IsWordRakePressed = true;
+                                    outlookItem.IsWordRakePressed = true;
+                                    officeWindow.IsWordRakePressed = true;
                                     this.InValidateRakeIcon();
-                                    outlook_item.IsBackgroundPressed = false;
-                                    office_window.IsBackgroundClicked = false;
+                                    outlookItem.IsBackgroundPressed = false;
+                                    officeWindow.IsBackgroundClicked = false;
                                     this.Invalidate(ctrl.Id);
                                     flag = false;
                                     break;
@@ -87,27 +86,27 @@ namespace Telbeno.Zalsatia.Outlook
 
                     case "btnwordRake":// If word Rake is clicked first time, when you clicked show the version which is analyzed
 
-                        if (office_window != null)
+                        if (officeWindow != null)
                         {
-                            if (outlook_item != null && outlook_item.IsBackgroundPressed)
+                            if (outlookItem != null && outlookItem.IsBackgroundPressed)
                             {
-                                if ((office_window.Pane as CustomTaskPane).Visible)
+                                if (officeWindow.Pane.Visible)
                                 {
-                                    var result_msg2 = MessageBox.Show("Do you want to Close the Telbeno Pane?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
-                                    if (result_msg2 == DialogResult.Yes)
+                                    var closePaneAnswer = MessageBox.Show("Do you want to Close the Telbeno Pane?", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, 0);
+                                    if (closePaneAnswer == DialogResult.Yes)
                                     {
-                                        office_window.HideCustomTaskPane();
-                                        outlook_item.IsBackgroundPressed = false;
-                                        office_window.IsBackgroundClicked = false;
+                                        officeWindow.HideCustomTaskPane();
+                                        outlookItem.IsBackgroundPressed = false;
+                                        officeWindow.IsBackgroundClicked = false;
                                         this.Invalidate("btnAnalyze");
                                         //Undo Analyze
-                                        office_window.Notifier.ShowUndoMarqueeProgressBarOnRightPane();
-                                        RibbonHelper.ExecuteUndoAnalyze(office_window);
-                                        office_window.Notifier.HideUndoMarqueeProgressBarOnRightPane();
+                                        officeWindow.Notifier.ShowUndoMarqueeProgressBarOnRightPane();
+                                        RibbonHelper.ExecuteUndoAnalyze(officeWindow);
+                                        officeWindow.Notifier.HideUndoMarqueeProgressBarOnRightPane();
 
-                                        outlook_item.IsWordRakePressed = true;
+                                        outlookItem.IsWordRakePressed = true;
                                         //from here used for mail analyze function
-                                        office_window.IsWordRakePressed = true;
+                                        officeWindow.IsWordRakePressed = true;
 
                                         this.InValidateRakeIcon();
                                         flag = true;
@@ -115,24 +114,24 @@ namespace Telbeno.Zalsatia.Outlook
                                     }
                                     else
                                     {
-                                        outlook_item.IsBackgroundPressed = true;
-                                        outlook_item.IsWordRakePressed = false;
+                                        outlookItem.IsBackgroundPressed = true;
+                                        outlookItem.IsWordRakePressed = false;
                                         this.Invalidate("btnAnalyze");
-                                        office_window.IsWordRakePressed = false;
+                                        officeWindow.IsWordRakePressed = false;
                                         this.InValidateRakeIcon();
                                         flag = false;
                                         break;
                                     }
                                 }
 
-                                outlook_item.IsBackgroundPressed = false;
-                                office_window.IsBackgroundClicked = false;
+                                outlookItem.IsBackgroundPressed = false;
+                                officeWindow.IsBackgroundClicked = false;
                                 this.Invalidate("btnAnalyze");
-                                office_window.Notifier.ShowUndoMarqueeProgressBarOnRightPane();
-                                RibbonHelper.ExecuteUndoAnalyze(office_window);
-                                office_window.Notifier.HideUndoMarqueeProgressBarOnRightPane();
-                                outlook_item.IsWordRakePressed = true;
-                                office_window.IsWordRakePressed = true;
+                                officeWindow.Notifier.ShowUndoMarqueeProgressBarOnRightPane();
+                                RibbonHelper.ExecuteUndoAnalyze(officeWindow);
+                                officeWindow.Notifier.HideUndoMarqueeProgressBarOnRightPane();
+                                outlookItem.IsWordRakePressed = true;
+                                officeWindow.IsWordRakePressed = true;
                                 this.InValidateRakeIcon();
                             }
                         }

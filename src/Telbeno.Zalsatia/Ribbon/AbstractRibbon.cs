@@ -274,15 +274,15 @@ namespace Telbeno.Zalsatia.Ribbon
         /// Fills the drop-downs of the ribbon definition that have no items with the search options of Config.xml.
         /// </summary>
         /// <param name="xRibbonDoc">The ribbon definition.</param>
-        /// <param name="xRibbonXmNameSpace">The namespace of the ribbon definition.</param>
-        protected void ReadDropDownItemsFromConfig(XDocument xRibbonDoc, string xRibbonXmNameSpace)
+        /// <param name="xRibbonXmlNamespace">The namespace of the ribbon definition.</param>
+        protected void ReadDropDownItemsFromConfig(XDocument xRibbonDoc, string xRibbonXmlNamespace)
         {
             if (xRibbonDoc == null)
             {
                 return;
             }
 
-            XNamespace ns = xRibbonXmNameSpace ?? string.Empty;
+            XNamespace ns = xRibbonXmlNamespace ?? string.Empty;
             List<XElement> dropDowns = xRibbonDoc.Descendants(ns + "dropDown").Concat(xRibbonDoc.Descendants(ns + "comboBox")).ToList();
             string configPath = TelbenoConfiguration.TelbenoConfigurationInstance.TelbenoUserFolderPath + "Config.xml";
             if (dropDowns.Count == 0 || !File.Exists(configPath))
@@ -546,7 +546,7 @@ namespace Telbeno.Zalsatia.Ribbon
         }
 
         /// <summary>
-        /// Releases the WordRake session and the tab worker.
+        /// Releases the tab worker.
         /// </summary>
         public void Dispose()
         {
@@ -555,7 +555,7 @@ namespace Telbeno.Zalsatia.Ribbon
         }
 
         /// <summary>
-        /// Releases the WordRake session and the tab worker.
+        /// Releases the tab worker.
         /// </summary>
         /// <param name="disposing">True when called from Dispose.</param>
         protected virtual void Dispose(bool disposing)
