@@ -59,7 +59,7 @@ namespace Telbeno.Zalsatia.ClientProxy
                 return null;
             }
 
-            Uri document = string.IsNullOrEmpty(citation.DocumentUrl) ? null : new Uri(citation.DocumentUrl);
+            Uri documentUrl = string.IsNullOrEmpty(citation.DocumentUrl) ? null : new Uri(citation.DocumentUrl);
             string cite = Uri.EscapeDataString(citation.NormalizedCitation ?? citation.CitationText ?? string.Empty);
             return new Citation
             {
@@ -67,9 +67,9 @@ namespace Telbeno.Zalsatia.ClientProxy
                 Name = string.IsNullOrEmpty(citation.CaseName) ? citation.CitationText : citation.CaseName,
                 Signal = (ShepardSignal)citation.Signal,
                 NewSignal = citation.Signal,
-                CitationPermaUrl = document,
-                CitationPublicUrl = document,
-                CitationDeliveryUrl = document == null ? null : new Uri(ResearchServiceClient.Absolute("delivery?cite=" + cite))
+                CitationPermaUrl = documentUrl,
+                CitationPublicUrl = documentUrl,
+                CitationDeliveryUrl = documentUrl == null ? null : new Uri(ResearchServiceClient.Absolute("delivery?cite=" + cite))
             };
         }
 
