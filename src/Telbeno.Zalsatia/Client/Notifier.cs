@@ -364,13 +364,13 @@ namespace Telbeno.Zalsatia.Client
         /// <param name="item">The item.</param>
         private void OpenItem(object item)
         {
-            CitationItem citation = item as CitationItem;
-            if (citation == null || !citation.Citation.IsFound)
+            CitationItem citationItem = item as CitationItem;
+            if (citationItem == null || !citationItem.Citation.IsFound)
             {
                 return;
             }
 
-            string html = ResearchServiceClient.GetText(citation.Citation.DocumentUrl);
+            string html = ResearchServiceClient.GetText(citationItem.Citation.DocumentUrl);
             string text = Regex.Replace(html, "</(title|h1|h2|p|div)>|<br */?>", Environment.NewLine, RegexOptions.IgnoreCase);
             PaneControl.ShowDocumentText(System.Net.WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]+>", string.Empty)).Trim());
         }
@@ -381,14 +381,14 @@ namespace Telbeno.Zalsatia.Client
         /// <param name="item">The item.</param>
         private void PinItem(object item)
         {
-            CitationItem citation = item as CitationItem;
-            if (citation == null || !citation.Citation.IsFound)
+            CitationItem citationItem = item as CitationItem;
+            if (citationItem == null || !citationItem.Citation.IsFound)
             {
                 return;
             }
 
             Guid mailId = m_window.GetOrCreateMailId();
-            m_window.Manager.ClientFacade.UserStorageArea.Pin(mailId, Context.ToCitation(citation.Citation), citation.Citation.CitationText, string.Empty);
+            m_window.Manager.ClientFacade.UserStorageArea.Pin(mailId, Context.ToCitation(citationItem.Citation), citationItem.Citation.CitationText, string.Empty);
         }
 
         /// <summary>
