@@ -57,7 +57,7 @@ namespace Telbeno.Zalsatia.Dialogs
         /// <summary>
         /// Runs the job on the calling thread when the host answered the window without showing it.
         /// </summary>
-        protected override void RunWorkNotRun()
+        protected override void RunWorkIfNotRun()
         {
             if (!m_started)
             {

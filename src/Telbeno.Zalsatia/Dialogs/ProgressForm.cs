@@ -63,7 +63,7 @@ namespace Telbeno.Zalsatia.Dialogs
         /// <summary>
         /// Runs the job queued on the dispatcher when the host answered the window without showing it.
         /// </summary>
-        protected override void RunWorkNotRun()
+        protected override void RunWorkIfNotRun()
         {
             RunQueuedWork();
         }

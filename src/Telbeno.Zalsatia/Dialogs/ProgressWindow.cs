@@ -61,7 +61,7 @@ namespace Telbeno.Zalsatia.Dialogs
             try
             {
                 DialogResult result = DialogService.ShowModal(this);
-                RunWorkNotRun();
+                RunWorkIfNotRun();
                 return result;
             }
             finally
@@ -73,7 +73,7 @@ namespace Telbeno.Zalsatia.Dialogs
         /// <summary>
         /// Runs the job on the calling thread if showing the window did not run it.
         /// </summary>
-        protected abstract void RunWorkNotRun();
+        protected abstract void RunWorkIfNotRun();
 
         /// <summary>
         /// Asks the job to stop (the Cancel button).
