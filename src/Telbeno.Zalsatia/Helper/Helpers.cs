@@ -53,8 +53,8 @@ namespace Telbeno.Zalsatia.Helper
         /// </summary>
         private static bool RunsProgram(int processId, string name)
         {
-            string commandLine = "/proc/" + processId + "/cmdline";
-            return File.Exists(commandLine) && Array.Exists(File.ReadAllText(commandLine).Split('\0'),
+            string commandLineFile = "/proc/" + processId + "/cmdline";
+            return File.Exists(commandLineFile) && Array.Exists(File.ReadAllText(commandLineFile).Split('\0'),
                 argument => string.Equals(Path.GetFileNameWithoutExtension(argument), name, StringComparison.OrdinalIgnoreCase));
         }
     }
