@@ -143,13 +143,12 @@ namespace Microsoft.Office.Interop.Outlook
         private MailItem Derive(string prefix)
         {
             // a reply's conversation index is its parent's plus five bytes (ten hex digits)
-            var child = new MailItem(Application, ConversationIndex + (DateTime.UtcNow.Ticks & 0xFFFFFFFFFF).ToString("X10"))
+            return new MailItem(Application, ConversationIndex + (DateTime.UtcNow.Ticks & 0xFFFFFFFFFF).ToString("X10"))
             {
                 Subject = prefix + Subject,
                 BodyFormat = BodyFormat,
                 Body = "\r\n\r\n-----Original Message-----\r\n" + Body,
             };
-            return child;
         }
 
         private static string NewConversationIndex()
