@@ -233,9 +233,9 @@ namespace Microsoft.Office.Interop.Word
                 link.End = link.End <= start ? link.End : link.End >= end ? link.End + delta : start + text.Length;
             }
             Links.RemoveAll(l => l.End <= l.Start);
-            var format = FormatAt(start);   // new text takes the format of the text before it
+            var charFormat = FormatAt(start);   // new text takes the format of the text before it
             Formats.RemoveRange(start, end - start);
-            Formats.InsertRange(start, Enumerable.Repeat(format, text.Length));
+            Formats.InsertRange(start, Enumerable.Repeat(charFormat, text.Length));
             Text.Remove(start, end - start).Insert(start, text);
             Version++;
         }
