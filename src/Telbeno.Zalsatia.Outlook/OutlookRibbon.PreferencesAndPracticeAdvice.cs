@@ -140,7 +140,7 @@ namespace Telbeno.Zalsatia.Outlook {
                                         OfficeAppType.Outlook.ToString(),
                                         null, null, null, null, null));
                             
-                            //CTP Opening from the stored position
+                            //CTP Opening from the stored position TFS # 557395
                             window.Notifier.OpenRhp(window.Pane.Visible);
   
                         }
