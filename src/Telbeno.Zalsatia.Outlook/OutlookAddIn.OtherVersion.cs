@@ -1363,7 +1363,7 @@ namespace Telbeno.Zalsatia.Outlook
 
             PDFManager.Activate();
 
-            String[] makedPDFFiles = SaveAttachmentsTotempFolder();
+            String[] makedPDFFiles = SaveAttachmentsToTempFolder();
             if (makedPDFFiles == null)
             {
                 return;
@@ -1383,7 +1383,7 @@ namespace Telbeno.Zalsatia.Outlook
             new ConvertPdfsToMSWord(strTemp) { FileNames = this.AttachedFileNames }.ShowDialog();
         }
 
-        public String[] SaveAttachmentsTotempFolder()
+        public String[] SaveAttachmentsToTempFolder()
         {
             try
             {

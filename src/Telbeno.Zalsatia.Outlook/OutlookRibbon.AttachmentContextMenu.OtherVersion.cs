@@ -34,7 +34,7 @@ namespace Telbeno.Zalsatia.Outlook
         [SuppressMessage("Microsoft.Performance", "CA1804:RemoveUnusedLocals", MessageId = "filenames")]
         [SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
         [SuppressMessage("Microsoft.Globalization", "CA1305:SpecifyIFormatProvider")]
-        public string[] SaveAttachmentsTotempFolder(Office.IRibbonControl ctrl)
+        public string[] SaveAttachmentsToTempFolder(Office.IRibbonControl ctrl)
         {
             if (ctrl == null) { return null; }
             m_OutlookApp = null;
@@ -319,7 +319,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                 PDFManager.Activate();
 
-                string[] filenames = SaveAttachmentsTotempFolder(ctrl);
+                string[] filenames = SaveAttachmentsToTempFolder(ctrl);
 
                 if (filenames == null) { return; }
 

@@ -57,7 +57,7 @@ namespace Telbeno.Zalsatia.Outlook
                         m_OutlookApp = ((dynamic)context).Application;
                     }
 
-                    if (CommonFunctions.IsDocumentEmtpy(researcher.Document))
+                    if (CommonFunctions.IsDocumentEmpty(researcher.Document))
                     {
                         this.DisplayWarningMessage(CommonFunctions.GetFromResource("NoTextFoundMessage"));
                         InvalidateRibbonButtons.InvalidateBackgroundButtons(m_ribbon);
@@ -253,7 +253,7 @@ namespace Telbeno.Zalsatia.Outlook
                 researcher.ShowWaitCursor();
                 RibbonHelper.ExecuteUndoAnalyze(researcher);
 
-                if (CommonFunctions.IsDocumentEmtpy(researcher.Document))
+                if (CommonFunctions.IsDocumentEmpty(researcher.Document))
                 {
                     this.SetControlClicked(false, docOperation, researcher);
                     researcher.AnalyzeLabel = String.Empty;

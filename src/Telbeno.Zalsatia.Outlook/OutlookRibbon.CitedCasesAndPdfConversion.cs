@@ -38,7 +38,7 @@ namespace Telbeno.Zalsatia.Outlook
                 System.Windows.Forms.Application.DoEvents();
 
                 TelbenoDocument doc = researcher.TelbenoDocument;
-                DakotaServiceClient.CitationsAndEntites = string.Empty;
+                DakotaServiceClient.CitationsAndEntities = string.Empty;
                 List<DTCitations> dtCitationsList = GetDTCitations(researcher.Document, doc, docOperation, progressScreen.ViewModel, selectedRange);
 
                 Context context = researcher.Context;
@@ -47,7 +47,7 @@ namespace Telbeno.Zalsatia.Outlook
                 // Query string is internally added in citation and enitiy in DakotaServiceClient class
                 BackgroundFunction.GetCitationQueryString(dtCitationsList);
 
-                string querystring = DakotaServiceClient.CitationsAndEntites;
+                string querystring = DakotaServiceClient.CitationsAndEntities;
 
                 context = analyzeManager.Analyze(querystring, context, doc, dtCitationsList);
 
@@ -259,7 +259,7 @@ namespace Telbeno.Zalsatia.Outlook
                 }
 
                 PDFManager.Activate();
-                string[] paths = SaveAttachmentsTotempFolder(ctrl);
+                string[] paths = SaveAttachmentsToTempFolder(ctrl);
                 if (paths == null)
                 {
                     return;

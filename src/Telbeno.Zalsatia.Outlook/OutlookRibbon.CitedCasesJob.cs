@@ -55,7 +55,7 @@ namespace Telbeno.Zalsatia.Outlook
                 if (researcher != null)
                 {
                     researcher.AnalyzeLabel = string.Empty;
-                    if (CommonFunctions.IsDocumentEmtpy(researcher.Document))
+                    if (CommonFunctions.IsDocumentEmpty(researcher.Document))
                     {
                         DisplayWarningMessage(CommonFunctions.GetFromResource("NoTextFoundMessage"));
                         this.Invalidate("btnShowCitedCases");
@@ -238,7 +238,7 @@ namespace Telbeno.Zalsatia.Outlook
                 Telbeno.Zalsatia.Ribbon.Helpers.InvalidateRibbonButtons.InvalidateBackgroundButtons(this.m_ribbon);
 
                 // Check whether document is empty. If yes, don't reach the server
-                if (CommonFunctions.IsDocumentEmtpy(researcher.Document))
+                if (CommonFunctions.IsDocumentEmpty(researcher.Document))
                 {
                     this.SetControlClicked(false, docOperation, researcher);
                     ToggleControls(m_ribbon);

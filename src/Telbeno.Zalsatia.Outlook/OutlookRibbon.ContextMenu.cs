@@ -122,7 +122,7 @@ namespace Telbeno.Zalsatia.Outlook
                     PDFManager.Activate();
                 }
 
-                string[] attachedFiles = this.SaveAttachmentsTotempFolder(ctrl);
+                string[] attachedFiles = this.SaveAttachmentsToTempFolder(ctrl);
 
                 if (attachedFiles == null)
                     return;
@@ -143,7 +143,7 @@ namespace Telbeno.Zalsatia.Outlook
                 {
                     MessageBox.Show(
                         Telbeno.Zalsatia.Ribbon.Resources.NoPdfSelected,
-                        Telbeno.Zalsatia.Ribbon.Resources.ZalsaRenCation,
+                        Telbeno.Zalsatia.Ribbon.Resources.ZalsaRenCaption,
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Exclamation);
                 }

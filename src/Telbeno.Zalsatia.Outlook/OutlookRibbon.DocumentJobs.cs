@@ -51,7 +51,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                 var telbenoDocument = researcher.TelbenoDocument;
 
-                DakotaServiceClient.CitationsAndEntites = string.Empty;
+                DakotaServiceClient.CitationsAndEntities = string.Empty;
                 List<DTCitations> dtCitations = this.GetDTCitations(researcher.Document, telbenoDocument, docOperation, progressScreenViewModel, selectedRange);
 
                 SetControlClicked(true, docOperation, researcher);
@@ -62,7 +62,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                 BackgroundFunction.GetCitationQueryString(dtCitations);
 
-                string query = DakotaServiceClient.CitationsAndEntites;
+                string query = DakotaServiceClient.CitationsAndEntities;
 
                  context = analyzeManager.Analyze(query, context, telbenoDocument, dtCitations);
 
@@ -202,7 +202,7 @@ namespace Telbeno.Zalsatia.Outlook
                 
                 if (officeWindow != null)
                 {
-                    if (CommonFunctions.IsDocumentEmtpy(officeWindow.Document))
+                    if (CommonFunctions.IsDocumentEmpty(officeWindow.Document))
                     {
                         DisplayWarningMessage(CommonFunctions.GetFromResource(@"NoTextFoundMessage"));
                         InvalidateRibbonButtons.InvalidateBackgroundButtons(m_ribbon);
@@ -321,7 +321,7 @@ namespace Telbeno.Zalsatia.Outlook
                 researcher.ShowWaitCursor();
                 RibbonHelper.ExecuteUndoAnalyze(researcher);
 
-                if (CommonFunctions.IsDocumentEmtpy(researcher.Document))
+                if (CommonFunctions.IsDocumentEmpty(researcher.Document))
                 {
                     SetControlClicked(false, docOperation, researcher);
                     researcher.AnalyzeLabel = string.Empty;
@@ -389,7 +389,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                 var telbenoDocument = researcher.TelbenoDocument;
 
-                DakotaServiceClient.CitationsAndEntites = string.Empty;
+                DakotaServiceClient.CitationsAndEntities = string.Empty;
                 List<DTCitations> dtCitations = this.GetDTCitations(researcher.Document, telbenoDocument, docOperation, progressScreenViewModel, selectedRange);
                 
                 SetControlClicked(true, docOperation, researcher);
@@ -400,7 +400,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                 BackgroundFunction.GetCitationQueryString(dtCitations);
 
-                string query = DakotaServiceClient.CitationsAndEntites;
+                string query = DakotaServiceClient.CitationsAndEntities;
 
                 context = analyzeManager.Analyze(query, context, telbenoDocument, dtCitations);
 

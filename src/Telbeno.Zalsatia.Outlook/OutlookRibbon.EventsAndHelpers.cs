@@ -53,7 +53,7 @@ namespace Telbeno.Zalsatia.Outlook
                         Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(InstrumentationCategory.WordRakeAcceptDialog.ToString(), null, OfficeAppType.OUTLOOK.ToString(), null));
                         if(!WROutlookManager.Current.IsDocHasPendingSuggestion(officeWindow))
                         {
-                            this.InValidateRakeIcon();
+                            this.InvalidateRakeIcon();
                             outlookWrapperItem.IsWordRakePressed = false;
                             
                         }
@@ -297,7 +297,7 @@ namespace Telbeno.Zalsatia.Outlook
                 if (reader != null)
                 {
                     XDocument xRibbonDoc = XDocument.Load(reader.BaseStream);
-                    string xRibbonXmNameSpace = @"http://schemas.microsoft.com/office/2006/01/customui";
+                    string xRibbonXmlNamespace = @"http://schemas.microsoft.com/office/2006/01/customui";
 
                     if (null == Version)
                     {
@@ -314,7 +314,7 @@ namespace Telbeno.Zalsatia.Outlook
                     string[] versions = new string[] { "14", "15", "16" };
                     if (versions.Any(p => p == Version))
                     {
-                        xRibbonXmNameSpace = @"http://schemas.microsoft.com/office/2009/07/customui";
+                        xRibbonXmlNamespace = @"http://schemas.microsoft.com/office/2009/07/customui";
                         string xAllText = xRibbonDoc.ToString();
                         string replacedText = xAllText.Replace("http://schemas.microsoft.com/office/2006/01/customui", "http://schemas.microsoft.com/office/2009/07/customui");
 
@@ -324,7 +324,7 @@ namespace Telbeno.Zalsatia.Outlook
                     }
 
                     //Now get the list of DropDown control menu names from Ribbon file
-                    base.ReadDropDownItemsFromConfig(xRibbonDoc, xRibbonXmNameSpace);
+                    base.ReadDropDownItemsFromConfig(xRibbonDoc, xRibbonXmlNamespace);
                     return xRibbonDoc.ToString();
                 }
             }
@@ -377,7 +377,7 @@ namespace Telbeno.Zalsatia.Outlook
             return tabItemTitle;
         }
 
-        public void InValidateRakeIcon()
+        public void InvalidateRakeIcon()
         {
             this.Invalidate("btnwordRake");
             this.Invalidate("sbAccept");

@@ -92,7 +92,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                         if (pinnedItemCount == 0)
                         {
-                            MessageBox.Show(Resources.NoPinnedItemsFoundMsg, Resources.TelbenoNexisCation,
+                            MessageBox.Show(Resources.NoPinnedItemsFoundMsg, Resources.TelbenoNexisCaption,
                                 MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
                             var instrumentationError = InstrumentationHelper.PrepareFunctionalityErrorData(
@@ -118,7 +118,7 @@ namespace Telbeno.Zalsatia.Outlook
                 }
                 else
                 {
-                    MessageBox.Show(Resources.NoPinnedItemsFoundMsg, Resources.TelbenoNexisCation, 
+                    MessageBox.Show(Resources.NoPinnedItemsFoundMsg, Resources.TelbenoNexisCaption, 
                         MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
                     /* Invalidate the ribbon control's state */
@@ -201,7 +201,7 @@ namespace Telbeno.Zalsatia.Outlook
         /// handles attacher event and saves the file in the particular folder
         /// </summary>
         /// <param name="ctrl">attachment control</param>
-        public string[] SaveAttachmentsTotempFolder(IRibbonControl ctrl)
+        public string[] SaveAttachmentsToTempFolder(IRibbonControl ctrl)
         {
             if (ctrl == null) return null;
 

@@ -152,7 +152,7 @@ namespace Telbeno.Zalsatia.Outlook {
                 }
             } catch (Exception exception) {
                 if (window != null) {
-                    window.Notifier.HideProgressBaronRightPane();
+                    window.Notifier.HideProgressBarOnRightPane();
                     window.IsProcessing = false;
                 }
                 m_ribbon.InvalidateControl("menuribbonsearch");
@@ -334,7 +334,7 @@ namespace Telbeno.Zalsatia.Outlook {
             {
                 if (window != null)
                 {
-                    window.Notifier.HideProgressBaronRightPane();
+                    window.Notifier.HideProgressBarOnRightPane();
                     window.IsProcessing = false;
                 }
                 string controlId = ctrl != null && ctrl.Id != null ? ctrl.Id.ToString() : string.Empty;

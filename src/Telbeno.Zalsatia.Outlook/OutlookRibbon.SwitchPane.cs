@@ -55,7 +55,7 @@ namespace Telbeno.Zalsatia.Outlook
                                 {
                                     outlookItem.IsWordRakePressed = false;
                                     officeWindow.IsWordRakePressed = false;
-                                    this.InValidateRakeIcon();
+                                    this.InvalidateRakeIcon();
                                     if (Telbeno.Zalsatia.WordRake.WROutlookManager.Current != null)
                                     {
                                         Telbeno.Zalsatia.WordRake.WROutlookManager.Current.RejectAll(officeWindow);
@@ -71,7 +71,7 @@ namespace Telbeno.Zalsatia.Outlook
                                 {
                                     outlookItem.IsWordRakePressed = true;
                                     officeWindow.IsWordRakePressed = true;
-                                    this.InValidateRakeIcon();
+                                    this.InvalidateRakeIcon();
                                     outlookItem.IsBackgroundPressed = false;
                                     officeWindow.IsBackgroundClicked = false;
                                     this.Invalidate(ctrl.Id);
@@ -108,7 +108,7 @@ namespace Telbeno.Zalsatia.Outlook
                                         //from here used for mail analyze function
                                         officeWindow.IsWordRakePressed = true;
 
-                                        this.InValidateRakeIcon();
+                                        this.InvalidateRakeIcon();
                                         flag = true;
                                         break;
                                     }
@@ -118,7 +118,7 @@ namespace Telbeno.Zalsatia.Outlook
                                         outlookItem.IsWordRakePressed = false;
                                         this.Invalidate("btnAnalyze");
                                         officeWindow.IsWordRakePressed = false;
-                                        this.InValidateRakeIcon();
+                                        this.InvalidateRakeIcon();
                                         flag = false;
                                         break;
                                     }
@@ -132,7 +132,7 @@ namespace Telbeno.Zalsatia.Outlook
                                 officeWindow.Notifier.HideUndoMarqueeProgressBarOnRightPane();
                                 outlookItem.IsWordRakePressed = true;
                                 officeWindow.IsWordRakePressed = true;
-                                this.InValidateRakeIcon();
+                                this.InvalidateRakeIcon();
                             }
                         }
                         flag = true;//To run rake operation

@@ -73,7 +73,7 @@ namespace Telbeno.Zalsatia.Outlook
                             {
                                 if (tempActiveItem != null)
                                     ((dynamic)tempActiveItem).IsWordRakePressed = true;
-                                InValidateRakeIcon();
+                                InvalidateRakeIcon();
 
                                 Instrumentation.Current.InstrumentLog(InstrumentationHelper.PrepareInstrumentationData(string.Concat(InstrumentationCategory.WORD_RAKE), null, OfficeAppType.OUTLOOK.ToString(), null));
                                 WROutlookManager.Current.PerformRake(officeWindow);
@@ -85,7 +85,7 @@ namespace Telbeno.Zalsatia.Outlook
                                     if (tempActiveItem != null)
                                         ((dynamic)tempActiveItem).IsWordRakePressed = false;
 
-                                    InValidateRakeIcon();
+                                    InvalidateRakeIcon();
                                     // UJMS: when rake has no suggestions
                                     MessageBox.Show("The Rake tool could not find any issues to correct in the document.", TelbenoConfiguration.TelbenoConfigurationInstance.GetSingleBrandValue("MessageBoxCaption"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                 }
@@ -95,7 +95,7 @@ namespace Telbeno.Zalsatia.Outlook
                                     officeWindow.IsWordRakePressed = true;
                                     if (tempActiveItem != null)
                                         ((dynamic)tempActiveItem).IsWordRakePressed = true;
-                                    InValidateRakeIcon();
+                                    InvalidateRakeIcon();
                                 }
 
                             }
@@ -108,7 +108,7 @@ namespace Telbeno.Zalsatia.Outlook
                                 officeWindow.IsWordRakePressed = false;
                                 if (tempActiveItem != null)
                                     ((dynamic)tempActiveItem).IsWordRakePressed = false;
-                                InValidateRakeIcon();
+                                InvalidateRakeIcon();
                             }
                         }
                     }
@@ -117,7 +117,7 @@ namespace Telbeno.Zalsatia.Outlook
                         if (tempActiveItem != null)
                             ((dynamic)tempActiveItem).IsWordRakePressed = isPressed;
                         officeWindow.IsWordRakePressed = isPressed;
-                        InValidateRakeIcon();
+                        InvalidateRakeIcon();
                         if (officeWindow != null)
                         {
                             // rejecting all active suggestions
@@ -159,7 +159,7 @@ namespace Telbeno.Zalsatia.Outlook
                     // Reset Pressed Flag once all suggestions are processed
                     if (!WROutlookManager.Current.IsDocHasPendingSuggestion(officeWindow))
                     {
-                        InValidateRakeIcon();
+                        InvalidateRakeIcon();
                         if (tempActiveItem != null)
                             ((dynamic)tempActiveItem).IsWordRakePressed = false;
 

@@ -223,7 +223,7 @@ namespace Telbeno.Zalsatia.Outlook
                 ((dynamic)GetActiveOutlookWrapperItem(((OfficeWindow)researcher).OutlookWindow)).IsWordRakePressed = false;
             }
 
-            InValidateRakeIcon();
+            InvalidateRakeIcon();
         }
 
         public bool HasPendingWordRakeSuggestion(Inspector insp)

@@ -37,7 +37,7 @@ namespace Telbeno.Zalsatia.Outlook
                         Convert.ToString(InstrumentationCategory.RejectAll), null, OfficeAppType.Outlook.ToString(), null));
                     if (!WROutlookManager.Current.IsDocHasPendingSuggestion(objOfficeWindow))
                     {
-                        InValidateRakeIcon();
+                        InvalidateRakeIcon();
                         objMailItem.IsWordRakePressed = false;
                     }
                 }
@@ -64,7 +64,7 @@ namespace Telbeno.Zalsatia.Outlook
                     Convert.ToString(InstrumentationCategory.RejectGotoNext), null, OfficeAppType.Outlook.ToString(), null));
                     if (!WROutlookManager.Current.IsDocHasPendingSuggestion(objOfficeWindow))
                     {
-                        InValidateRakeIcon();
+                        InvalidateRakeIcon();
                         objMailItem.IsWordRakePressed = false;
                     }
                 }
@@ -92,7 +92,7 @@ namespace Telbeno.Zalsatia.Outlook
                     Convert.ToString(InstrumentationCategory.AcceptGotoNext), null, OfficeAppType.Outlook.ToString(), null));
                     if (!WROutlookManager.Current.IsDocHasPendingSuggestion(objOfficeWindow))
                     {
-                        InValidateRakeIcon();
+                        InvalidateRakeIcon();
                         objMailItem.IsWordRakePressed = false;
                     }
                 }

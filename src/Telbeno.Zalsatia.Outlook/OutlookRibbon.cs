@@ -542,7 +542,7 @@ namespace Telbeno.Zalsatia.Outlook
 
                     if (wrapper != null)
                     {
-                        this.IswordRakeClicked = wrapper.IsWordRakePressed;
+                        this.IsWordRakeClicked = wrapper.IsWordRakePressed;
                         return wrapper.IsWordRakePressed;
                     }
                 }

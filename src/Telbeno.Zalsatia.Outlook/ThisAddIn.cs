@@ -2118,7 +2118,7 @@ namespace Telbeno.Zalsatia.Outlook
         }
 
         #region Outlook2007 Show Pane
-        void ShowPaneCmd_Clicked(CommandBarButton ButtonContrl, ref bool CancelOption)
+        void ShowPaneCmd_Clicked(CommandBarButton buttonControl, ref bool cancelOption)
         {
             try
             {
@@ -2322,7 +2322,7 @@ namespace Telbeno.Zalsatia.Outlook
             }
 
             PDFManager.Activate();
-            string[] fileNames = SaveAttachmentsTotempFolder();
+            string[] fileNames = SaveAttachmentsToTempFolder();
 
             if (fileNames == null)
                 return;
@@ -2344,7 +2344,7 @@ namespace Telbeno.Zalsatia.Outlook
             }
             else
             {
-                MessageBox.Show(Resources.NoPdfSelected, Resources.ZalsaRenCation, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(Resources.NoPdfSelected, Resources.ZalsaRenCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 
@@ -2352,7 +2352,7 @@ namespace Telbeno.Zalsatia.Outlook
         /// Saves All Pdf Attachments in the selected outlook mail to TempPdfFiles Folder. all files with formats other than pdf will be ignored.
         /// </summary>
         /// <returns>String Array containing all Pdf Files Path.</returns>
-        public string[] SaveAttachmentsTotempFolder()
+        public string[] SaveAttachmentsToTempFolder()
         {
             var mailItems = new List<Outlook.MailItem>();
             var attachments = new List<Outlook.Attachments>();
@@ -2450,9 +2450,9 @@ namespace Telbeno.Zalsatia.Outlook
         /// <summary>
         /// Preferenceses the CMD_ clicked.
         /// </summary>
-        /// <param name="ButtonContrl">The button contrl.</param>
-        /// <param name="CancelOption">if set to <c>true</c> [cancel option].</param>
-        void PreferencesCmd_Clicked(CommandBarButton ButtonContrl, ref bool CancelOption)
+        /// <param name="buttonControl">The button contrl.</param>
+        /// <param name="cancelOption">if set to <c>true</c> [cancel option].</param>
+        void PreferencesCmd_Clicked(CommandBarButton buttonControl, ref bool cancelOption)
         {
             try
             {
@@ -2471,9 +2471,9 @@ namespace Telbeno.Zalsatia.Outlook
         /// <summary>
         /// Pdfs the convert CMD_ clicked.
         /// </summary>
-        /// <param name="ButtonContrl">The button contrl.</param>
-        /// <param name="CancelOption">if set to <c>true</c> [cancel option].</param>
-        void PdfConvertCmd_Clicked(CommandBarButton ButtonContrl, ref bool CancelOption)
+        /// <param name="buttonControl">The button contrl.</param>
+        /// <param name="cancelOption">if set to <c>true</c> [cancel option].</param>
+        void PdfConvertCmd_Clicked(CommandBarButton buttonControl, ref bool cancelOption)
         {
             try
             {
@@ -2540,9 +2540,9 @@ namespace Telbeno.Zalsatia.Outlook
         ///<summary>
         /// Shows the client id dialog.
         /// </summary>
-        /// <param name="ButtonContrl">The button contrl.</param>
-        /// <param name="CancelOption">if set to <c>true</c> [cancel option].</param>
-        private void ClientIdCmd_Clicked(CommandBarButton ButtonContrl, ref bool CancelOption)
+        /// <param name="buttonControl">The button contrl.</param>
+        /// <param name="cancelOption">if set to <c>true</c> [cancel option].</param>
+        private void ClientIdCmd_Clicked(CommandBarButton buttonControl, ref bool cancelOption)
         {
             try
             {
@@ -2576,9 +2576,9 @@ namespace Telbeno.Zalsatia.Outlook
         /// <summary>
         /// Researchs the browser CMD_ clicked.
         /// </summary>
-        /// <param name="ButtonContrl">The button contrl.</param>
-        /// <param name="CancelOption">if set to <c>true</c> [cancel option].</param>
-        private void ResearchBrowserCmd_Clicked(CommandBarButton ButtonContrl, ref bool CancelOption)
+        /// <param name="buttonControl">The button contrl.</param>
+        /// <param name="cancelOption">if set to <c>true</c> [cancel option].</param>
+        private void ResearchBrowserCmd_Clicked(CommandBarButton buttonControl, ref bool cancelOption)
         {
             try
             {
@@ -2621,10 +2621,10 @@ namespace Telbeno.Zalsatia.Outlook
         /// <summary>
         /// Command called when Search is clicked in the ribbon UI of outlook 2007
         /// </summary>
-        /// <param name="ButtonContrl">Button on which the search command perfomed upon 
+        /// <param name="buttonControl">Button on which the search command perfomed upon 
         /// </param>
-        /// <param name="CancelOption">overrides any default behaviour of the command click</param>
-        private void SearchCmd_Clicked(CommandBarButton ButtonContrl, ref bool CancelOption)
+        /// <param name="cancelOption">overrides any default behaviour of the command click</param>
+        private void SearchCmd_Clicked(CommandBarButton buttonControl, ref bool cancelOption)
         {
             PerformSearch();
         }
@@ -2712,9 +2712,9 @@ namespace Telbeno.Zalsatia.Outlook
         /// <summary>
         /// Perform Background toggle button function on the connect email on telbeno Link.
         /// </summary>
-        /// <param name="ButtonContrl">Command Bar Button control.</param>
-        /// <param name="CancelOption">Cancel Options.</param>
-        private void BackgroundCmd_Clicked(CommandBarButton ButtonContrl, ref bool CancelOption)
+        /// <param name="buttonControl">Command Bar Button control.</param>
+        /// <param name="cancelOption">Cancel Options.</param>
+        private void BackgroundCmd_Clicked(CommandBarButton buttonControl, ref bool cancelOption)
         {
             Telbeno.Zalsatia.Common.IOfficeWindow officeWindow = null;
             Outlook.Explorer explorer = Application.ActiveExplorer();
@@ -2815,9 +2815,9 @@ namespace Telbeno.Zalsatia.Outlook
         /// <summary>
         /// Perform suggest button function on the connect email on telbeno Link.
         /// </summary>
-        /// <param name="ButtonContrl">Command Bar Button control.</param>
-        /// <param name="CancelOption">Cancel Options.</param>
-        private void SuggestCmd_Clicked(CommandBarButton ButtonContrl, ref bool CancelOption)
+        /// <param name="buttonControl">Command Bar Button control.</param>
+        /// <param name="cancelOption">Cancel Options.</param>
+        private void SuggestCmd_Clicked(CommandBarButton buttonControl, ref bool cancelOption)
         {
             try
             {
@@ -2884,9 +2884,9 @@ namespace Telbeno.Zalsatia.Outlook
         /// <summary>
         /// Performs the Help Click event. 
         /// </summary>
-        /// <param name="ButtonContrl">Button control.</param>
-        /// <param name="CancelOption">The cancel option.</param>
-        private void HelpCmd_Clicked(CommandBarButton ButtonContrl, ref bool CancelOption)
+        /// <param name="buttonControl">Button control.</param>
+        /// <param name="cancelOption">The cancel option.</param>
+        private void HelpCmd_Clicked(CommandBarButton buttonControl, ref bool cancelOption)
         {
             try
             {
@@ -2919,9 +2919,9 @@ namespace Telbeno.Zalsatia.Outlook
         /// <summary>
         /// launches the sharepoint Site
         /// </summary>
-        /// <param name="ButtonContrl">the Button control</param>
-        /// <param name="CancelOption">The status of the operation being completed or not</param>
-        private void ActiveMattersCmd_Clicked(CommandBarButton ButtonContrl, ref bool CancelOption)
+        /// <param name="buttonControl">the Button control</param>
+        /// <param name="cancelOption">The status of the operation being completed or not</param>
+        private void ActiveMattersCmd_Clicked(CommandBarButton buttonControl, ref bool cancelOption)
         {
             try
             {

@@ -191,7 +191,7 @@ namespace Telbeno.Zalsatia.Client
         /// </summary>
         public void HideMarqueeProgressBarOnRightPane()
         {
-            HideProgressBaronRightPane();
+            HideProgressBarOnRightPane();
         }
 
         /// <summary>
@@ -207,13 +207,13 @@ namespace Telbeno.Zalsatia.Client
         /// </summary>
         public void HideUndoMarqueeProgressBarOnRightPane()
         {
-            HideProgressBaronRightPane();
+            HideProgressBarOnRightPane();
         }
 
         /// <summary>
         /// Hides any progress of the pane.
         /// </summary>
-        public void HideProgressBaronRightPane()
+        public void HideProgressBarOnRightPane()
         {
             m_paneControl.SetStatus(null, false);
         }

@@ -12,21 +12,10 @@ namespace Telbeno.Zalsatia.Client
     using Word = Microsoft.Office.Interop.Word;
 
     /// <summary>
-    /// Gives the research pane of a window to the parts that only know the view.
-    /// </summary>
-    public interface IView
-    {
-        /// <summary>
-        /// Gets the notifier of the view's research pane.
-        /// </summary>
-        Notifier Notifier { get; }
-    }
-
-    /// <summary>
     /// The state of the add-in for one mail shown in an Outlook window: its Word editor, the document tool results,
     /// the pressed buttons and labels, and its research task pane.
     /// </summary>
-    public class OfficeWindow : IOfficeWindow, IView
+    public class OfficeWindow : IOfficeWindow
     {
         /// <summary>The send option that embeds the pinned items as links.</summary>
         public const string EmbedAsLinks = "Embed this list as links";

@@ -58,7 +58,7 @@ namespace Telbeno.Zalsatia.Client
                 }
 
                 BackgroundFunction.GetCitationQueryString(citations);
-                Context context = new AnalyzeManager().Analyze(DakotaServiceClient.CitationsAndEntites, window.Context, document, citations);
+                Context context = new AnalyzeManager().Analyze(DakotaServiceClient.CitationsAndEntities, window.Context, document, citations);
                 if (IsCancelled(window, worker))
                 {
                     return;

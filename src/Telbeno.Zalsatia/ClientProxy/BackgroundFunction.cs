@@ -143,7 +143,7 @@ namespace Telbeno.Zalsatia.ClientProxy
         /// <param name="citations">The citations found.</param>
         public static void GetCitationQueryString(List<DTCitations> citations)
         {
-            DakotaServiceClient.CitationsAndEntites = citations == null
+            DakotaServiceClient.CitationsAndEntities = citations == null
                 ? string.Empty
                 : string.Join("\n", citations.Select(c => c.NormalizedCitation).Where(c => !string.IsNullOrEmpty(c)).Distinct());
         }

@@ -176,6 +176,6 @@ namespace Telbeno.Zalsatia.ClientProxy
         /// <summary>
         /// Gets or sets the query: one normalized citation a line.
         /// </summary>
-        public static string CitationsAndEntites { get; set; }
+        public static string CitationsAndEntities { get; set; }
     }
 }

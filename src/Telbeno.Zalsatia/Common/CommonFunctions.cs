@@ -51,7 +51,7 @@ namespace Telbeno.Zalsatia.Common
         /// </summary>
         /// <param name="document">The document (the mail body's Word editor).</param>
         /// <returns>True when the document is missing or holds no text.</returns>
-        public static bool IsDocumentEmtpy(Word.Document document)
+        public static bool IsDocumentEmpty(Word.Document document)
         {
             if (document == null || document.Content == null)
             {

@@ -120,7 +120,7 @@ namespace Telbeno.Zalsatia.Ribbon
         /// <summary>
         /// Gets or sets a value indicating whether WordRake is pressed for the current item.
         /// </summary>
-        public bool IswordRakeClicked { get; set; }
+        public bool IsWordRakeClicked { get; set; }
 
         /// <summary>
         /// Removes the old user property that held the Telbeno id of a mail.
@@ -369,7 +369,7 @@ namespace Telbeno.Zalsatia.Ribbon
                     break;
                 case DocumentOperation.WordRake:
                     window.IsWordRakeClicked = isClicked;
-                    IswordRakeClicked = isClicked;
+                    IsWordRakeClicked = isClicked;
                     break;
                 default:
                     window.IsBackgroundClicked = isClicked;

@@ -24,7 +24,7 @@ namespace Telbeno.Zalsatia.Ribbon
         /// <summary>
         /// Gets the caption of the add-in's message boxes.
         /// </summary>
-        public static string ZalsaRenCation
+        public static string ZalsaRenCaption
         {
             get { return "Telbeno Zalsatia"; }
         }
@@ -32,7 +32,7 @@ namespace Telbeno.Zalsatia.Ribbon
         /// <summary>
         /// Gets the caption of the add-in's message boxes (older brand).
         /// </summary>
-        public static string TelbenoNexisCation
+        public static string TelbenoNexisCaption
         {
             get { return "Telbeno Nexis"; }
         }

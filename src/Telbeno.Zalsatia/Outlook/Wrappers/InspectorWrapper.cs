@@ -87,7 +87,7 @@ namespace Telbeno.Zalsatia.Outlook.Wrappers
             OutlookRibbon ribbon = Globals.OutlookAddIn == null ? null : Globals.OutlookAddIn.Ribbon;
             if (ribbon != null)
             {
-                ribbon.InValidateRakeIcon();
+                ribbon.InvalidateRakeIcon();
             }
         }
 
