@@ -9,7 +9,6 @@ using Telbeno.Zalsatia.Ribbon;
 using Telbeno.Zalsatia.Ribbon.Helpers;
 using LM = Telbeno.LMO.Manager.Client;
 using Telbeno.Zalsatia.Helper;
-using Telbeno.Zalsatia.Helper.CommonHelpers;
 using Telbeno.Zalsatia.Helper.ViewModels;
 using Telbeno.Zalsatia.Client;
 using Microsoft.Office.Interop.Outlook;
@@ -17,8 +16,6 @@ using Microsoft.Office.Interop.Word;
 using Microsoft.Office.Core;
 using Microsoft.Office.Tools.Ribbon;
 using stdole;
-using RibbonImagesResources = Telbeno.Zalsatia.Common.Resources.RibbonImages;
-using LN.LMO.Shared.Contracts.Common;
 using Telbeno.Zalsatia.ExceptionHandler; 
 
 namespace Telbeno.Zalsatia.Outlook

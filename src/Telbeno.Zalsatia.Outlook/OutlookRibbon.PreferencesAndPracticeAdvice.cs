@@ -18,13 +18,11 @@ using Telbeno.Zalsatia.Helper;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.Outlook.Wrappers;
 
-using LN.LMO.Shared.Contracts.Data;
 
 using Exception = System.Exception;
 using Inspector = Microsoft.Office.Interop.Outlook.Inspector;
 using MailItem = Microsoft.Office.Interop.Outlook.MailItem;
 using Outlook = Microsoft.Office.Interop.Outlook;
-using MenuAudit = Telbeno.Zalsatia.Common.CommonConstant.MenuAudit;
 using Telbeno.Zalsatia.Ribbon;
 using Telbeno.Zalsatia.Ribbon.Helpers;
 

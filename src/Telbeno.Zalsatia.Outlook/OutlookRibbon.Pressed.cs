@@ -1,4 +1,3 @@
-using Telbeno.Zalsatia.ClientFacade;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.ExceptionHandler;
 using Telbeno.Zalsatia.Logger;

@@ -5,8 +5,6 @@ namespace Telbeno.Zalsatia.Outlook
     using System.Windows.Forms;
     using Telbeno.Zalsatia.Common;
     using Telbeno.Zalsatia.Client;
-    using Telbeno.Zalsatia.Client.Services;
-    using Telbeno.Zalsatia.ClientFacade;
     using Telbeno.Zalsatia.Ribbon;
     using Telbeno.Zalsatia.Logger;
     using Microsoft.Office;

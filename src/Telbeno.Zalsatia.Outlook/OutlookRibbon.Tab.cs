@@ -1,4 +1,3 @@
-using Telbeno.ZALSATIA.Manager;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.ExceptionHandler;

@@ -1,7 +1,6 @@
 using System.Linq;
 using Microsoft.Office.Core;
 using Telbeno.Zalsatia.Client;
-using Telbeno.Zalsatia.ClientFacade;
 using Telbeno.Zalsatia.Dialogs;
 using Telbeno.Zalsatia.Helper;
 using Telbeno.Zalsatia.Logger;

@@ -9,7 +9,6 @@ using Telbeno.Zalsatia.Helper;
 using Telbeno.Zalsatia.Logger;
 using Telbeno.Zalsatia.Ribbon;
 using Telbeno.Zalsatia.Ribbon.Helpers;
-using Telbeno.Zalsatia.ClientFacade;
 using Telbeno.Zalsatia.WordRake;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;

@@ -4,7 +4,6 @@ using System.Linq;
 using Telbeno.Zalsatia.Client;
 using Telbeno.Zalsatia.Common;
 using Telbeno.Zalsatia.Logger;
-using Telbeno.Zalsatia.Outlook.Controls;
 using Telbeno.Zalsatia.Outlook.Wrappers;
 using Telbeno.Zalsatia.Ribbon;
 using Telbeno.Zalsatia.Services;

@@ -9,12 +9,5 @@ namespace Telbeno.Zalsatia.Common
         /// Separator of the parts of an instrumentation value.
         /// </summary>
         public const string SEMICOLON = ";";
-
-        /// <summary>
-        /// Names of the audited menu entries.
-        /// </summary>
-        public static class MenuAudit
-        {
-        }
     }
 }
