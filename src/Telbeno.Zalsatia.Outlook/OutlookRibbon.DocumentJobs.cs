@@ -15,7 +15,6 @@ using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Office.Core;
 using Microsoft.Office.Tools.Ribbon;
-using stdole;
 using Telbeno.Zalsatia.ExceptionHandler; 
 
 namespace Telbeno.Zalsatia.Outlook
